@@ -1,0 +1,119 @@
+// Stand-in for Mirror's NetworkIdentity, NetworkBehaviour, NetworkClient and NetworkServer. A
+// game's server is not rebuilt: one machine is host, client and server at once, and whoever
+// spawns a networked object sets its identity (net id, local player) directly.
+using System;
+using UnityEngine;
+
+namespace Mirror
+{
+    public sealed class NetworkIdentity : MonoBehaviour
+    {
+        private static uint _nextNetId;
+
+        /// <summary>Given on Awake when nobody set one before; unique in the session.</summary>
+        public uint netId { get; set; }
+        public bool isLocalPlayer { get; set; }
+        public bool isServer { get; set; } = true;
+        public bool isClient { get; set; } = true;
+        public bool isOwned { get; set; }
+        public bool isServerOnly => isServer && !isClient;
+        public bool isClientOnly => isClient && !isServer;
+        public NetworkConnectionToClient? connectionToClient { get; set; }
+        public NetworkConnection? connectionToServer { get; set; }
+
+        private void Awake()
+        {
+            if (netId == 0) netId = ++_nextNetId;
+        }
+    }
+
+    public abstract class NetworkBehaviour : MonoBehaviour
+    {
+        private NetworkIdentity? _netIdentity;
+
+        public NetworkIdentity netIdentity => _netIdentity ? _netIdentity! : (_netIdentity = GetComponent<NetworkIdentity>() ?? gameObject.AddComponent<NetworkIdentity>());
+        public uint netId => netIdentity.netId;
+        public bool isLocalPlayer => netIdentity.isLocalPlayer;
+        public bool isServer => netIdentity.isServer;
+        public bool isClient => netIdentity.isClient;
+        public bool isOwned => netIdentity.isOwned || netIdentity.isLocalPlayer;
+        public bool authority => isOwned;
+        public bool isServerOnly => isServer && !isClient;
+        public bool isClientOnly => isClient && !isServer;
+        public NetworkConnectionToClient? connectionToClient => netIdentity.connectionToClient;
+        public NetworkConnection? connectionToServer => netIdentity.connectionToServer;
+
+        public float syncInterval = 0.1f;
+        public ulong syncVarDirtyBits { get; set; }
+
+        public virtual void OnStartServer() { }
+        public virtual void OnStopServer() { }
+        public virtual void OnStartClient() { }
+        public virtual void OnStopClient() { }
+        public virtual void OnStartLocalPlayer() { }
+        public virtual void OnStopLocalPlayer() { }
+        public virtual void OnStartAuthority() { }
+        public virtual void OnStopAuthority() { }
+
+        public void SetSyncVarDirtyBit(ulong dirtyBit) => syncVarDirtyBits |= dirtyBit;
+        public bool IsDirty() => syncVarDirtyBits != 0;
+        public void ClearAllDirtyBits() => syncVarDirtyBits = 0;
+    }
+
+    public abstract class NetworkConnection
+    {
+        public int connectionId { get; set; }
+        public bool isReady { get; set; } = true;
+        public NetworkIdentity? identity { get; set; }
+        public virtual string address => "localhost";
+        public void Disconnect() { isReady = false; }
+    }
+    public class NetworkConnectionToClient : NetworkConnection
+    {
+        public NetworkConnectionToClient(int networkConnectionId) { connectionId = networkConnectionId; }
+    }
+    public class NetworkConnectionToServer : NetworkConnection { }
+
+    public static class NetworkClient
+    {
+        public static bool active { get; set; } = true;
+        public static bool isConnected => active;
+        public static NetworkIdentity? localPlayer { get; set; }
+        public static NetworkConnection? connection { get; set; }
+        public static bool ready => active;
+    }
+
+    public static class NetworkServer
+    {
+        public static bool active { get; set; } = true;
+        public static bool activeHost => active && NetworkClient.active;
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SyncVarAttribute : PropertyAttribute
+    {
+        public string? hook;
+    }
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class CommandAttribute : Attribute
+    {
+        public int channel = 0;
+        public bool requiresAuthority = true;
+    }
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class ClientRpcAttribute : Attribute
+    {
+        public int channel = 0;
+        public bool includeOwner = true;
+    }
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class TargetRpcAttribute : Attribute { public int channel = 0; }
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class ServerAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class ClientAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class ServerCallbackAttribute : Attribute { }
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class ClientCallbackAttribute : Attribute { }
+}
