@@ -8,8 +8,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeReference : Attribute { }
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class NonSerializedAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public abstract class PropertyAttribute : Attribute { public int order { get; set; } }
