@@ -1,0 +1,104 @@
+// Stand-in for Unity's audio (UnityEngine.AudioModule): clips and sources keep what is set; a
+// source counts as playing for the length of its clip. No sound is decoded or heard.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
+    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+
+    public sealed class AudioClip : Object
+    {
+        public int samples { get; private set; }
+        public int channels { get; private set; } = 1;
+        public int frequency { get; private set; } = 44100;
+        public float length => frequency > 0 ? (float)samples / frequency : 0f;
+        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+            => new() { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        private float _playingUntil = float.NegativeInfinity;
+        private bool _playing;
+
+        public AudioClip? clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public float dopplerLevel { get; set; } = 1f;
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public int priority { get; set; } = 128;
+        public AudioRolloffMode rolloffMode { get; set; }
+        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
+        public Audio.AudioMixerGroup? outputAudioMixerGroup { get; set; }
+        public float time { get; set; }
+        /// <summary>The clips played, in order (Play and PlayOneShot).</summary>
+        public readonly List<AudioClip> playedClips = new();
+
+        public bool isPlaying => _playing && (loop || Time.time < _playingUntil);
+
+        private void Start(AudioClip c, float speed)
+        {
+            playedClips.Add(c);
+            _playing = true;
+            _playingUntil = MathF.Max(_playingUntil, Time.time + c.length / MathF.Max(MathF.Abs(speed), 0.01f));
+        }
+        public void Play() { if (clip != null && isActiveAndEnabled) { Stop(); Start(clip, pitch); } }
+        public void Play(ulong delay) => Play();
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+        public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null && isActiveAndEnabled) Start(clip, pitch); }
+        public void Stop() { _playing = false; _playingUntil = float.NegativeInfinity; }
+        public void Pause() => _playing = false;
+        public void UnPause() { if (_playingUntil > Time.time) _playing = true; }
+
+        private void Awake() { if (playOnAwake) Play(); }
+    }
+
+    public sealed class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object
+    {
+        public AudioMixer audioMixer { get; internal set; } = null!;
+    }
+
+    public class AudioMixer : Object
+    {
+        private readonly List<AudioMixerGroup> _groups = new();
+        private readonly Dictionary<string, float> _floats = new();
+
+        public AudioMixer() { AddGroup("Master"); }
+
+        public AudioMixerGroup? outputAudioMixerGroup { get; set; }
+
+        /// <summary>Adds a group under the mixer, as the game's mixer asset has them (host/game-stand-in API).</summary>
+        public AudioMixerGroup AddGroup(string name)
+        {
+            var g = new AudioMixerGroup { name = name, audioMixer = this };
+            _groups.Add(g);
+            return g;
+        }
+        /// <summary>The groups whose name contains the given text (all for an empty one).</summary>
+        public AudioMixerGroup[] FindMatchingGroups(string subPath)
+            => _groups.Where(g => string.IsNullOrEmpty(subPath) || g.name.Contains(subPath, StringComparison.OrdinalIgnoreCase)).ToArray();
+        public bool SetFloat(string name, float value) { _floats[name] = value; return true; }
+        public bool GetFloat(string name, out float value) => _floats.TryGetValue(name, out value);
+    }
+}
