@@ -2,6 +2,7 @@
 // game's server is not rebuilt: one machine is host, client and server at once, and whoever
 // spawns a networked object sets its identity (net id, local player) directly.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Mirror
@@ -56,6 +57,35 @@ namespace Mirror
         public virtual void OnStopAuthority() { }
 
         public void SetSyncVarDirtyBit(ulong dirtyBit) => syncVarDirtyBits |= dirtyBit;
+
+        /// <summary>What a woven SyncVar setter does: a changed value is stored, marked dirty and its hook called on the host.</summary>
+        public void GeneratedSyncVarSetter<T>(T value, ref T field, ulong dirtyBit, Action<T, T>? OnChanged)
+        {
+            if (EqualityComparer<T>.Default.Equals(value, field)) return;
+            T oldValue = field;
+            field = value;
+            SetSyncVarDirtyBit(dirtyBit);
+            if (OnChanged != null && NetworkServer.activeHost) OnChanged(oldValue, value);
+        }
+        /// <summary>What woven deserialisation does: the value is stored and the hook called if it changed.</summary>
+        public void GeneratedSyncVarDeserialize<T>(ref T field, Action<T, T>? OnChanged, T value)
+        {
+            T previous = field;
+            field = value;
+            if (OnChanged != null && !EqualityComparer<T>.Default.Equals(previous, field)) OnChanged(previous, field);
+        }
+
+        protected virtual void SerializeSyncVars(NetworkWriter writer, bool initialState) { }
+        protected virtual void DeserializeSyncVars(NetworkReader reader, bool initialState) { }
+        public void OnSerialize(NetworkWriter writer, bool initialState) => SerializeSyncVars(writer, initialState);
+        public void OnDeserialize(NetworkReader reader, bool initialState) => DeserializeSyncVars(reader, initialState);
+
+        /// <summary>Sends a command to the server, which is this machine: the registered handler runs at once.</summary>
+        protected void SendCommandInternal(string functionFullName, int functionHashCode, NetworkWriter writer, int channelId, bool requiresAuthority = true)
+        {
+            if (requiresAuthority && !isOwned) { Debug.LogWarning($"Command {functionFullName} called on {name} without authority."); return; }
+            RemoteCalls.RemoteProcedureCalls.Invoke(functionHashCode, this, new NetworkReader(writer.ToArray()), connectionToClient);
+        }
         public bool IsDirty() => syncVarDirtyBits != 0;
         public void ClearAllDirtyBits() => syncVarDirtyBits = 0;
     }

@@ -1,0 +1,107 @@
+// Stand-in for UnityEngine.Networking (UnityEngine.UnityWebRequestModule and
+// UnityWebRequestAudioModule): requests for file addresses read the file on a worker thread and
+// complete in a later frame; an audio request yields an AudioClip named after the file. Audio is
+// not decoded (that is the device's work), and no other address is fetched.
+using System;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler : IDisposable
+    {
+        public byte[]? data { get; internal set; }
+        public string text => data == null ? "" : System.Text.Encoding.UTF8.GetString(data);
+        public bool isDone { get; internal set; }
+        public string? error { get; internal set; }
+        public void Dispose() { }
+    }
+
+    public sealed class DownloadHandlerBuffer : DownloadHandler { }
+
+    public sealed class DownloadHandlerAudioClip : DownloadHandler
+    {
+        private AudioClip? _clip;
+        internal readonly Uri _uri;
+        internal readonly AudioType _type;
+
+        public DownloadHandlerAudioClip(Uri uri, AudioType audioType) { _uri = uri; _type = audioType; }
+        public DownloadHandlerAudioClip(string url, AudioType audioType) : this(new Uri(url), audioType) { }
+
+        public bool streamAudio { get; set; }
+        public bool compressed { get; set; }
+        public AudioClip? audioClip => _clip ??= data == null ? null : AudioClip.Create(Path.GetFileNameWithoutExtension(_uri.LocalPath), 0, 1, 44100, streamAudio);
+
+        public static AudioClip? GetContent(UnityWebRequest? www)
+        {
+            if (www == null) throw new NullReferenceException();
+            return (www.downloadHandler as DownloadHandlerAudioClip)?.audioClip;
+        }
+    }
+
+    public sealed class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; } = null!;
+        internal void Finish() => Complete();
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+
+        public const string kHttpVerbGET = "GET";
+
+        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+        public UnityWebRequest(Uri uri, string method) : this(uri.AbsoluteUri, method) { }
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, object? uploadHandler) : this(url, method) { this.downloadHandler = downloadHandler; }
+
+        public string url { get; set; }
+        public string method { get; set; }
+        public DownloadHandler? downloadHandler { get; set; }
+        public Result result { get; private set; }
+        public string? error { get; private set; }
+        public bool isDone { get; private set; }
+        public long responseCode { get; private set; }
+        public float downloadProgress => isDone ? 1f : 0f;
+        public int timeout { get; set; }
+
+        public static UnityWebRequest Get(string uri) => new(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
+
+        /// <summary>Starts the request: a file address is read on a worker thread and the operation completes in a later frame.</summary>
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            Task.Run(() =>
+            {
+                byte[]? bytes = null;
+                string? failure = null;
+                try
+                {
+                    var uri = new Uri(url);
+                    if (!uri.IsFile) failure = "Cannot resolve destination host";
+                    else bytes = File.ReadAllBytes(uri.LocalPath);
+                }
+                catch (Exception e) { failure = e is FileNotFoundException or DirectoryNotFoundException ? "Cannot connect to destination host" : e.Message; }
+                EngineHost.Post(() =>
+                {
+                    if (downloadHandler != null) { downloadHandler.data = bytes; downloadHandler.error = failure; downloadHandler.isDone = true; }
+                    error = failure;
+                    result = failure == null ? Result.Success : Result.ConnectionError;
+                    responseCode = failure == null ? 200 : 0;
+                    isDone = true;
+                    op.Finish();
+                });
+            });
+            return op;
+        }
+        public void Abort() { }
+        public void Dispose() { }
+    }
+
+    public static class UnityWebRequestMultimedia
+    {
+        public static UnityWebRequest GetAudioClip(string uri, AudioType audioType) => GetAudioClip(new Uri(uri), audioType);
+        public static UnityWebRequest GetAudioClip(Uri uri, AudioType audioType)
+            => new(uri, UnityWebRequest.kHttpVerbGET) { downloadHandler = new DownloadHandlerAudioClip(uri, audioType) };
+    }
+}
