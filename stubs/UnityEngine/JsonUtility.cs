@@ -19,13 +19,18 @@ namespace UnityEngine
             {
                 var props = new List<JsonProperty>();
                 var names = new HashSet<string>();
-                for (Type? t = type; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
+                var chain = new List<Type>();
+                for (Type? t = type; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType) chain.Insert(0, t);
+                foreach (Type t in chain)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType) || !names.Add(f.Name)) continue;
+                        if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType)) continue;
                         JsonProperty p = CreateProperty(f, memberSerialization);
                         p.Readable = p.Writable = true;
                         p.ObjectCreationHandling = f.FieldType.IsArray || IsList(f.FieldType) ? ObjectCreationHandling.Replace : null;
+                        p.ValueProvider = new NullAsEmpty(p.ValueProvider!, f.FieldType);
+                        if (f.FieldType.IsValueType && !f.FieldType.IsPrimitive && !f.FieldType.IsEnum) p.Converter = StructInPlace.Instance;
+                        if (!names.Add(f.Name)) props.RemoveAll(old => old.PropertyName == f.Name);
                         props.Add(p);
                     }
                 return props;
@@ -46,6 +51,39 @@ namespace UnityEngine
                 if (IsList(t)) { Type e = t.GetGenericArguments()[0]; return !e.IsArray && !IsList(e) && Serializable(e); }
                 if (typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.Assembly == typeof(object).Assembly) return false;
                 return t.IsValueType && t.Namespace == typeof(Vector3).Namespace && t.Assembly == typeof(Vector3).Assembly || t.IsDefined(typeof(SerializableAttribute), false);
+            }
+        }
+
+        /// <summary>A null string, array, list or nested object becomes an empty one, as Unity's serialiser makes it.</summary>
+        private sealed class NullAsEmpty : IValueProvider
+        {
+            private readonly IValueProvider _inner;
+            private readonly Type _type;
+            public NullAsEmpty(IValueProvider inner, Type type) { _inner = inner; _type = type; }
+            public void SetValue(object target, object? value) => _inner.SetValue(target, value);
+            public object? GetValue(object target)
+            {
+                object? v = _inner.GetValue(target);
+                if (v != null) return v;
+                v = _type == typeof(string) ? "" : _type.IsArray ? Array.CreateInstance(_type.GetElementType()!, 0) : Activator.CreateInstance(_type, nonPublic: true);
+                _inner.SetValue(target, v);
+                return v;
+            }
+        }
+
+        /// <summary>Fills a struct field in place, so fields the JSON leaves out keep their values.</summary>
+        private sealed class StructInPlace : JsonConverter
+        {
+            public static readonly StructInPlace Instance = new();
+            public override bool CanWrite => false;
+            public override bool CanConvert(Type objectType) => objectType.IsValueType;
+            public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer) => throw new NotSupportedException();
+            public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
+            {
+                object target = existingValue ?? Activator.CreateInstance(objectType)!;
+                if (reader.TokenType == JsonToken.StartObject) serializer.Populate(reader, target);
+                else reader.Skip();
+                return target;
             }
         }
 
