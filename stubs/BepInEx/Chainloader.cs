@@ -34,8 +34,6 @@ namespace BepInEx.Bootstrap
         public static void Initialize(string gameRootPath)
         {
             Paths.SetRoot(gameRootPath);
-            Directory.CreateDirectory(Paths.ConfigPath);
-            Directory.CreateDirectory(Paths.PluginPath);
             PluginInfos.Clear();
             if (ManagerObject != null) UnityEngine.Object.DestroyImmediate(ManagerObject);
             ManagerObject = null;
@@ -47,6 +45,7 @@ namespace BepInEx.Bootstrap
         private static void StartPlugins()
         {
             var found = new Dictionary<string, PluginInfo>();
+            Directory.CreateDirectory(Paths.PluginPath);
             foreach (string dll in Directory.EnumerateFiles(Paths.PluginPath, "*.dll", SearchOption.AllDirectories).OrderBy(p => p, StringComparer.Ordinal))
             {
                 AssemblyName name;
