@@ -1,0 +1,28 @@
+// Stand-in for the chat command library's plugin entry: hooks the game's chat input so lines
+// starting with '/' reach the registered command providers.
+using AtlyssCommandLib.API;
+using BepInEx;
+using BepInEx.Logging;
+using HarmonyLib;
+
+namespace AtlyssCommandLib
+{
+    [BepInPlugin("Soggy_Pancake.CommandLib", "CommandLib", "1.0.0")]
+    public class CommandLibPlugin : BaseUnityPlugin
+    {
+        internal static ManualLogSource Log = null!;
+
+        public void Awake()
+        {
+            Log = Logger;
+            Harmony.CreateAndPatchAll(typeof(ChatInput), "Soggy_Pancake.CommandLib");
+        }
+    }
+
+    [HarmonyPatch(typeof(ChatBehaviour), nameof(ChatBehaviour.Send_ChatMessage))]
+    internal static class ChatInput
+    {
+        // A line a provider takes is not sent as chat.
+        private static bool Prefix(string __0) => !Utils.TryRun(__0);
+    }
+}

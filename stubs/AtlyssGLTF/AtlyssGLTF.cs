@@ -1,0 +1,21 @@
+// Stand-in for the glTF import mod's plugin: known to BepInEx under its GUID, holding the import
+// settings it hands to other mods.
+using BepInEx;
+using GLTFast;
+
+namespace Marioalexsan.AtlyssGLTF
+{
+    [BepInPlugin("Marioalexsan.AtlyssGLTF", "AtlyssGLTF", "1.0.0")]
+    public class AtlyssGLTF : BaseUnityPlugin
+    {
+        public static AtlyssGLTF Plugin { get; private set; } = null!;
+
+        /// <summary>Whether imported meshes stay readable after upload.</summary>
+        public static bool ForceReadableMeshes = true;
+
+        /// <summary>Settings for models rigged for the game's Mecanim animator.</summary>
+        public ImportSettings ImportMecanim { get; } = new() { AnimationMethod = AnimationMethod.Mecanim };
+
+        public AtlyssGLTF() { Plugin = this; }
+    }
+}
