@@ -15,7 +15,7 @@ namespace AtlyssCommandLib
         public void Awake()
         {
             Log = Logger;
-            Harmony.CreateAndPatchAll(typeof(ChatInput), "Soggy_Pancake.CommandLib");
+            new Harmony("Soggy_Pancake.CommandLib").CreateClassProcessor(typeof(ChatInput)).Patch();
         }
     }
 
