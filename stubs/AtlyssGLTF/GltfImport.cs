@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using GLTFast.Loading;
+using GLTFast.Materials;
 using UnityEngine;
 
 namespace GLTFast
@@ -46,11 +47,21 @@ namespace GLTFast
             {
                 GameObject child = new(mesh.name);
                 child.transform.SetParent(parent, false);
-                if (mesh.bindposes.Length > 0) child.AddComponent<SkinnedMeshRenderer>().sharedMesh = mesh;
-                else { child.AddComponent<MeshFilter>().sharedMesh = mesh; child.AddComponent<MeshRenderer>(); }
+                Renderer renderer;
+                if (mesh.bindposes.Length > 0) { SkinnedMeshRenderer skinned = child.AddComponent<SkinnedMeshRenderer>(); skinned.sharedMesh = mesh; renderer = skinned; }
+                else { child.AddComponent<MeshFilter>().sharedMesh = mesh; renderer = child.AddComponent<MeshRenderer>(); }
+                renderer.sharedMaterials = Enumerable.Range(0, mesh.subMeshCount).Select(_ => MaterialGenerator.Default()).ToArray();
             }
             return Task.FromResult(true);
         }
+    }
+}
+
+namespace GLTFast.Materials
+{
+    internal static class MaterialGenerator
+    {
+        internal static Material Default() => new(Shader.Find("glTF/PbrMetallicRoughness")) { name = "Default" };
     }
 }
 
