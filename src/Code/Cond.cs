@@ -1,6 +1,5 @@
 using Homebrewery.Code.Component;
 using Homebrewery.Code.Enums;
-using Homebrewery.Code.Helper;
 using Homebrewery.Code.Objects;
 using System;
 using System.Collections.Generic;

@@ -11,14 +11,14 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using UnityEngine;
-using static Homebrewery.Code.HB;
+using static Homebrewery.HB;
 using HarmonyLib;
 using BepInEx.Configuration;
 using static Homebrewery.Code.Config.MainConfig;
 using static Homebrewery.Code.Config.ConfigManager;
 using static Homebrewery.Code.Component.CharGenDX;
 using static Homebrewery.Code.Component.VanityMirrorDX;
-using static Homebrewery.Code.ContentLoader;
+using static Homebrewery.Code.Component.ContentLoader;
 using Marioalexsan.AtlyssGLTF;
 
 namespace Homebrewery.Code.Component;

@@ -5,7 +5,6 @@ using Homebrewery.Code.Content;
 using Homebrewery.Code.Content.Assets;
 using Homebrewery.Code.Content.Items;
 using Homebrewery.Code.Enums;
-using Homebrewery.Code.Patches.SkipRaceCreationPatches;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Homebrewery.Code.Component;
-using Homebrewery.Code.Data;
 using Homebrewery.Code.Enums;
 using Homebrewery.Code.Structs;
 using Marioalexsan.AtlyssGLTF;

@@ -1,6 +1,5 @@
 using System;
 using Homebrewery.Code.Enums;
-using Homebrewery.Code.Managers;
 using UnityEngine;
 
 namespace Homebrewery.Code.Content.Items;

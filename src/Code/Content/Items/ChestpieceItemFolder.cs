@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Homebrewery.Code.Enums;
-using Homebrewery.Code.Extensions;
-using Homebrewery.Code.Managers;
 using UnityEngine;
 using static Homebrewery.Code.Content.Items.ChestpieceItemFolder.ArmCuffMeshDisplayType;
 

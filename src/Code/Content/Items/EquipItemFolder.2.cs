@@ -1,5 +1,4 @@
 using Homebrewery.Code.Config;
-using Homebrewery.Code.Content.Items.EquipTypes;
 using Homebrewery.Code.Objects.Holders;
 using Mirror;
 using System;

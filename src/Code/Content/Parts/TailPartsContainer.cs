@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Homebrewery.Code.Content.Creators;
 using Homebrewery.Code.Enums;
-using Homebrewery.Code.Extensions;
-using Homebrewery.Code.Managers;
-using Homebrewery.Code.Static;
 using UnityEngine;
 using static Homebrewery.Code.Content.Parts.PartsContainer;
 
