@@ -411,7 +411,7 @@ internal static class Cmd
         Message(caller, $"{input[0]} scaling from {value:N2} to {endpoint} over {dur}s");
 
         if (!AtlyssNetworkManager._current._soloMode) CT.ScaleCmdOut(slider, endpoint, dur);
-        else CondMan.GetEffect(slider, dur, (endpoint - value) / dur / 60f * wtf);
+        else CondMan.GetEffect(slider, dur, (endpoint - value) / dur / 60f * wtf, 0.01666666666f, false);
 
         return true;
     }

@@ -1,3 +1,5 @@
+using HarmonyLib;
+
 namespace Homebrewery.Code.Component;
 
 /// <summary>

@@ -1,5 +1,7 @@
 using System.Linq;
 using System.Reflection;
+using HarmonyLib;
+using System;
 
 namespace Homebrewery.Code.Component;
 

@@ -1,4 +1,10 @@
 using UnityEngine.UI;
+using System;
+using System.Collections.Generic;
+using Homebrewery.Code.Config;
+using Homebrewery.Code.Content.Parts;
+using Homebrewery.Code.Enums;
+using UnityEngine;
 
 namespace Homebrewery.Code.Component;
 

@@ -1,5 +1,8 @@
 using CodeTalker.Networking;
 using Mirror;
+using Homebrewery.Code.Config;
+using Homebrewery.Code.Enums;
+using UnityEngine;
 
 namespace Homebrewery.Code.Component;
 

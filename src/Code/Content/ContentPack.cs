@@ -1,3 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Homebrewery.Code.Component;
+using Homebrewery.Code.Enums;
+using UnityEngine;
+
 namespace Homebrewery.Code.Content;
 
 using Content.Assets;
@@ -73,7 +82,7 @@ internal sealed class ContentPack : HBFolder
   /// <summary>
   /// Passing null for contentPack throws on the first assignment.
   /// </summary>
-  internal static ContentPack? Setup(ContentPack? contentPack, string modFolderName, DirectoryInfo? directoryInfo)
+  internal static ContentPack? Setup(ContentPack? contentPack, string modFolderName, DirectoryInfo? directoryInfo = null)
   {
     contentPack!.Name = modFolderName;
     contentPack!._directoryInfo = directoryInfo;

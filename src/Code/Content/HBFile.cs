@@ -1,3 +1,6 @@
+using System.IO;
+using UnityEngine;
+
 namespace Homebrewery.Code.Content;
 
 internal abstract class HBFile
@@ -11,7 +14,7 @@ internal abstract class HBFile
   internal readonly ContentPack _contentPack;
   internal readonly DirectoryInfo? _directoryInfo;
 
-  protected HBFile(FileInfo fileInfo, ContentPack contentPack, DirectoryInfo? parentFolder = null)
+  protected HBFile(FileInfo fileInfo, ContentPack contentPack = null, DirectoryInfo? parentFolder = null)
   {
     _fileInfo = fileInfo;
     _contentPack = contentPack;

@@ -33,8 +33,8 @@ namespace Homebrewery.Code.Content
         {
             FileInfo fileInfo = null;
             List<FileInfo> files = [];
-            files.AddRange(directoryInfo.EnumerateFiles("*.txthb", EnumOptInsens));
-            files.AddRange(directoryInfo.EnumerateFiles("*.txt", EnumOptInsens));
+            files.AddRange(directoryInfo.EnumerateFiles("*.txthb", HBFolder.EnumOptInsens));
+            files.AddRange(directoryInfo.EnumerateFiles("*.txt", HBFolder.EnumOptInsens));
             // ".txthb" files are added first, so one is chosen before any ".txt". A ".txt" counts
             // only when its name starts with "param" or with the folder name.
             foreach (FileInfo file in files.ToArray())

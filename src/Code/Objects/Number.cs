@@ -1,4 +1,7 @@
 using Homebrewery.Code.Content.Assets;
+using System.Collections.Generic;
+using Homebrewery.Code.Enums;
+using UnityEngine;
 
 namespace Homebrewery.Code.Objects;
 

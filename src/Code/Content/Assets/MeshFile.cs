@@ -15,7 +15,12 @@ internal sealed partial class MeshFile : HBFile
 
     private readonly MeshFolder _parentFolder;
 
-    private readonly Dictionary<string, MeshObj> _meshObjects;
+    private readonly Dictionary<string, MeshObj> _meshObjects = new(StringComparer.OrdinalIgnoreCase);
+
+    private MeshFile(FileInfo fileInfo, MeshFolder parentFolder) : base(fileInfo, parentFolder._contentPack, parentFolder._directoryInfo)
+    {
+        _parentFolder = parentFolder;
+    }
 
     /// <summary>
     /// Marks every mesh object as not real before a reload assigns the new mesh.

@@ -257,7 +257,7 @@ internal sealed class MeshObj
 				{
 					AssignMeshToField(ref scriptableChestpiece._neckCollarMesh);
 				}
-				else if (fieldTarg is >= MeshTarg._body and <= MeshTarg._rightBicep && ItemFolder.TryGetCustomItemFolder(scriptableChestpiece.GetInstanceID(), out ChestpieceItemFolder bodyItemFolder))
+				else if (fieldTarg is >= MeshTarg._armCuffMesh and <= MeshTarg._armCuffMesh_RIGHT && ItemFolder.TryGetCustomItemFolder(scriptableChestpiece.GetInstanceID(), out ChestpieceItemFolder bodyItemFolder))
 				{
 					bodyItemFolder.AssignCustomMesh(fieldTarg, _mesh);
 				}
@@ -265,17 +265,17 @@ internal sealed class MeshObj
 				{
 					AssignMeshToField(ref scriptableChestpiece._shoulderpadMesh);
 				}
-				else if (fieldTarg is MeshTarg._leftShoulder or MeshTarg._rightShoulder && ItemFolder.TryGetCustomItemFolder(scriptableChestpiece.GetInstanceID(), out ChestpieceItemFolder shoulderPadItemFolder))
+				else if (fieldTarg is MeshTarg._shoulderpadMesh_LEFT or MeshTarg._shoulderpadMesh_RIGHT && ItemFolder.TryGetCustomItemFolder(scriptableChestpiece.GetInstanceID(), out ChestpieceItemFolder shoulderPadItemFolder))
 				{
 					shoulderPadItemFolder.AssignCustomMesh(fieldTarg, _mesh);
 				}
 				break;
 			case ScriptableLeggings scriptableLeggings:
-				if (fieldTarg is MeshTarg._leftShin or MeshTarg._rightShin && ItemFolder.TryGetCustomItemFolder(scriptableLeggings.GetInstanceID(), out LeggingsItemFolder shinItemFolder))
+				if (fieldTarg is MeshTarg._ankleCuffMesh_LEFT or MeshTarg._ankleCuffMesh_RIGHT && ItemFolder.TryGetCustomItemFolder(scriptableLeggings.GetInstanceID(), out LeggingsItemFolder shinItemFolder))
 				{
 					shinItemFolder.AssignCustomMesh(fieldTarg, _mesh);
 				}
-				else if (fieldTarg == MeshTarg._skirtMesh && ItemFolder.TryGetCustomItemFolder(scriptableLeggings.GetInstanceID(), out LeggingsItemFolder skirtItemFolder))
+				else if (fieldTarg == MeshTarg._ankleCuffMesh && ItemFolder.TryGetCustomItemFolder(scriptableLeggings.GetInstanceID(), out LeggingsItemFolder skirtItemFolder))
 				{
 					skirtItemFolder.AssignCustomMesh(fieldTarg, _mesh);
 				}
@@ -370,9 +370,8 @@ internal sealed class MeshObj
 	// Accessible from Asset thread, Requests mesh assignment from main UnityEngine thread
 	private void AddAssignment(Action action)
 	{
-		// The job is registered before the action is queued; the discard ignores the result of
-		// AddJob.
-		_ = AddJob(this); // Mighty nice to tell the world we need to do stuff, life can be boring after all
+		// The job is registered before the action is queued.
+		AddJob(this); // Mighty nice to tell the world we need to do stuff, life can be boring after all
 		_assignments ??= new();
 		_assignments.Enqueue(action);
 	}

@@ -24,7 +24,7 @@ internal abstract class ArmorItemFolder<T> : EquipItemFolder<T> where T : Script
 		// Every armor item is marked as armor here, whatever equip type earlier setup may have
 		// given it.
 		item._equipType = ItemEquipType.Armor;
-		item._logicCurveTable = _scriptableLogicCurveTable;
+		item._logicCurveTable = EquipItemFolder._scriptableLogicCurveTable;
 		item._canDyeArmor = folder._canDyeArmor;
 		item._colorAdjustParams = folder._colorAdjustParams;
 	}

@@ -5,6 +5,7 @@ using Homebrewery.Code.Enums;
 using Homebrewery.Code.Objects.Holders;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using static UnityEngine.Object;
 
 namespace Homebrewery.Code.Content.Items
 {

@@ -1,5 +1,16 @@
 using System.Diagnostics.CodeAnalysis;
 using Homebrewery.Code.Component;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Homebrewery.Code.Content.Assets;
+using Homebrewery.Code.Enums;
+using UnityEngine;
+using LogType = UnityEngine.LogType;
+using static UnityEngine.Object;
+using static UnityEngine.ScriptableObject;
 
 namespace Homebrewery.Code.Content.Items;
 
@@ -134,7 +145,7 @@ internal abstract class ItemFolder : ItemPartBaseFolder
     {
         itemFolder._contentPack = contentPack;
         itemFolder._directoryInfo = directoryInfo;
-        itemFolder.FileSystemWatcher = directoryInfo.TheWatcher();
+        itemFolder.FileSystemWatcher = TheWatcher(directoryInfo);
         if (itemFolder.FileSystemWatcher != null)
         {
             itemFolder.FileSystemWatcher.Changed += itemFolder.FileChanged;

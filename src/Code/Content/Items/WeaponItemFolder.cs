@@ -75,7 +75,7 @@ namespace Homebrewery.Code.Content.Items {
 			// Properties are set before the item is cached, so the cache receives the finished
 			// item.
 			WeaponItemFolder.ItemProperties(this, this.Item);
-			ItemFolder.AddToCached<ScriptableWeapon>(this, this.Item);
+			ItemFolder.AddToCached(this, this.Item);
 		}
 
 		private static void ItemProperties(WeaponItemFolder folder, ScriptableWeapon item)

@@ -4,12 +4,13 @@ using Mirror;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Homebrewery.Code.Structs;
 
 namespace Homebrewery.Code.Content.Parts
 {
     internal sealed class EarsPartFolder : PartFolder
     {
-        internal static readonly PartDictionary<EarsPartFolder> _dictionary = [];
+        internal static readonly PartDictionary<EarsPartFolder> _dictionary = new();
         /// <summary>
         /// The uniform scale and downward nudge given to the Byrdle ear container when it is first
         /// set up.
@@ -157,7 +158,7 @@ namespace Homebrewery.Code.Content.Parts
 
         private void EarsProperties()
         {
-            HBRaceStruct hbRace = HB._raceStructs[Race];
+            RaceStruct hbRace = HB._raceStructs[Race];
             PlayerRaceModel raceModel = hbRace._raceModel;
             // Cloning and index reservation happen only once per folder. On a repeat setup only
             // the mesh and texture are refreshed.

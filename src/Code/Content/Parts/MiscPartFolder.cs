@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using static UnityEngine.Object;
 
 namespace Homebrewery.Code.Content.Parts;
 
@@ -13,7 +14,7 @@ internal sealed class MiscPartFolder : PartFolder
 
     protected override TexTarg[] _texTargs { get; } = [TexTarg.Misc];
     protected override string _type { get; } = "Misc";
-    internal static readonly PartDictionary<MiscPartFolder> _dictionary = [];
+    internal static readonly PartDictionary<MiscPartFolder> _dictionary = new();
     private static readonly Dictionary<string, MiscPartFolder> _vanillaMiscPartFolders = [];
     [SerializeField]
     internal string _mesh = string.Empty;

@@ -1,5 +1,7 @@
 using System.Runtime.CompilerServices;
 using Homebrewery.Code.Enums;
+using System;
+using System.Collections.Generic;
 
 namespace Homebrewery.Code.Content.Parts
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace Homebrewery.Code.Content.Parts
 {
     internal sealed class MouthPartsContainer : PartsContainer

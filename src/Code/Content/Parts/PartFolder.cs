@@ -32,7 +32,7 @@ namespace Homebrewery.Code.Content.Parts
 
         protected PartFolder() { }
 
-        internal static T Setup<T>(T partFolder, ContentPack contentPack, RaceType race, DirectoryInfo directoryInfo) where T : PartFolder
+        internal static T Setup<T>(T partFolder, ContentPack contentPack, RaceType race, DirectoryInfo directoryInfo = null) where T : PartFolder
         {
             partFolder._contentPack = contentPack;
             partFolder.Race = race;

@@ -30,7 +30,7 @@ namespace Homebrewery.Code.Content.Parts
 		[SerializeField]
 		internal Vector3 _rotation = Vector3.zeroVector;
 
-		internal static readonly PartDictionary<TailPartFolder> _dictionary = [];
+		internal static readonly PartDictionary<TailPartFolder> _dictionary = new();
 		private bool _isVanillaTail = false;
 		internal static readonly Dictionary<string, Transform> _vanillaTails = new(StringComparer.OrdinalIgnoreCase);
 

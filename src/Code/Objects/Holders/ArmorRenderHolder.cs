@@ -2,6 +2,8 @@ using System.Diagnostics.CodeAnalysis;
 using Homebrewery.Code.Content.Assets;
 using Homebrewery.Code.Content.Items;
 using Homebrewery.Code.Enums;
+using System;
+using System.Collections.Generic;
 
 namespace Homebrewery.Code.Objects.Holders;
 
