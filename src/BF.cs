@@ -14,6 +14,7 @@ namespace Homebrewery
         public override string PacketSignature => "HB.BF";
 
         public BF() { }
+        public BF(uint _netId) : this(0f, _netId) { } // HBHello
         public BF(float type, float sender, float[] values = null, float recipient = -1f)
         {
             List<float> packetValues = [type, sender, recipient];

@@ -118,6 +118,24 @@ public partial class HB
 	}
 
 	/// <summary>
+	/// Level names some callers use, valued as the levels above.
+	/// </summary>
+	internal enum LogType { Debug = 1, Message = 2, Warning = 3, Error = 4, error = 4 }
+	internal enum DebugLevel { Log = 1, Important = 4 }
+	internal const int Error = 4;
+
+	/// <summary>
+	/// Unity's Log is info and Warning is warning; Error, Assert and Exception are errors.
+	/// </summary>
+	public static void Log(object? thing, UnityEngine.LogType type) =>
+		Log(thing, type == UnityEngine.LogType.Log ? 0 : type == UnityEngine.LogType.Warning ? 3 : 4);
+
+	/// <summary>
+	/// For the own level enums, whose values are the levels above.
+	/// </summary>
+	internal static void Log<T>(object? thing, T level) where T : struct, Enum => Log(thing, Convert.ToInt32(level));
+
+	/// <summary>
 	/// Never overwrites an existing destination. A missing or null source does nothing, because
 	/// File.Exists returns false for both.
 	/// </summary>
@@ -177,7 +195,7 @@ public partial class HB
 	/// </summary>
 	private void Awake()
 	{
-		Application.SetStackTraceLogType(LogType.Exception, StackTraceLogType.Full);
+		Application.SetStackTraceLogType(UnityEngine.LogType.Exception, StackTraceLogType.Full);
 
 		_self = this;
 
@@ -224,7 +242,7 @@ public partial class HB
 		{
 			Log("[InstallError] Homebrewery is not installed correctly! The DLL should not be directly in the BepInEx/plugins folder - Leave it inside its 'Galrenex232-Homebrewery' folder!", 4);
 
-			Application.SetStackTraceLogType(LogType.Exception, StackTraceLogType.ScriptOnly);
+			Application.SetStackTraceLogType(UnityEngine.LogType.Exception, StackTraceLogType.ScriptOnly);
 
 			return;
 		}
@@ -245,7 +263,7 @@ public partial class HB
 		{
 			Log($"[InstallError] {nameof(Internal)} folder could not be found! Something is wrong with your mod installation!", 4);
 
-			Application.SetStackTraceLogType(LogType.Exception, StackTraceLogType.ScriptOnly);
+			Application.SetStackTraceLogType(UnityEngine.LogType.Exception, StackTraceLogType.ScriptOnly);
 
 			return;
 		}
@@ -300,7 +318,7 @@ public partial class HB
 		// Set only when every step above has run.
 		_awakeCompleted = true;
 
-		Application.SetStackTraceLogType(LogType.Exception, StackTraceLogType.ScriptOnly);
+		Application.SetStackTraceLogType(UnityEngine.LogType.Exception, StackTraceLogType.ScriptOnly);
 	}
 	/// <summary>
 	/// Hooray! Patching!
@@ -1103,26 +1121,6 @@ public partial class HB
 		_self._stopwatch.Stop();
 		return _self._stopwatch.Elapsed;
 	}
-
-	#region [[~~Debug Weener 5000~~]]
-	[DebuggerNonUserCode]
-	private static void DumpAllScriptables()
-	{
-		 DataExtractor.DumpAllScriptables();
-	}
-	[DebuggerNonUserCode]
-	private static string MaximumStats()
-	{
-		return DataExtractor.MaximumStats();
-	}
-
-	[DebuggerNonUserCode]
-	private static String WeaponDamageCurve()
-	{
-		return DataExtractor.CurveProbe(GameManager._current._statLogics._logicCurveTable._weaponDamageCurve, 65);
-	}
-
-	#endregion [[~~Debug Weener 5000~~]]
 
 	/// <summary>
 	/// The controller is disabled around the move, because an enabled CharacterController can

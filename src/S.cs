@@ -12,5 +12,11 @@ namespace Homebrewery
 
         [JsonProperty]
         public string[] V { get; set; }
+
+        public S() { }
+        public S(string type, string sender, string[] values = null, string recipient = "")
+        {
+            V = [type, sender, recipient, .. values ?? []];
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using UObject = UnityEngine.Object;
@@ -89,6 +91,15 @@ namespace Homebrewery
         public static T L<T>(this T obj) where T : UObject
         {
             return obj ? obj : null;
+        }
+
+        /// <summary>
+        /// Drops null or destroyed entries and repeats of the same object (same-named objects are
+        /// kept). The result is an array, taken when this is called.
+        /// </summary>
+        public static T[] Condense<T>(this IEnumerable<T> src) where T : UObject
+        {
+            return src.Where(obj => obj).Distinct().ToArray();
         }
 
         public static bool TryFindAnyObjectByType<T>(FindObjectsInactive findObjectsInactive, 

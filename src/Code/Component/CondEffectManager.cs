@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 
 namespace Homebrewery.Code.Component
 {

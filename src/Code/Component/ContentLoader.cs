@@ -16,6 +16,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
+using LogType = Homebrewery.HB.LogType;
 
 namespace Homebrewery.Code.Component
 {

@@ -9,6 +9,7 @@ using Homebrewery.Code.Enums;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using LogType = UnityEngine.LogType;
 
 namespace Homebrewery.Code.Component
 {

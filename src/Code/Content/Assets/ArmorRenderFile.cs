@@ -10,6 +10,7 @@ using Homebrewery.Code.Enums;
 using Homebrewery.Code.Structs;
 using Marioalexsan.AtlyssGLTF;
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 
 namespace Homebrewery.Code.Content.Assets;
 

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.AI;
 using static Homebrewery.Code.Component.MeshObjManager;
+using LogType = UnityEngine.LogType;
 
 namespace Homebrewery.Code.Content.Assets;
 

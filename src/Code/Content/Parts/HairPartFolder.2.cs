@@ -87,7 +87,7 @@ namespace Homebrewery.Code.Content.Parts
         /// instead of each helm table. Across the other files of this partial class, the order of
         /// static initializers is not specified, so these tables belong in this file.
         /// </summary>
-        private static readonly Dictionary<string, Dictionary<RaceType, (Vector3, Vector3, Dictionary<RaceType, (string, Vector3, Vector3, Vector3)>, string, string)>> _vanillaHairParts = new Dictionary<string, Dictionary<RaceType, (Vector3, Vector3, Dictionary<RaceType, (string, Vector3, Vector3, Vector3)>, string, string)>>(StringComparer.OrdinalIgnoreCase) 
+        private static readonly Dictionary<string, Dictionary<RaceType, (Vector3, Vector3, Dictionary<RaceType, (string helmPath, Vector3 helmPos, Vector3 helmScale, Vector3 helmRot)>, string, string)>> _vanillaHairParts = new Dictionary<string, Dictionary<RaceType, (Vector3, Vector3, Dictionary<RaceType, (string helmPath, Vector3 helmPos, Vector3 helmScale, Vector3 helmRot)>, string, string)>>(StringComparer.OrdinalIgnoreCase) 
         {
             // Numbered byrdle styles list Chang, Imp, Kubold and Poon only. The texture always
             // follows the pattern "ByrdleHair-On" plus the wearer, so all eighteen styles share

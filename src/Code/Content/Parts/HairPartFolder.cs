@@ -194,7 +194,7 @@ namespace Homebrewery.Code.Content.Parts {
         #region Vanilla Hair Stuff
         internal static void SetupVanillaHairParts() {
             foreach (var (meshPath, raceDict) in _vanillaHairParts) {
-                foreach (var (race, (position, scale, hairHelmDict, texPath)) in raceDict) {
+                foreach (var (race, (position, scale, hairHelmDict, texPath, _)) in raceDict) {
                     // One folder is built per race and mesh pair, so the same mesh path can appear
                     // under several races with its own placement and texture.
                     var hairFolder = Setup(new HairPartFolder(), ContentPack._atylssItself, race);
