@@ -5,6 +5,7 @@ using Homebrewery.Code.Content.Assets;
 using Homebrewery.Code.Content.Items;
 using Homebrewery.Code.Enums;
 using UnityEngine;
+using Homebrewery.Code.Objects.Holders;
 
 namespace Homebrewery.Patches;
 
