@@ -1,6 +1,10 @@
-// Stand-in for UnityEngine.SceneManagement (UnityEngine.CoreModule): one scene is loaded at a time;
-// loading one raises sceneLoaded and the scene-change events. Scene contents are the game's.
+// Stand-in for UnityEngine.SceneManagement (UnityEngine.CoreModule): scenes are named containers for
+// the root objects made while they are active or moved into them; loading one raises sceneLoaded
+// and, when it replaces the others, destroys their objects except those kept by DontDestroyOnLoad.
+// Scene contents are the game's.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine.Events;
 
@@ -15,10 +19,14 @@ namespace UnityEngine.SceneManagement
         public string name => _name ?? "";
         public string path => _path ?? "";
         public int handle => _handle;
-        public int buildIndex { get; internal set; }
-        public bool isLoaded => _handle != 0;
+        public bool isLoaded => SceneManager._loaded.Contains(this);
         public bool IsValid() => _handle != 0;
-        public GameObject[] GetRootGameObjects() => GameObject._all.Where(g => Object.IsAlive(g) && g.transform.parent == null && !g._dontDestroyOnLoad).ToArray();
+        public int rootCount => GetRootGameObjects().Length;
+        public GameObject[] GetRootGameObjects()
+        {
+            Scene self = this;
+            return GameObject._all.Where(g => Object.IsAlive(g) && g.transform.parent == null && g.scene == self).ToArray();
+        }
 
         public bool Equals(Scene other) => _handle == other._handle;
         public override bool Equals(object? obj) => obj is Scene s && Equals(s);
@@ -30,30 +38,60 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         private static int _nextHandle = 1;
-        private static Scene _active = new() { _handle = _nextHandle++, _name = "", _path = "" };
+        internal static readonly List<Scene> _loaded = new() { New("", "") };
+        private static Scene _active = _loaded[0];
+        internal static readonly Scene _dontDestroyOnLoad = New("DontDestroyOnLoad", "");
 
         public static event UnityAction<Scene, LoadSceneMode>? sceneLoaded;
         public static event UnityAction<Scene>? sceneUnloaded;
         public static event UnityAction<Scene, Scene>? activeSceneChanged;
 
-        public static int sceneCount => 1;
-        public static Scene GetActiveScene() => _active;
-        public static bool SetActiveScene(Scene scene) => scene == _active;
+        private static Scene New(string name, string path) => new() { _handle = _nextHandle++, _name = name, _path = path };
 
-        /// <summary>Loads a scene by name: with Single, objects not kept by DontDestroyOnLoad are destroyed first.</summary>
+        public static int sceneCount => _loaded.Count;
+        public static Scene GetSceneAt(int index) => _loaded[index];
+        public static Scene GetActiveScene() => _active;
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.isLoaded) return false;
+            Scene old = _active;
+            _active = scene;
+            if (old != scene) activeSceneChanged?.Invoke(old, scene);
+            return true;
+        }
+        public static Scene GetSceneByName(string name) => _loaded.FirstOrDefault(s => s.name == name || s.path == name);
+        public static Scene GetSceneByPath(string scenePath) => _loaded.FirstOrDefault(s => s.path == scenePath);
+        public static Scene CreateScene(string sceneName)
+        {
+            Scene s = New(sceneName, "");
+            _loaded.Add(s);
+            return s;
+        }
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            if (go.transform.parent != null) throw new ArgumentException("Gameobject is not a root in a scene");
+            go._scene = scene;
+            go._dontDestroyOnLoad = false;
+        }
+
+        /// <summary>Loads a scene by name or by path ("Assets/.../name.unity"); Single replaces every loaded scene.</summary>
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
-            Scene old = _active;
+            bool isPath = sceneName.Contains('/') || sceneName.EndsWith(".unity", StringComparison.OrdinalIgnoreCase);
+            Scene scene = New(isPath ? Path.GetFileNameWithoutExtension(sceneName) : sceneName, isPath ? sceneName : $"Assets/Scenes/{sceneName}.unity");
             if (mode == LoadSceneMode.Single)
             {
-                foreach (GameObject g in old.GetRootGameObjects()) g.DestroyNow();
-                sceneUnloaded?.Invoke(old);
+                foreach (Scene old in _loaded.ToArray())
+                {
+                    foreach (GameObject g in old.GetRootGameObjects()) g.DestroyNow();
+                    _loaded.Remove(old);
+                    sceneUnloaded?.Invoke(old);
+                }
             }
-            var scene = new Scene { _handle = _nextHandle++, _name = sceneName, _path = $"Assets/Scenes/{sceneName}.unity" };
-            if (mode == LoadSceneMode.Single) _active = scene;
+            _loaded.Add(scene);
             sceneLoaded?.Invoke(scene, mode);
-            if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(old, scene);
+            if (mode == LoadSceneMode.Single) SetActiveScene(scene);
         }
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
