@@ -59,6 +59,15 @@ namespace UnityEngine
         public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return isGrounded; }
     }
 
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider? collider { get; set; }
+        public Transform? transform => collider != null ? collider.transform : null;
+    }
+
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 
     public class Rigidbody : Component
