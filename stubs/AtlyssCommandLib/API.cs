@@ -1,5 +1,4 @@
-// Stand-in for the chat command library's API (AtlyssCommandLib.API): providers own a prefix such as
-// "/hb"; their commands get the words after the command name as arguments.
+// Stand-in for the chat command library's API (AtlyssCommandLib.API): providers, commands, aliases, callers.
 using Mirror;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
-// Stand-in for the chat command library's plugin entry: hooks the game's chat input so lines
-// starting with '/' reach the registered command providers.
+// Stand-in for the chat command library's plugin, which hooks the game's chat input for '/' lines.
 using AtlyssCommandLib.API;
 using BepInEx;
 using BepInEx.Logging;

@@ -1,5 +1,4 @@
-// Stand-in for the glTF import mod's plugin: known to BepInEx under its GUID, holding the import
-// settings it hands to other mods.
+// Stand-in for the glTF import mod's plugin (Marioalexsan.AtlyssGLTF) and the import settings it offers.
 using BepInEx;
 using GLTFast;
 

@@ -1,5 +1,4 @@
-// Stand-in for glTFast's importer (GLTFast): reads a .glb/.gltf file and turns its meshes into
-// UnityEngine Meshes, converted to Unity's left-handed space the way glTFast does (x mirrored).
+// Stand-in for glTFast's importer (GLTFast): a .glb/.gltf file's meshes as UnityEngine Meshes.
 using System;
 using System.Collections.Generic;
 using System.Linq;

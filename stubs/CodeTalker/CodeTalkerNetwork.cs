@@ -1,6 +1,4 @@
-// Stand-in for CodeTalker's lobby messaging: packets are serialised, optionally compressed, and
-// delivered as fresh copies to the listeners registered for their type. In this one-process lobby the
-// listeners are the local player's; other players' packets come in through ReceivePacket.
+// Stand-in for CodeTalker's lobby messaging (CodeTalker.Networking): packets serialised, sent and delivered to listeners.
 using CodeTalker.Compressors;
 using CodeTalker.Packets;
 using Newtonsoft.Json;
@@ -16,6 +14,7 @@ namespace CodeTalker.Networking
     /// <summary>A packet that went out: its target's Steam id (null for the whole lobby), the packet and its bytes.</summary>
     public sealed record SentPacket(string? TargetSteamID, object Packet, byte[] Data);
 
+    /// <summary>A one-process lobby: the listeners are the local player's; other players' packets come in through ReceivePacket.</summary>
     public static class CodeTalkerNetwork
     {
         private static readonly Dictionary<Type, List<Delegate>> _listeners = new();

@@ -1,5 +1,4 @@
-// Stand-in for CodeTalker's packet types: JSON packets, binary packets, the header a listener gets
-// and the compression choices of a send.
+// Stand-in for CodeTalker's packet types (JSON and binary packets, the packet header) and compression choices.
 namespace CodeTalker.Packets
 {
     /// <summary>A packet sent as JSON; the public properties travel.</summary>
