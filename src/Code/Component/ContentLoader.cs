@@ -5,7 +5,6 @@ using Homebrewery.Code.Content;
 using Homebrewery.Code.Content.Assets;
 using Homebrewery.Code.Content.Items;
 using Homebrewery.Code.Enums;
-using Homebrewery.Code.Patches.SkipRaceCreationPatches;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,6 +16,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
+using LogType = Homebrewery.HB.LogType;
 
 namespace Homebrewery.Code.Component
 {

@@ -6,11 +6,11 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Homebrewery.Code.Component;
-using Homebrewery.Code.Data;
 using Homebrewery.Code.Enums;
 using Homebrewery.Code.Structs;
 using Marioalexsan.AtlyssGLTF;
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 
 namespace Homebrewery.Code.Content.Assets;
 
