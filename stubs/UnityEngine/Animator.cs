@@ -4,13 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object { }
-
     public struct AnimatorStateInfo
     {
         public int fullPathHash { get; internal set; }
         public int shortNameHash { get; internal set; }
-        public float normalizedTime { get; internal set; }
         public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash || Animator.StringToHash(name) == fullPathHash;
     }
 
@@ -21,8 +18,6 @@ namespace UnityEngine
         private readonly Dictionary<int, int> _states = new();
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController? runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
 
         /// <summary>A stable hash of a name (CRC-32, as Unity uses).</summary>
         public static int StringToHash(string name)
@@ -44,14 +39,6 @@ namespace UnityEngine
         public void SetFloat(int id, float value) => _params[id] = value;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => _params.TryGetValue(id, out object? v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => _params[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => _params[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => _params.TryGetValue(id, out object? v) && v is int i ? i : 0;
-        public void SetTrigger(string name) => SetBool(name, true);
-        public void SetTrigger(int id) => SetBool(id, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
-        public void ResetTrigger(int id) => SetBool(id, false);
 
         public void SetLayerWeight(int layerIndex, float weight) => _layerWeights[layerIndex] = weight;
         public float GetLayerWeight(int layerIndex) => _layerWeights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
@@ -60,13 +47,10 @@ namespace UnityEngine
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => _states[layer < 0 ? 0 : layer] = stateNameHash;
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1) => Play(StringToHash(stateName), layer);
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1) => Play(stateHashName, layer);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1) => Play(StringToHash(stateName), layer);
-        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1) => Play(stateHashName, layer);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             int h = _states.TryGetValue(layerIndex, out int s) ? s : 0;
             return new AnimatorStateInfo { fullPathHash = h, shortNameHash = h };
         }
-        public void Rebind() { _params.Clear(); _states.Clear(); }
     }
 }

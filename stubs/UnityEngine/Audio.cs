@@ -9,7 +9,6 @@ namespace UnityEngine
     public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
     public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
 
     public sealed class AudioClip : Object
     {
@@ -17,7 +16,6 @@ namespace UnityEngine
         public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
             => new() { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
@@ -32,17 +30,14 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
         public float dopplerLevel { get; set; } = 1f;
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public int priority { get; set; } = 128;
         public AudioRolloffMode rolloffMode { get; set; }
         public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
         public Audio.AudioMixerGroup? outputAudioMixerGroup { get; set; }
-        public float time { get; set; }
         /// <summary>The clips played, in order (Play and PlayOneShot).</summary>
         public readonly List<AudioClip> playedClips = new();
 
@@ -55,7 +50,6 @@ namespace UnityEngine
             _playingUntil = MathF.Max(_playingUntil, Time.time + c.length / MathF.Max(MathF.Abs(speed), 0.01f));
         }
         public void Play() { if (clip != null && isActiveAndEnabled) { Stop(); Start(clip, pitch); } }
-        public void Play(ulong delay) => Play();
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null && isActiveAndEnabled) Start(clip, pitch); }
         public void Stop() { _playing = false; _playingUntil = float.NegativeInfinity; }
@@ -63,12 +57,6 @@ namespace UnityEngine
         public void UnPause() { if (_playingUntil > Time.time) _playing = true; }
 
         private void Awake() { if (playOnAwake) Play(); }
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }
 
@@ -82,11 +70,8 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         private readonly List<AudioMixerGroup> _groups = new();
-        private readonly Dictionary<string, float> _floats = new();
 
         public AudioMixer() { AddGroup("Master"); }
-
-        public AudioMixerGroup? outputAudioMixerGroup { get; set; }
 
         /// <summary>Adds a group under the mixer, as the game's mixer asset has them (host/game-stand-in API).</summary>
         public AudioMixerGroup AddGroup(string name)
@@ -98,7 +83,5 @@ namespace UnityEngine.Audio
         /// <summary>The groups whose name contains the given text (all for an empty one).</summary>
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
             => _groups.Where(g => string.IsNullOrEmpty(subPath) || g.name.Contains(subPath, StringComparison.OrdinalIgnoreCase)).ToArray();
-        public bool SetFloat(string name, float value) { _floats[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => _floats.TryGetValue(name, out value);
     }
 }

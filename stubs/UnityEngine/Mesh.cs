@@ -19,10 +19,6 @@ namespace UnityEngine
         public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
         public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
         public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
-        public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-        public bool Contains(Vector3 p) => p.x >= min.x && p.y >= min.y && p.z >= min.z && p.x <= max.x && p.y <= max.y && p.z <= max.z;
-        public bool Intersects(Bounds b) => min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
 
         public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
         public override bool Equals(object? obj) => obj is Bounds b && Equals(b);
@@ -42,8 +38,6 @@ namespace UnityEngine
         public override bool Equals(object? obj) => obj is BoneWeight b && Equals(b);
         public override int GetHashCode() => HashCode.Combine(boneIndex0, boneIndex1, boneIndex2, boneIndex3, weight0, weight1, weight2, weight3);
     }
-
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 
     public sealed class Mesh : Object
     {
@@ -75,8 +69,6 @@ namespace UnityEngine
         public Color[] colors { get => (Color[])_colors.Clone(); set => _colors = (Color[])(value ?? Array.Empty<Color>()).Clone(); }
         public Vector2[] uv { get => GetUV(0); set => SetUV(0, value); }
         public Vector2[] uv2 { get => GetUV(1); set => SetUV(1, value); }
-        public Vector2[] uv3 { get => GetUV(2); set => SetUV(2, value); }
-        public Vector2[] uv4 { get => GetUV(3); set => SetUV(3, value); }
         private Vector2[] GetUV(int channel) => (Vector2[])_uvs[channel].Clone();
         private void SetUV(int channel, Vector2[]? value) => _uvs[channel] = (Vector2[])(value ?? Array.Empty<Vector2>()).Clone();
         public int[] triangles { get => _submeshes.SelectMany(s => s).ToArray(); set { _submeshes = new() { (int[])(value ?? Array.Empty<int>()).Clone() }; } }
@@ -88,17 +80,7 @@ namespace UnityEngine
         public Matrix4x4[] bindposes { get => (Matrix4x4[])_bindposes.Clone(); set => _bindposes = (Matrix4x4[])(value ?? Array.Empty<Matrix4x4>()).Clone(); }
         public BoneWeight[] boneWeights { get => (BoneWeight[])_boneWeights.Clone(); set => _boneWeights = (BoneWeight[])(value ?? Array.Empty<BoneWeight>()).Clone(); }
 
-        public void SetVertices(List<Vector3> inVertices) => _vertices = inVertices.ToArray();
-        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(_vertices); }
-        public void SetNormals(List<Vector3> inNormals) => _normals = inNormals.ToArray();
-        public void GetNormals(List<Vector3> normals) { normals.Clear(); normals.AddRange(_normals); }
-        public void SetTangents(List<Vector4> inTangents) => _tangents = inTangents.ToArray();
-        public void SetColors(List<Color> inColors) => _colors = inColors.ToArray();
-        public void SetUVs(int channel, List<Vector2> uvs) => _uvs[channel] = uvs.ToArray();
-        public void SetUVs(int channel, Vector2[] uvs) => SetUV(channel, uvs);
-        public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); uvs.AddRange(_uvs[channel]); }
         public int[] GetTriangles(int submesh) => (int[])_submeshes[submesh].Clone();
-        public int[] GetIndices(int submesh) => GetTriangles(submesh);
         public void SetTriangles(int[] triangles, int submesh) => SetTriangles(triangles, submesh, true);
         public void SetTriangles(int[] triangles, int submesh, bool calculateBounds)
         {
@@ -106,28 +88,16 @@ namespace UnityEngine
             _submeshes[submesh] = (int[])triangles.Clone();
             if (calculateBounds) RecalculateBounds();
         }
-        public void SetTriangles(List<int> triangles, int submesh) => SetTriangles(triangles.ToArray(), submesh, true);
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) => SetTriangles(indices, submesh, true);
 
         public int blendShapeCount => _blendShapes.Count;
         public int GetBlendShapeIndex(string blendShapeName) => _blendShapes.FindIndex(b => b.name == blendShapeName);
         public string GetBlendShapeName(int shapeIndex) => _blendShapes[shapeIndex].name;
-        public int GetBlendShapeFrameCount(int shapeIndex) => _blendShapes[shapeIndex].frames.Count;
-        public float GetBlendShapeFrameWeight(int shapeIndex, int frameIndex) => _blendShapes[shapeIndex].frames[frameIndex].weight;
         public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[]? deltaNormals, Vector3[]? deltaTangents)
         {
             BlendShape? shape = _blendShapes.Find(b => b.name == shapeName);
             if (shape == null) _blendShapes.Add(shape = new BlendShape { name = shapeName });
             shape.frames.Add((frameWeight, (Vector3[])deltaVertices.Clone(), (Vector3[]?)deltaNormals?.Clone(), (Vector3[]?)deltaTangents?.Clone()));
         }
-        public void GetBlendShapeFrameVertices(int shapeIndex, int frameIndex, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
-        {
-            var f = _blendShapes[shapeIndex].frames[frameIndex];
-            f.dv.CopyTo(deltaVertices, 0);
-            f.dn?.CopyTo(deltaNormals, 0);
-            f.dt?.CopyTo(deltaTangents, 0);
-        }
-        public void ClearBlendShapes() => _blendShapes.Clear();
 
         public void Clear() => Clear(true);
         public void Clear(bool keepVertexLayout)
@@ -163,11 +133,9 @@ namespace UnityEngine
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             _normals = n;
         }
-        public void RecalculateTangents() { if (_tangents.Length != _vertices.Length) _tangents = new Vector4[_vertices.Length]; }
 
         /// <summary>Sends the mesh to the GPU; markNoLongerReadable drops the CPU copy in Unity, so only isReadable changes.</summary>
         public void UploadMeshData(bool markNoLongerReadable) { if (markNoLongerReadable) _readable = false; }
-        public void MarkDynamic() { }
 
         internal override Object CloneAsset()
         {

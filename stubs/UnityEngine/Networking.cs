@@ -11,13 +11,10 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         public byte[]? data { get; internal set; }
-        public string text => data == null ? "" : System.Text.Encoding.UTF8.GetString(data);
         public bool isDone { get; internal set; }
         public string? error { get; internal set; }
         public void Dispose() { }
     }
-
-    public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
     public sealed class DownloadHandlerAudioClip : DownloadHandler
     {
@@ -29,7 +26,6 @@ namespace UnityEngine.Networking
         public DownloadHandlerAudioClip(string url, AudioType audioType) : this(new Uri(url), audioType) { }
 
         public bool streamAudio { get; set; }
-        public bool compressed { get; set; }
         public AudioClip? audioClip => _clip ??= data == null ? null : AudioClip.Create(Path.GetFileNameWithoutExtension(_uri.LocalPath), 0, 1, 44100, streamAudio);
 
         public static AudioClip? GetContent(UnityWebRequest? www)
@@ -49,11 +45,10 @@ namespace UnityEngine.Networking
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
-        public const string kHttpVerbGET = "GET";
+        internal const string kHttpVerbGET = "GET";
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(Uri uri, string method) : this(uri.AbsoluteUri, method) { }
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, object? uploadHandler) : this(url, method) { this.downloadHandler = downloadHandler; }
 
         public string url { get; set; }
         public string method { get; set; }
@@ -61,11 +56,6 @@ namespace UnityEngine.Networking
         public Result result { get; private set; }
         public string? error { get; private set; }
         public bool isDone { get; private set; }
-        public long responseCode { get; private set; }
-        public float downloadProgress => isDone ? 1f : 0f;
-        public int timeout { get; set; }
-
-        public static UnityWebRequest Get(string uri) => new(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
 
         /// <summary>Starts the request: a file address is read on a worker thread and the operation completes in a later frame.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -87,14 +77,12 @@ namespace UnityEngine.Networking
                     if (downloadHandler != null) { downloadHandler.data = bytes; downloadHandler.error = failure; downloadHandler.isDone = true; }
                     error = failure;
                     result = failure == null ? Result.Success : Result.ConnectionError;
-                    responseCode = failure == null ? 200 : 0;
                     isDone = true;
                     op.Finish();
                 });
             });
             return op;
         }
-        public void Abort() { }
         public void Dispose() { }
     }
 

@@ -39,7 +39,6 @@ namespace UnityEngine
     {
         private static readonly int _MainTex = Shader.PropertyToID("_MainTex"), _MainTex_ST = Shader.PropertyToID("_MainTex_ST"), _Color = Shader.PropertyToID("_Color");
         private Dictionary<int, object?> _props = new();
-        private HashSet<string> _keywords = new();
         private int _renderQueue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = ""; }
@@ -57,7 +56,6 @@ namespace UnityEngine
         public Vector2 mainTextureScale { get => GetTextureScale(_MainTex); set => SetTextureScale(_MainTex, value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset(_MainTex); set => SetTextureOffset(_MainTex, value); }
         public Color color { get => GetColor(_Color); set => SetColor(_Color, value); }
-        public string[] shaderKeywords { get => _keywords.ToArray(); set => _keywords = new HashSet<string>(value); }
 
         private T Get<T>(int id, T fallback) => _props.TryGetValue(id, out object? v) && v is T t ? t : fallback;
 
@@ -67,10 +65,6 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value) => _props[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => Get(nameID, 0f);
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => _props[nameID] = value;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
@@ -94,18 +88,12 @@ namespace UnityEngine
         private static int STId(int texId) => texId == _MainTex ? _MainTex_ST : Shader.PropertyToID("#st" + texId);
         private Vector4 GetST(int texId) => Get(STId(texId), new Vector4(1f, 1f, 0f, 0f));
 
-        public void EnableKeyword(string keyword) => _keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
         public void CopyPropertiesFromMaterial(Material mat)
         {
             _props = new Dictionary<int, object?>(mat._props);
-            _keywords = new HashSet<string>(mat._keywords);
             _renderQueue = mat._renderQueue;
         }
     }
-
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 
     public class Renderer : Component
     {
@@ -113,12 +101,6 @@ namespace UnityEngine
         private HashSet<Material> _instanced = new(ReferenceEqualityComparer.Instance);
 
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public Bounds bounds { get; set; }
-        public Bounds localBounds { get; set; }
 
         public Material? sharedMaterial { get => _shared.Length > 0 ? _shared[0] : null; set { if (_shared.Length == 0) _shared = new Material?[1]; _shared[0] = value; } }
         public Material?[] sharedMaterials { get => (Material?[])_shared.Clone(); set => _shared = (Material?[])(value ?? Array.Empty<Material?>()).Clone(); }
@@ -154,8 +136,6 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
-
     public class SkinnedMeshRenderer : Renderer
     {
         private readonly List<float> _weights = new();
@@ -163,8 +143,6 @@ namespace UnityEngine
         public Mesh? sharedMesh { get; set; }
         public Transform[] bones { get; set; } = Array.Empty<Transform>();
         public Transform? rootBone { get; set; }
-        public bool updateWhenOffscreen { get; set; }
-        public SkinQuality quality { get; set; }
 
         public float GetBlendShapeWeight(int index) => index >= 0 && index < _weights.Count ? _weights[index] : 0f;
         public void SetBlendShapeWeight(int index, float value)
@@ -193,56 +171,19 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public sealed class Camera : Behaviour
     {
         public static Camera? main => GameObject.FindGameObjectsWithTag("MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c && c.isActiveAndEnabled);
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public float aspect { get; set; } = 16f / 9f;
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public RenderTexture? targetTexture { get; set; }
     }
-
-    public enum LightType { Spot, Directional, Point }
-
-    public sealed class Light : Behaviour
-    {
-        public LightType type { get; set; } = LightType.Point;
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-    }
-
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 
     public static class RenderSettings
     {
         public static bool fog { get; set; }
         public static Color fogColor { get; set; }
         public static float fogDensity { get; set; } = 0.01f;
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; } = 300f;
-        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
-        public static Color ambientLight { get; set; }
-        public static Material? skybox { get; set; }
-    }
-
-    public static class QualitySettings
-    {
-        public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
-        public static float shadowDistance { get; set; } = 150f;
-        public static float lodBias { get; set; } = 1f;
-        public static int GetQualityLevel() => 0;
-        public static void SetQualityLevel(int index) { }
     }
 
     public sealed class AssetBundle : Object
@@ -278,15 +219,9 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
-        public bool isPaused { get; private set; }
-        public int particleCount => 0;
         public void Play() => Play(true);
-        public void Play(bool withChildren) { isPlaying = true; isPaused = false; }
+        public void Play(bool withChildren) => isPlaying = true;
         public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { isPlaying = false; isPaused = false; }
-        public void Pause() { isPaused = true; }
-        public void Clear() { }
-        public void Emit(int count) { }
+        public void Stop(bool withChildren) => isPlaying = false;
     }
 }

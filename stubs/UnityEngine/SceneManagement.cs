@@ -21,7 +21,6 @@ namespace UnityEngine.SceneManagement
         public int handle => _handle;
         public bool isLoaded => SceneManager._loaded.Contains(this);
         public bool IsValid() => _handle != 0;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             Scene self = this;
@@ -48,8 +47,6 @@ namespace UnityEngine.SceneManagement
 
         private static Scene New(string name, string path) => new() { _handle = _nextHandle++, _name = name, _path = path };
 
-        public static int sceneCount => _loaded.Count;
-        public static Scene GetSceneAt(int index) => _loaded[index];
         public static Scene GetActiveScene() => _active;
         public static bool SetActiveScene(Scene scene)
         {
@@ -60,13 +57,6 @@ namespace UnityEngine.SceneManagement
             return true;
         }
         public static Scene GetSceneByName(string name) => _loaded.FirstOrDefault(s => s.name == name || s.path == name);
-        public static Scene GetSceneByPath(string scenePath) => _loaded.FirstOrDefault(s => s.path == scenePath);
-        public static Scene CreateScene(string sceneName)
-        {
-            Scene s = New(sceneName, "");
-            _loaded.Add(s);
-            return s;
-        }
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
             if (go.transform.parent != null) throw new ArgumentException("Gameobject is not a root in a scene");

@@ -25,7 +25,6 @@ namespace UnityEngine
         public int anisoLevel { get; set; } = 1;
         public float mipMapBias { get; set; }
         public virtual bool isReadable => true;
-        public int mipmapCount { get; internal set; } = 1;
 
         internal void Resize(int w, int h)
         {
@@ -48,7 +47,6 @@ namespace UnityEngine
         {
             Resize(width, height);
             format = textureFormat;
-            mipmapCount = mipChain ? 1 + (int)MathF.Floor(MathF.Log2(Math.Max(1, Math.Max(width, height)))) : 1;
             if (!createUninitialized) Array.Fill(_pixels, new Color32(205, 205, 205, 205));
         }
 
@@ -112,8 +110,6 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public bool Create() => true;
-        public void Release() { }
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
@@ -193,11 +189,9 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; } = null!;
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         /// <summary>The pivot in pixels from the rect's corner.</summary>
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds => new(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)

@@ -10,27 +10,11 @@ namespace UnityEngine
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    public sealed class Font : Object
-    {
-        public int fontSize { get; set; } = 14;
-    }
-
-    [RequireComponent(typeof(RectTransform))]
-    public sealed class Canvas : Behaviour
-    {
-        public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-    }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -48,46 +32,25 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
-        public Material? material { get; set; }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Text : MaskableGraphic
     {
         private string _text = "";
         public string text { get => _text; set => _text = value ?? ""; }
-        public Font? font { get; set; }
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
         public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
-        public bool resizeTextForBestFit { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public float lineSpacing { get; set; } = 1f;
         /// <summary>The width the text needs on one line, taking each character as half the font size wide.</summary>
         public float preferredWidth => _text.Length * fontSize * 0.5f;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite? sprite { get; set; }
-        public Sprite? overrideSprite { get => _override ?? sprite; set => _override = value; }
-        private Sprite? _override;
-        public Type type { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture? texture { get; set; }
     }
 
     public abstract class BaseMeshEffect : UIBehaviour { }
@@ -96,21 +59,13 @@ namespace UnityEngine.UI
     {
         public Color effectColor { get; set; } = new(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance { get; set; } = new(1f, -1f);
-        public bool useGraphicAlpha { get; set; } = true;
     }
 
-    public class Outline : Shadow { }
-
-    public class RectMask2D : UIBehaviour
-    {
-        public Vector4 padding { get; set; }
-    }
+    public class RectMask2D : UIBehaviour { }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic? targetGraphic { get; set; }
-        public Image? image { get => targetGraphic as Image; set => targetGraphic = value; }
         /// <summary>Whether the pointer is over the control; the host sets it to hover.</summary>
         public bool isPointerInside { get; set; }
         public bool IsInteractable() => interactable && isActiveAndEnabled;
@@ -131,7 +86,6 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] private bool m_IsOn;
         public ToggleEvent onValueChanged = new();
-        public Graphic? graphic;
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
@@ -155,11 +109,6 @@ namespace UnityEngine.UI
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value); } }
         public float value { get => m_WholeNumbers ? MathF.Round(m_Value) : m_Value; set => Set(value); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
         /// <summary>How far one step of keyboard or wheel input moves the slider.</summary>
         public float stepSize => m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
 
@@ -179,17 +128,12 @@ namespace UnityEngine.UI
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 
         [SerializeField] private string m_Text = "";
         public OnChangeEvent onValueChanged = new();
         public SubmitEvent onEndEdit = new();
-        public SubmitEvent onSubmit = new();
         public Text? textComponent;
-        public Graphic? placeholder;
         public int characterLimit;
-        public bool readOnly;
-        public ContentType contentType;
 
         public string text
         {
@@ -205,11 +149,8 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetTextWithoutNotify(string input) { m_Text = input ?? ""; if (textComponent != null) textComponent.text = m_Text; }
         public bool isFocused { get; private set; }
         public int caretPosition { get; set; }
-        public int selectionAnchorPosition { get; set; }
-        public int selectionFocusPosition { get; set; }
 
         public void ActivateInputField() { if (isActiveAndEnabled && interactable) isFocused = true; }
         public void DeactivateInputField()
@@ -218,15 +159,6 @@ namespace UnityEngine.UI
             isFocused = false;
             onEndEdit.Invoke(m_Text);
         }
-        public void MoveTextEnd(bool shift)
-        {
-            caretPosition = selectionFocusPosition = m_Text.Length;
-            if (!shift) selectionAnchorPosition = caretPosition;
-        }
-        public void MoveTextStart(bool shift)
-        {
-            caretPosition = selectionFocusPosition = 0;
-            if (!shift) selectionAnchorPosition = 0;
-        }
+        public void MoveTextEnd(bool shift) => caretPosition = m_Text.Length;
     }
 }
