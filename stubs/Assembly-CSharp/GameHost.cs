@@ -1,0 +1,194 @@
+// Stand-in for the game's start-up and scenes (Assembly-CSharp), driven by the host: the game's
+// assets, persistent managers, main menu and the sanctum with the local and other players.
+using System;
+using Mirror;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class GameHost
+{
+    public const string LocalSteamId = "76561198000000001";
+    private const string SanctumScene = "Assets/Scenes/00_zone_forest/_zone00_sanctum.unity";
+    private static GameObject _inGameUI;
+
+    /// <summary>Registers the game's placeholder assets; runs once, before plugins load (they read them in Awake).</summary>
+    public static void RegisterAssets() => GameAssets.Register();
+
+    /// <summary>Starts the game: assets, persistent managers, the main menu on character select.</summary>
+    public static void Boot()
+    {
+        RegisterAssets();
+        var managers = new GameObject("_GameManagers");
+        UnityEngine.Object.DontDestroyOnLoad(managers);
+        managers.SetActive(false);
+        Transform m = managers.transform;
+        managers.AddComponent<GameManager>();
+        managers.AddComponent<ProfileDataManager>();
+        managers.AddComponent<VisualManager>();
+        SettingsManager settings = managers.AddComponent<SettingsManager>();
+        settings._masterMixer = GamePrefabs.Mixer();
+        settings._cameraFieldOfViewSlider = GamePrefabs.Slider(m, "_cameraFieldOfViewSlider", 60f, 110f, 80f);
+        settings._cameraVertPosSlider = GamePrefabs.Slider(m, "_cameraVertPosSlider", -1f, 1f, 0f);
+        settings._cameraHorizPosSlider = GamePrefabs.Slider(m, "_cameraHorizPosSlider", -1f, 1f, 0f);
+        managers.AddComponent<AtlyssNetworkManager>();
+        managers.AddComponent<GameWorldManager>();
+        managers.AddComponent<HostConsole>();
+        managers.AddComponent<InputControlManager>();
+        managers.AddComponent<ErrorPromptTextManager>();
+        LoadSceneManager load = managers.AddComponent<LoadSceneManager>();
+        managers.AddComponent<Animator>();
+        load._fadeGroup = GamePrefabs.Node("_fadeGroup", m).gameObject.AddComponent<CanvasGroup>();
+        load._renderLoadSceneCamera = GamePrefabs.Node("_loadSceneCamera", m).gameObject.AddComponent<Camera>();
+        load._renderLoadSceneCamera.enabled = false;
+        load._loadSwirlEffect = GamePrefabs.Node("_loadSwirl", m).gameObject.AddComponent<ParticleSystem>();
+        load._loadCursorEffect = GamePrefabs.Node("_loadCursor", m).gameObject.AddComponent<ParticleSystem>();
+        load._loadIcoEffect = GamePrefabs.Node("_loadIco", m).gameObject.AddComponent<ParticleSystem>();
+        DialogManager dialog = managers.AddComponent<DialogManager>();
+        dialog._dialogTextField = GamePrefabs.Text(m, "_dialogText");
+        dialog._selectionButtons = new Button[6];
+        for (int i = 0; i < 6; i++) (dialog._selectionButtons[i] = GamePrefabs.Button(m, $"_dialogSelection_{i:00}", "")).gameObject.SetActive(false);
+        ShopkeepManager shop = managers.AddComponent<ShopkeepManager>();
+        shop._listingContainer = GamePrefabs.Node("_shopListings", m);
+        shop._tabButtons = new[] { GamePrefabs.Node("_tab_gear", m).gameObject, GamePrefabs.Node("_tab_consumables", m).gameObject, GamePrefabs.Node("_tab_trade", m).gameObject };
+        managers.AddComponent<ChatBehaviourAssets>()._chatInput = GamePrefabs.Node("_chatInput", m).gameObject.AddComponent<InputField>();
+        managers.SetActive(true);
+        Build_MainMenu().Set_MenuCondition(MainMenuCondition.CharacterSelect);
+    }
+
+    private static MainMenuManager Build_MainMenu()
+    {
+        var menu = new GameObject("_GameUI_MainMenu");
+        UnityEngine.Object.DontDestroyOnLoad(menu);
+        menu.SetActive(false);
+        Transform t = menu.transform;
+        Text version = GamePrefabs.Text(GamePrefabs.Path(t, "_mainMenu/Canvas_MainMenu"), "_text_versionDisplay", "Version " + Application.version);
+        version.gameObject.AddComponent<Shadow>();
+        GamePrefabs.Path(t, "_characterSelectMenu/_environmentDisplay/Quad_11");
+        var main = menu.AddComponent<MainMenuManager>();
+        var select = menu.AddComponent<CharacterSelectManager>();
+        var create = menu.AddComponent<CharacterCreationManager>();
+        main._characterSelectManager = select;
+        main._characterCreationManager = create;
+        select._mainMenuManager = main;
+        select._characterCreationManager = create;
+        select._baseCamTransform = GamePrefabs.Path(t, "_characterSelectMenu/_baseCam");
+        select._selectDisplayModels = GamePrefabs.DisplayModels(GamePrefabs.Path(t, "_characterSelectMenu/_displayModels"));
+        var customizer = new GameObject("_dolly_customizer");
+        UnityEngine.Object.DontDestroyOnLoad(customizer);
+        GamePrefabs.Customizer(create, customizer.transform, true);
+        create._characterNameInputField = GamePrefabs.Node("_characterNameInput", customizer.transform).gameObject.AddComponent<InputField>();
+        create._raceDisplayModels = GamePrefabs.DisplayModels(GamePrefabs.Path(t, "_characterCreationMenu/_raceDisplays"));
+        menu.SetActive(true);
+        return main;
+    }
+
+    /// <summary>Loads (or makes) the slot's character and spawns it, local and alone, in the sanctum.</summary>
+    public static Player EnterGame(int slot = 0)
+    {
+        ProfileDataManager profiles = ProfileDataManager._current;
+        profiles.Load_ProfileData(slot);
+        if (profiles._characterFile._isEmptySlot)
+        {
+            profiles._characterFile = new CharacterFile { _isEmptySlot = false, _nickName = $"Player{slot + 1}" };
+            profiles.Save_ProfileData();
+        }
+        MainMenuManager._current.Set_MenuCondition(MainMenuCondition.Inactive);
+        MapInstance map = Load_Sanctum();
+        AtlyssNetworkManager._current._soloMode = true;
+        NetworkClient.active = NetworkServer.active = true;
+        Player player = GamePrefabs.Player(profiles._characterFile._nickName, LocalSteamId, true, Vector3.zero);
+        NetworkClient.localPlayer = player.netIdentity;
+        Enter_Map(player, map);
+        player.GetComponent<ProfileDataSender>().Assign_PlayerVisual();
+        player._pEquipment.Init_SendVanityStruct();
+        player._pEquipment.Init_SendEquipStruct();
+        Build_InGameUI(player);
+        return player;
+    }
+
+    /// <summary>Another player joining the lobby; the game leaves solo mode.</summary>
+    public static Player SpawnRemotePlayer(string nickname, string steamId)
+    {
+        AtlyssNetworkManager._current._soloMode = false;
+        Player player = GamePrefabs.Player(nickname, steamId, false, new Vector3(2f, 0f, 2f));
+        Enter_Map(player, Player._mainPlayer ? Player._mainPlayer._playerMapInstance : null);
+        player._pVisual.Cmd_SendNew_PlayerAppearanceStruct(AppearanceConvert.ToStruct(new PlayerAppearance_Profile()));
+        player._pEquipment.Init_SendEquipStruct();
+        return player;
+    }
+
+    /// <summary>The player types a line into chat and presses Enter.</summary>
+    public static void SendChat(string line)
+    {
+        if (ChatBehaviour._current) ChatBehaviour._current.Send_ChatMessage(line);
+        else Debug.LogWarning("[Chat] No player is in game to chat.");
+    }
+
+    private static void Enter_Map(Player player, MapInstance map)
+    {
+        player._currentGameCondition = GameCondition.IN_GAME;
+        player.Network_playerMapInstance = map;
+        player.Network_playerZoneType = map ? map._zoneType : ZoneType.Field;
+    }
+
+    /// <summary>The sanctum scene: its map instance, Skrit and the world portal.</summary>
+    private static MapInstance Load_Sanctum()
+    {
+        Scene scene = SceneManager.GetSceneByPath(SanctumScene);
+        if (scene.IsValid()) return MapInstance.Locate(SanctumScene);
+        SceneManager.LoadScene(SanctumScene, LoadSceneMode.Additive);
+        SceneManager.SetActiveScene(SceneManager.GetSceneByPath(SanctumScene));
+        MapInstance map = new GameObject("_mapInstance_sanctum").AddComponent<MapInstance>();
+        map._mapData = GameManager._current._cachedScriptableMapDatas["sanctum"];
+        map._zoneType = ZoneType.Safe;
+        GamePrefabs.Npc("_npc_Skrit", Resources.Load<ScriptableDialogData>("_prefab/_entity/_npc/_skrit/dialogdata_skrit"), new Vector3(10f, 0f, 4f));
+        return map;
+    }
+
+    /// <summary>The in-game UI: camera rig, inventory cell with preview models, vanity mirror.</summary>
+    private static void Build_InGameUI(Player player)
+    {
+        if (_inGameUI) return;
+        _inGameUI = new GameObject("_GameUI_InGame");
+        UnityEngine.Object.DontDestroyOnLoad(_inGameUI);
+        _inGameUI.SetActive(false);
+        Transform t = _inGameUI.transform;
+        CameraFunction rig = GamePrefabs.Node("_cameraRig", t).gameObject.AddComponent<CameraFunction>();
+        Transform dolly = GamePrefabs.Node("_cameraCollision", rig.transform);
+        dolly.gameObject.AddComponent<CameraCollision>();
+        rig._mainCamera = dolly.gameObject.AddComponent<Camera>();
+        rig._mainCamera.tag = "MainCamera";
+        rig._UICamera = GamePrefabs.Node("_UICamera", dolly).gameObject.AddComponent<Camera>();
+        rig._CameraFollowObj = player.transform;
+
+        TabMenu tab = GamePrefabs.Node("_tabMenu", t).gameObject.AddComponent<TabMenu>();
+        GameObject cellObject = GamePrefabs.Node("_itemCell", tab.transform).gameObject;
+        cellObject.SetActive(false);
+        ItemMenuCell cell = cellObject.AddComponent<ItemMenuCell>();
+        cell._listContainer = GamePrefabs.Node("_itemList", cellObject.transform);
+        cell._promptWindow = GamePrefabs.Node("_itemPromptWindow", cellObject.transform).gameObject;
+        Transform buttons = GamePrefabs.Node("_buttons", cell._promptWindow.transform);
+        cell._equipButton = GamePrefabs.Button(buttons, "_equipButton", "Equip");
+        cell._useButton = GamePrefabs.Button(buttons, "_useButton", "Use");
+        cell._dropButton = GamePrefabs.Button(buttons, "_dropButton", "Drop");
+        cell._cancelButton = GamePrefabs.Button(buttons, "_cancelButton", "Cancel");
+        cell._raceModelDisplayContainer = GamePrefabs.Node("_raceModelDisplay", cellObject.transform);
+        cell._playerRaceModelDisplays = GamePrefabs.DisplayModels(cell._raceModelDisplayContainer);
+        cell._mainPlayer = player;
+        tab._itemCell = cell;
+
+        var mirrorUI = new GameObject("_dolly_vanityMirrorBox_00");
+        UnityEngine.Object.DontDestroyOnLoad(mirrorUI);
+        GameObject mirrorObject = GamePrefabs.Node("_vanityMirrorManager", t).gameObject;
+        mirrorObject.SetActive(false);
+        VanityMirrorManager mirror = mirrorObject.AddComponent<VanityMirrorManager>();
+        GamePrefabs.Customizer(mirror, mirrorUI.transform, false);
+        mirror._resetAppearanceButton = GamePrefabs.Button(mirrorUI.transform, "_resetAppearanceButton", "Reset");
+        mirror._applyAppearanceButton = GamePrefabs.Button(mirrorUI.transform, "_applyAppearanceButton", "Apply");
+        mirror._mirrorModelHolder = GamePrefabs.Node("_mirrorModel", mirrorObject.transform).gameObject;
+        _inGameUI.SetActive(true);
+        mirrorObject.SetActive(true);
+        cellObject.SetActive(true);
+    }
+}
