@@ -135,10 +135,10 @@ public static class GameHost
     /// <summary>The sanctum scene: its map instance, Skrit and the world portal.</summary>
     private static MapInstance Load_Sanctum()
     {
-        Scene scene = SceneManager.GetSceneByPath(SanctumScene);
+        Scene scene = SceneManager.GetSceneByName(SanctumScene);
         if (scene.IsValid()) return MapInstance.Locate(SanctumScene);
         SceneManager.LoadScene(SanctumScene, LoadSceneMode.Additive);
-        SceneManager.SetActiveScene(SceneManager.GetSceneByPath(SanctumScene));
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName(SanctumScene));
         MapInstance map = new GameObject("_mapInstance_sanctum").AddComponent<MapInstance>();
         map._mapData = GameManager._current._cachedScriptableMapDatas["sanctum"];
         map._zoneType = ZoneType.Safe;
