@@ -23,7 +23,6 @@ public static class GameHost
         UnityEngine.Object.DontDestroyOnLoad(managers);
         managers.SetActive(false);
         Transform m = managers.transform;
-        managers.AddComponent<GameManager>();
         managers.AddComponent<ProfileDataManager>();
         managers.AddComponent<VisualManager>();
         SettingsManager settings = managers.AddComponent<SettingsManager>();
@@ -52,6 +51,7 @@ public static class GameHost
         shop._listingContainer = GamePrefabs.Node("_shopListings", m);
         shop._tabButtons = new[] { GamePrefabs.Node("_tab_gear", m).gameObject, GamePrefabs.Node("_tab_consumables", m).gameObject, GamePrefabs.Node("_tab_trade", m).gameObject };
         managers.AddComponent<ChatBehaviourAssets>()._chatInput = GamePrefabs.Node("_chatInput", m).gameObject.AddComponent<InputField>();
+        managers.AddComponent<GameManager>();
         managers.SetActive(true);
         Build_MainMenu().Set_MenuCondition(MainMenuCondition.CharacterSelect);
     }

@@ -245,9 +245,8 @@ public static class GamePrefabs
     public static Toggle Toggle(Transform parent, string name, string label)
     {
         Toggle t = Node(name, parent).gameObject.AddComponent<Toggle>();
-        Transform bg = Node("Background", t.transform);
-        bg.gameObject.AddComponent<Image>();
-        Node("Checkmark", bg).gameObject.AddComponent<Image>();
+        Image background = Node("Background", t.transform).gameObject.AddComponent<Image>();
+        Node("Checkmark", background.transform).gameObject.AddComponent<Image>();
         Text(t.transform, "Label", label);
         return t;
     }

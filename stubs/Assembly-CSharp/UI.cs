@@ -57,8 +57,9 @@ public class ItemMenuCell : MonoBehaviour
         _dropButton.onClick.AddListener(PromptButton_DropItem);
         _dropButton.onClick.AddListener(Cancel_ItemPromptWindow);
         _cancelButton.onClick.AddListener(Cancel_ItemPromptWindow);
-        _promptWindow.SetActive(false);
     }
+
+    private void Start() => _promptWindow.SetActive(false);
 
     /// <summary>Lists the local player's held items.</summary>
     public void Refresh_ListDataEntries()
