@@ -37,10 +37,6 @@ public class ChatBehaviour : NetworkBehaviour
     {
         _player = GetComponent<Player>();
         _chatAssets = ChatBehaviourAssets._current;
-    }
-
-    private void Start()
-    {
         if (isLocalPlayer) _current = this;
     }
 

@@ -95,6 +95,7 @@ public static class GameHost
         }
         MainMenuManager._current.Set_MenuCondition(MainMenuCondition.Inactive);
         MapInstance map = Load_Sanctum();
+        Build_InGameUI();
         AtlyssNetworkManager._current._soloMode = true;
         NetworkClient.active = NetworkServer.active = true;
         Player player = GamePrefabs.Player(profiles._characterFile._nickName, LocalSteamId, true, Vector3.zero);
@@ -103,7 +104,7 @@ public static class GameHost
         player.GetComponent<ProfileDataSender>().Assign_PlayerVisual();
         player._pEquipment.Init_SendVanityStruct();
         player._pEquipment.Init_SendEquipStruct();
-        Build_InGameUI(player);
+        TabMenu._current._itemCell.Apply_RaceModelDisplayParams();
         return player;
     }
 
@@ -147,7 +148,7 @@ public static class GameHost
     }
 
     /// <summary>The in-game UI: camera rig, inventory cell with preview models, vanity mirror.</summary>
-    private static void Build_InGameUI(Player player)
+    private static void Build_InGameUI()
     {
         if (_inGameUI) return;
         _inGameUI = new GameObject("_GameUI_InGame");
@@ -160,7 +161,6 @@ public static class GameHost
         rig._mainCamera = dolly.gameObject.AddComponent<Camera>();
         rig._mainCamera.tag = "MainCamera";
         rig._UICamera = GamePrefabs.Node("_UICamera", dolly).gameObject.AddComponent<Camera>();
-        rig._CameraFollowObj = player.transform;
 
         TabMenu tab = GamePrefabs.Node("_tabMenu", t).gameObject.AddComponent<TabMenu>();
         GameObject cellObject = GamePrefabs.Node("_itemCell", tab.transform).gameObject;
@@ -175,7 +175,6 @@ public static class GameHost
         cell._cancelButton = GamePrefabs.Button(buttons, "_cancelButton", "Cancel");
         cell._raceModelDisplayContainer = GamePrefabs.Node("_raceModelDisplay", cellObject.transform);
         cell._playerRaceModelDisplays = GamePrefabs.DisplayModels(cell._raceModelDisplayContainer);
-        cell._mainPlayer = player;
         tab._itemCell = cell;
 
         var mirrorUI = new GameObject("_dolly_vanityMirrorBox_00");

@@ -43,7 +43,7 @@ public class Player : NetworkBehaviour
         set => _playerZoneType = value;
     }
 
-    /// <summary>Wires the player's parts, which the prefab holds on the same object.</summary>
+    /// <summary>Wires the player's parts, which the prefab holds on the same object; the local one is the main player.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Awake()
     {
@@ -59,10 +59,6 @@ public class Player : NetworkBehaviour
         _pEquipment = GetComponent<PlayerEquipment>();
         _chatBehaviour = GetComponent<ChatBehaviour>();
         _statusEntity = GetComponent<StatusEntity>();
-    }
-
-    private void Start()
-    {
         if (isLocalPlayer) _mainPlayer = this;
     }
 

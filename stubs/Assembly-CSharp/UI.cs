@@ -107,6 +107,7 @@ public class ItemMenuCell : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Apply_RaceModelDisplayParams()
     {
+        _mainPlayer = Player._mainPlayer;
         PlayerAppearanceStruct looks = Player._mainPlayer._pVisual._playerAppearanceStruct;
         _setRaceModel = Array.Find(_playerRaceModelDisplays, m => string.Equals(m._scriptablePlayerRace._raceName, looks._raceName, StringComparison.OrdinalIgnoreCase));
         foreach (PlayerRaceModel m in _playerRaceModelDisplays) m.gameObject.SetActive(m == _setRaceModel);
