@@ -28,7 +28,7 @@ public static class GameAssets
             _tails = Names("_empty _koboldTail_dragon _koboldTail_stub _koboldTail_rigid _koboldTail_spike _koboldTail_dino _koboldTail_slender _koboldTail_smudragon"),
             _ears = Names("_ears_empty _koboldEars_crescentEars _koboldEars_longEars _koboldEars_bunnishEars _koboldEars_bunnishEars02 _koboldEars_NeedlerEars _koboldEars_frillEars"), _armMats = 2, _feetMats = 2 },
         new() { _name = "Byrdle", _folder = "byrdle", _hairs = Enumerable.Range(1, 18).Select(i => $"byrdle_hairstyle{i:00}").Append("byrdle_helmHair").ToArray(),
-            _horns = Array.Empty<string>(), _miscSkinned = 3, _tails = Names("byrdle_tail01 byrdle_tail02 byrdle_tail03 byrdle_tail04"), _ears = Names("_byrdleEars"), _faceMats = 1, _hairMats = 2 },
+            _horns = Array.Empty<string>(), _miscSkinned = 3, _tails = Names("byrdle_tail01 byrdle_tail02 byrdle_tail03 byrdle_tail04"), _ears = Names("_byrdleEars"), _hairMats = 2 },
         new() { _name = "Chang", _folder = "chang", _hairs = Enumerable.Range(1, 10).Select(i => $"chang_hairStyle{i:00}").ToArray(), _horns = Array.Empty<string>(), _miscSkinned = 2,
             _tails = Names("changTail_ratTail changTail_squirrelTail changTail_hamsterTail changTail_chinchillaTail changTail_otterTail changTail_beaverTail"),
             _ears = Names("_changEars_stubby _changEars_mick _changEars_chin _changEars_bigMouse _changEars_juboba _changEars_wong _changEars_snug"), _bodyMats = 5, _armMats = 2 },

@@ -13,7 +13,7 @@ public sealed class RaceLayout
 {
     public string _name, _folder;
     public string[] _hairs, _horns, _tails, _ears;
-    public int _miscSkinned, _faceMats = 2, _bodyMats = 4, _armMats = 1, _feetMats = 1, _hairMats = 1;
+    public int _miscSkinned, _bodyMats = 4, _armMats = 1, _feetMats = 1, _hairMats = 1;
 }
 
 public static class GamePrefabs
@@ -107,7 +107,7 @@ public static class GamePrefabs
         m._baseArmMesh = Skinned(t, "_arms", l._armMats, BlankMesh(l._name + "_arms"));
         m._baseFeetMesh = Skinned(t, "_feet", l._feetMats, BlankMesh(l._name + "_feet"));
         m._baseBoobMesh = Skinned(t, "_boobs", 1, BlankMesh(l._name + "_boobs"));
-        m._faceMesh = Skinned(t, "_face", l._faceMats, BlankMesh(l._name + "_face"));
+        m._faceMesh = Skinned(t, "_face", 2, BlankMesh(l._name + "_face"));
         m._baseHeadMaterial = m._baseBodyMesh.sharedMaterials[0];
         m._hairStyleMeshRenderer = Static(m._headBoneTransform, "_hairStyle", null, l._hairMats);
         m._hairStyleMeshFilter = m._hairStyleMeshRenderer.GetComponent<MeshFilter>();
