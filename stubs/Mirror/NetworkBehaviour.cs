@@ -1,6 +1,4 @@
-// Stand-in for Mirror's NetworkIdentity, NetworkBehaviour, NetworkClient and NetworkServer. A
-// game's server is not rebuilt: one machine is host, client and server at once, and whoever
-// spawns a networked object sets its identity (net id, local player) directly.
+// Stand-in for Mirror's NetworkIdentity, NetworkBehaviour, NetworkClient, NetworkServer and attributes, on one machine.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for Mirror's NetworkWriter, NetworkReader, their pools and the command registry
-// (Mirror.RemoteCalls): bytes are written and read back in order on this one machine.
+// Stand-in for Mirror's NetworkWriter, NetworkReader, their pool and the command registry (Mirror.RemoteCalls).
 using System;
 using System.Collections.Generic;
 using System.IO;

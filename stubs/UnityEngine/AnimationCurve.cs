@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.AnimationCurve and Keyframe (UnityEngine.CoreModule): curves evaluate
-// between their keys with Hermite interpolation over the key tangents, as Unity does.
+// Stand-in for UnityEngine.AnimationCurve and Keyframe (CoreModule): Hermite evaluation between keys, as Unity does.
 using System;
 using System.Linq;
 

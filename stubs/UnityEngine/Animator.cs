@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Animator (UnityEngine.AnimationModule): parameters, layer weights,
-// speed and the state each layer was last sent to are kept; no animation is evaluated.
+// Stand-in for UnityEngine.Animator (AnimationModule): keeps parameters, layer weights, speed and states; nothing is animated.
 using System.Collections.Generic;
 
 namespace UnityEngine

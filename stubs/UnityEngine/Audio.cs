@@ -1,5 +1,4 @@
-// Stand-in for Unity's audio (UnityEngine.AudioModule): clips and sources keep what is set; a
-// source counts as playing for the length of its clip. No sound is decoded or heard.
+// Stand-in for Unity's audio (AudioModule): clips, sources and mixers keep what is set; no sound is decoded or heard.
 using System;
 using System.Collections.Generic;
 using System.Linq;

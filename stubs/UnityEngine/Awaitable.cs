@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Awaitable (UnityEngine.CoreModule): MainThreadAsync goes on at once on the
-// main thread and otherwise continues inside the next frame EngineHost runs.
+// Stand-in for UnityEngine.Awaitable (CoreModule): MainThreadAsync continues on the main thread inside EngineHost's frames.
 using System;
 using System.Runtime.CompilerServices;
 

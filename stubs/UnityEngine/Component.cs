@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (UnityEngine.CoreModule): the
-// lifecycle messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), coroutines
-// and Invoke, run by the frame loop in EngineHost as Unity runs them.
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (CoreModule): lifecycle messages, coroutines and Invoke.
 using System;
 using System.Collections;
 using System.Collections.Generic;

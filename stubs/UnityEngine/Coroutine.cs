@@ -1,5 +1,4 @@
-// Stand-in for Unity's coroutine types (UnityEngine.CoreModule): Coroutine and the yield
-// instructions, stepped by the frame loop in EngineHost as Unity steps them.
+// Stand-in for Unity's coroutine types and yield instructions (CoreModule), stepped by EngineHost's frames.
 using System;
 using System.Collections;
 using System.Collections.Generic;

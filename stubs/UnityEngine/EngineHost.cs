@@ -1,8 +1,4 @@
-// Stand-in for Unity's player loop (UnityEngine.CoreModule). Unity runs frames itself; here the
-// host program calls EngineHost.RunFrame. A frame runs, in Unity's order: Start for new scripts,
-// FixedUpdate, Update, Invoke timers, coroutines, LateUpdate, end-of-frame coroutines and deferred
-// Destroy. Work posted to the main thread's SynchronizationContext (await continuations) runs
-// inside frames, on the thread that runs them, as in Unity.
+// Stand-in for Unity's player loop (CoreModule): the host runs frames in Unity's order; awaited code continues inside them.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

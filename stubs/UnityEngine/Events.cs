@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.Events (UnityEngine.CoreModule): events invoke their listeners in the
-// order they were added. A copy made by Instantiate starts without the listeners added at run time,
-// as in Unity.
+// Stand-in for UnityEngine.Events (CoreModule): UnityEvent and UnityAction; Instantiate's copies drop run-time listeners.
 using System;
 using System.Collections.Generic;
 

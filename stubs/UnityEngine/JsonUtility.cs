@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine.JsonUtility (UnityEngine.JSONSerializeModule), handed on to Newtonsoft.Json
-// with Unity's rules: public fields and [SerializeField] non-public ones (inherited ones too),
-// nested [Serializable] types, arrays and lists, enums as numbers; properties, static, readonly and
-// [NonSerialized] fields, dictionaries and engine object references are left out.
+// Stand-in for UnityEngine.JsonUtility (JSONSerializeModule): Unity's field rules, handed on to Newtonsoft.Json.
 using System;
 using System.Collections.Generic;
 using System.IO;

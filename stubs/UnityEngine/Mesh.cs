@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Mesh, Bounds and BoneWeight (UnityEngine.CoreModule): a mesh keeps the
-// data the code sets and reads; nothing is uploaded to a GPU.
+// Stand-in for UnityEngine.Mesh, Bounds and BoneWeight (CoreModule): a mesh keeps the data set on it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

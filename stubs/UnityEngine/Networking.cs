@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine.Networking (UnityEngine.UnityWebRequestModule and
-// UnityWebRequestAudioModule): requests for file addresses read the file on a worker thread and
-// complete in a later frame; an audio request yields an AudioClip named after the file. Audio is
-// not decoded (that is the device's work), and no other address is fetched.
+// Stand-in for UnityEngine.Networking (UnityWebRequest modules): file requests; audio ones yield a clip named after the file.
 using System;
 using System.IO;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
-// Stand-in for Unity's physics components (UnityEngine.PhysicsModule): colliders and
-// CharacterController keep what is set; no physics is simulated.
+// Stand-in for Unity's physics components (PhysicsModule): colliders and CharacterController keep what is set.
 namespace UnityEngine
 {
     public class Collider : Component

@@ -1,6 +1,4 @@
-// Stand-in for Unity's Quaternion and Matrix4x4 (UnityEngine.CoreModule), with Unity's conventions:
-// Euler angles in degrees applied z, then x, then y; Matrix4x4 fields named mRowColumn and indexed
-// column first. The private static identityQuaternion is public here, as in a publicized reference.
+// Stand-in for Unity's Quaternion and Matrix4x4 (CoreModule) with Unity's conventions; identityQuaternion is public.
 using System;
 using System.Globalization;
 

@@ -1,6 +1,4 @@
-// Stand-in for Unity's rendering objects (UnityEngine.CoreModule): shaders, materials keeping
-// properties by name, renderers, mesh filters, cameras, lights and render settings keeping what
-// the code sets. Nothing is drawn.
+// Stand-in for Unity's rendering objects (CoreModule): shaders, materials, renderers, cameras keep what is set; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;

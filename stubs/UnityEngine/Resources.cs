@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.Resources (UnityEngine.CoreModule). The game's built-in assets can't be
-// had here: the game stand-in registers its placeholder assets by path with Register, and Load,
-// LoadAll and UnloadAsset answer from that registry (paths without extension, any letter case).
+// Stand-in for UnityEngine.Resources (CoreModule): Load, LoadAll and UnloadAsset answer from assets registered by path.
 using System;
 using System.Collections.Generic;
 using System.Linq;

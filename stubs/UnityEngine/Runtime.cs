@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.Time, Application, Debug and ScriptableObject (UnityEngine.CoreModule).
-// Time advances by the frames EngineHost runs; Application's paths lie under a folder the host
-// names; Debug and Application.OpenURL print to the console.
+// Stand-in for UnityEngine.Time, Application, Debug and ScriptableObject (CoreModule).
 using System;
 using System.Collections.Generic;
 using System.IO;

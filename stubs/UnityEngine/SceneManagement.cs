@@ -1,7 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement (UnityEngine.CoreModule): scenes are named containers for
-// the root objects made while they are active or moved into them; loading one raises sceneLoaded
-// and, when it replaces the others, destroys their objects except those kept by DontDestroyOnLoad.
-// Scene contents are the game's.
+// Stand-in for UnityEngine.SceneManagement (CoreModule): scenes holding their root objects, loaded by name or path.
 using System;
 using System.Collections.Generic;
 using System.IO;

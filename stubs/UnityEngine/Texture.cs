@@ -1,6 +1,4 @@
-// Stand-in for Unity's textures (UnityEngine.CoreModule and ImageConversionModule): Texture2D and
-// RenderTexture keep their pixels (row 0 at the bottom, as in Unity), ImageConversion decodes PNG
-// and JPEG and encodes PNG, Graphics copies pixels. Nothing is drawn: shaders are not run.
+// Stand-in for Unity's textures, Sprite, Graphics and ImageConversion: pixels kept bottom row first, PNG/JPEG decoding, PNG encoding.
 using System;
 using System.IO;
 using StbImageSharp;

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Transform and RectTransform (UnityEngine.CoreModule): the parent/child
-// hierarchy with local and world position, rotation and scale.
+// Stand-in for UnityEngine.Transform and RectTransform (CoreModule): the hierarchy with local and world placement.
 using System;
 using System.Collections;
 using System.Collections.Generic;

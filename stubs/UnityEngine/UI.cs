@@ -1,6 +1,4 @@
-// Stand-in for Unity's UI (UnityEngine.UIModule, UnityEngine.TextRenderingModule and the
-// UnityEngine.UI package): controls keep their values and fire their events when code or the host
-// changes them; nothing is laid out or drawn.
+// Stand-in for Unity's UI (UIModule and the UnityEngine.UI package): controls keep values and fire events; nothing is drawn.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

@@ -1,6 +1,4 @@
-// Stand-in for Unity's vector math (UnityEngine.CoreModule): Vector2, Vector3 and Vector4 with
-// Unity's conventions (left-handed, y up, z forward). The private statics zeroVector and
-// oneVector are public here, as in a publicized reference.
+// Stand-in for Unity's Vector2, Vector3 and Vector4 (CoreModule); zeroVector and oneVector are public.
 using System;
 using System.Globalization;
 
