@@ -18,7 +18,7 @@ public class ChatBehaviourAssets : MonoBehaviour
 
 public class ChatBehaviour : NetworkBehaviour
 {
-    public enum ChatChannel { GLOBAL, ZONE, PARTY }
+    public enum ChatChannel { GLOBAL }
 
     public static ChatBehaviour _current;
     /// <summary>Every chat line and game logic message shown, oldest first.</summary>

@@ -9,8 +9,6 @@ public class ItemData
     public string _itemName = "";
     public int _quantity = 1;
     public int _maxQuantity = 1;
-    public int _slotNumber;
-    public bool _isEquipped;
 }
 
 [Serializable]
@@ -59,8 +57,6 @@ public class CharacterFile
     public string _nickName = "";
     public PlayerAppearance_Profile _appearanceProfile = new();
     public ItemVanityStruct _vanityStruct;
-    public ItemData[] _equippedItems = Array.Empty<ItemData>();
-    public ItemData[] _inventoryItems = Array.Empty<ItemData>();
 }
 
 [Serializable]
@@ -104,8 +100,8 @@ public class ItemCost
     public int _setQuantity;
 }
 
-[Serializable] public class SkillBonus { public ScriptableSkill _scriptSkill; public int _bonus; }
-[Serializable] public class WeaponTypeBonus { public ScriptableWeaponType _scriptWeaponType; public int _bonus; }
+[Serializable] public class SkillBonus { }
+[Serializable] public class WeaponTypeBonus { }
 
 [Serializable]
 public class SkinTextureGroup

@@ -22,7 +22,7 @@ public enum EyeCondition
 }
 public enum MouthCondition { Closed, Neutral = Closed, Open, talk = Open, Sad }
 public enum MovementLockType { None, Free = None, Action, FreeCamLock = Action, ForTime }
-public enum ZoneType { Field, Safe, _safeZone = Safe, Dungeon, Arena }
+public enum ZoneType { Field, Safe, _safeZone = Safe }
 public enum ZoneDifficulty { Zone0_D }
 public enum ShopTab { Gear, GEAR = Gear, Consumables, Cons = Consumables, Trade, Book = Trade, Dyes, Money }
 public enum ItemType { Gear, GEAR = Gear, Equipment = Gear, Consumable, Consumables = Consumable, Trade, PlotItem = Trade }
@@ -33,8 +33,8 @@ public enum DialogUIPrompt { _prompt, _selection, _teleporter, _storage, _commne
 public enum ConditionType { Bleed, Cold, Hot, Poison }
 public enum WeaponSheatheCondition { Sheathed, Unsheathed }
 public enum VersusFlag { Out, In }
-public enum GamepadAxis { LeftStickX, LeftStickY, RightStickX, RightStickY, LeftTrigger, RightTrigger }
-public enum GamepadButton { LeftTrigger, RightTrigger, DPadUp, DPadDown, DPadLeft, DPadRight }
+public enum GamepadAxis { RightTrigger }
+public enum GamepadButton { LeftTrigger, RightTrigger, DPadUp, DPadDown }
 public enum LatencyCheck { None, Check }
 public enum EquipCellTab { Equipment, Vanity }
 public enum ClockSetting { _AM, _PM }

@@ -146,7 +146,7 @@ public class PlayerEquipment : NetworkBehaviour
             yield break;
         }
         Set_Slot(_scriptEquip);
-        _player._pInventory.Remove_Item(Get_Key(_scriptEquip), 1);
+        _player._pInventory.Remove_Item(GameManager.Locate_ItemKey(_scriptEquip), 1);
         _player._chatBehaviour.Init_GameLogicMessage("Equipped " + _itemData._itemName + ".");
         Init_SendEquipStruct();
     }
@@ -157,16 +157,9 @@ public class PlayerEquipment : NetworkBehaviour
         if (!GameManager._current._cachedScriptableItems.TryGetValue(_itemData._itemName, out ScriptableItem item)
             || item is not ScriptableEquipment equip || Get_Slot(equip) != equip) return;
         Clear_Slot(equip);
-        _player._pInventory.Add_Item(new ItemData { _itemName = Get_Key(equip) }, false);
+        _player._pInventory.Add_Item(new ItemData { _itemName = GameManager.Locate_ItemKey(equip) }, false);
         _player._chatBehaviour.Init_GameLogicMessage("Unequipped " + _itemData._itemName + ".");
         Init_SendEquipStruct();
-    }
-
-    private static string Get_Key(ScriptableItem item)
-    {
-        foreach (KeyValuePair<string, ScriptableItem> pair in GameManager._current._cachedScriptableItems)
-            if (pair.Value == item) return pair.Key;
-        return item.name;
     }
 
     private ScriptableEquipment Get_Slot(ScriptableEquipment e) => e switch
@@ -209,9 +202,9 @@ public class PlayerEquipment : NetworkBehaviour
     {
         EquipSyncStruct s = new()
         {
-            _helmTag = _helm ? Get_Key(_helm) : "", _capeTag = _cape ? Get_Key(_cape) : "", _chestTag = _chestpiece ? Get_Key(_chestpiece) : "",
-            _leggingTag = _leggings ? Get_Key(_leggings) : "", _ringTag = _ring ? Get_Key(_ring) : "", _weaponTag = _weapon ? Get_Key(_weapon) : "",
-            _shieldTag = _shield ? Get_Key(_shield) : "",
+            _helmTag = _helm ? GameManager.Locate_ItemKey(_helm) : "", _capeTag = _cape ? GameManager.Locate_ItemKey(_cape) : "", _chestTag = _chestpiece ? GameManager.Locate_ItemKey(_chestpiece) : "",
+            _leggingTag = _leggings ? GameManager.Locate_ItemKey(_leggings) : "", _ringTag = _ring ? GameManager.Locate_ItemKey(_ring) : "", _weaponTag = _weapon ? GameManager.Locate_ItemKey(_weapon) : "",
+            _shieldTag = _shield ? GameManager.Locate_ItemKey(_shield) : "",
         };
         UserCode_Cmd_SyncEquipStruct__EquipSyncStruct__EquipSfx(s, EquipSfx.Equip);
     }
@@ -230,7 +223,7 @@ public class PlayerEquipment : NetworkBehaviour
         _setToDisplay = true;
     }
 
-    private static T Locate<T>(string tag) where T : ScriptableItem
+    public static T Locate<T>(string tag) where T : ScriptableItem
         => !string.IsNullOrEmpty(tag) && GameManager._current._cachedScriptableItems.TryGetValue(tag, out ScriptableItem item) ? item as T : null;
 
     /// <summary>Sends the character file's vanity gear to everyone.</summary>

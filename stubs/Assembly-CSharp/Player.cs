@@ -155,7 +155,7 @@ public class PlayerSound : NetworkBehaviour
 {
     public float _voicePitch = 1f;
     public AudioSource _aSrcCombat, _aSrcGeneral;
-    public AudioClip _portalInteract, _weaponSwing, _weaponTakeOut, _weaponStow;
+    public AudioClip _portalInteract;
 }
 
 public class PlayerCombat : NetworkBehaviour
@@ -186,15 +186,12 @@ public class PlayerCombat : NetworkBehaviour
         }
     }
 
-    /// <summary>Hook of the sheathe state: plays the stow or draw sound and shows the weapon.</summary>
+    /// <summary>Hook of the sheathe state: the draw sound, and the weapon shown in hand or stowed.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnWeaponSheatheChange(WeaponSheatheCondition _oldValue, WeaponSheatheCondition _newValue)
     {
-        if (_newValue == WeaponSheatheCondition.Sheathed)
-        {
-            if (_pSound._weaponStow) _pSound._aSrcGeneral.PlayOneShot(_pSound._weaponStow);
-        }
-        else if (_pVisual._raceModelAnimManager) _pVisual._raceModelAnimManager.PlayWeaponTakeOutSound();
+        if (_newValue == WeaponSheatheCondition.Unsheathed && _pVisual._raceModelAnimManager) _pVisual._raceModelAnimManager.PlayWeaponTakeOutSound();
+        if (_pVisual._playerRaceModel) _pVisual._playerRaceModel._equipDisplay.Apply_WeaponDisplay(_equippedWeapon);
     }
 
     public bool Check_CanCommandSwap() => _equippedWeapon && !_player._pCasting._isCasting;

@@ -375,14 +375,19 @@ public class RaceModelEquipDisplay : MonoBehaviour
         _displayBuffer = 0;
     }
 
-    /// <summary>Shows every slot of the given equipment, hidden slots left bare.</summary>
+    /// <summary>Shows every slot of the given equipment, vanity gear over worn gear, hidden slots left bare.</summary>
     public void Apply_EquipDisplays(PlayerEquipment equip)
     {
         bool[] hidden = _player ? _player._pVisual._hiddenRenders : new bool[4];
-        if (equip._helm && !hidden[0]) Apply_ArmorDisplay(equip._helm); else Remove_HelmDisplay();
-        if (equip._cape && !hidden[1]) Apply_ArmorDisplay(equip._cape); else Remove_CapeDisplay();
-        if (equip._chestpiece && !hidden[2]) Apply_ArmorDisplay(equip._chestpiece); else Remove_ChestPieceDisplay();
-        if (equip._leggings && !hidden[3]) Apply_ArmorDisplay(equip._leggings); else Remove_LeggingsDisplay();
+        EquipSyncStruct v = equip._vanityStruct;
+        ScriptableArmor helm = PlayerEquipment.Locate<ScriptableHelm>(v._helmTag) ?? (ScriptableArmor)equip._helm;
+        ScriptableArmor cape = PlayerEquipment.Locate<ScriptableCape>(v._capeTag) ?? (ScriptableArmor)equip._cape;
+        ScriptableArmor chest = PlayerEquipment.Locate<ScriptableChestpiece>(v._chestTag) ?? (ScriptableArmor)equip._chestpiece;
+        ScriptableArmor legs = PlayerEquipment.Locate<ScriptableLeggings>(v._leggingTag) ?? (ScriptableArmor)equip._leggings;
+        if (helm && !hidden[0]) Apply_ArmorDisplay(helm); else Remove_HelmDisplay();
+        if (cape && !hidden[1]) Apply_ArmorDisplay(cape); else Remove_CapeDisplay();
+        if (chest && !hidden[2]) Apply_ArmorDisplay(chest); else Remove_ChestPieceDisplay();
+        if (legs && !hidden[3]) Apply_ArmorDisplay(legs); else Remove_LeggingsDisplay();
         Apply_WeaponDisplay(equip._weapon);
         Apply_ShieldDisplay(equip._shield);
     }
@@ -498,17 +503,15 @@ public class PlayerModelAnimManager : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void PlayWeaponSwingSound()
     {
-        if (!Validate_PlayerCondition() || !_pCombat._equippedWeapon) return;
-        AudioClip clip = _pCombat._equippedWeapon._uniqueWeaponSwingSfx ? _pCombat._equippedWeapon._uniqueWeaponSwingSfx : _pSound._weaponSwing;
-        if (clip) _pSound._aSrcCombat.PlayOneShot(clip);
+        if (Validate_PlayerCondition() && _pCombat._equippedWeapon && _pCombat._equippedWeapon._uniqueWeaponSwingSfx)
+            _pSound._aSrcCombat.PlayOneShot(_pCombat._equippedWeapon._uniqueWeaponSwingSfx);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void PlayWeaponTakeOutSound()
     {
-        if (!Validate_PlayerCondition() || !_pCombat._equippedWeapon) return;
-        AudioClip clip = _pCombat._equippedWeapon._uniqueWeaponTakeOutSfx ? _pCombat._equippedWeapon._uniqueWeaponTakeOutSfx : _pSound._weaponTakeOut;
-        if (clip) _pSound._aSrcGeneral.PlayOneShot(clip);
+        if (Validate_PlayerCondition() && _pCombat._equippedWeapon && _pCombat._equippedWeapon._uniqueWeaponTakeOutSfx)
+            _pSound._aSrcGeneral.PlayOneShot(_pCombat._equippedWeapon._uniqueWeaponTakeOutSfx);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
