@@ -161,6 +161,8 @@ public static class GameAssets
         Asset<ScriptableMapData>("_mapdata", "mapData_sanctum", m => { m._mapName = "sanctum"; m._subScene = "Assets/Scenes/00_zone_forest/_zone00_sanctum.unity"; });
         Resources.Register("_graphic/_ui/_currencyBagIco", Icon("_currencyBagIco"));
         Register_Skrit();
+        Register_Dialog("_prefab/_entity/_npc/_vanitymirror", "dialogData_vanityMirror", "Vanity Mirror", DialogUIPrompt._selection);
+        Register_Dialog("_prefab/_entity/_worldportal", "dialogData_worldPortal", "World Portal", DialogUIPrompt._teleporter);
         Register_OrcaCivilian();
     }
 
@@ -232,6 +234,11 @@ public static class GameAssets
             };
         });
     }
+
+    /// <summary>A one-dialog data whose dialog opens a window (the mirror, the portal list).</summary>
+    private static void Register_Dialog(string path, string name, string nameTag, DialogUIPrompt prompt)
+        => Asset<ScriptableDialogData>(path, name, d => d._dialogBranches = new[] { new DialogBranch { _dialogIndexTag = nameTag, dialogs = new[]
+            { new Dialog { _dialogKey = nameTag, _dialogInput = "...", _dialogUI = prompt, _dialogSelections = new[] { new DialogSelection { _selectionCaption = "Close", _setDialogIndex = -1 } } } } } });
 
     /// <summary>
     /// The blue sanctum civilian: root children npc, audio and four sound emotes; under npc chest,

@@ -133,7 +133,7 @@ public static class GameHost
         player.Network_playerZoneType = map ? map._zoneType : ZoneType.Field;
     }
 
-    /// <summary>The sanctum scene: its map instance, Skrit and the world portal.</summary>
+    /// <summary>The sanctum scene: its map instance, Skrit, the vanity mirror and the world portal.</summary>
     private static MapInstance Load_Sanctum()
     {
         Scene scene = SceneManager.GetSceneByName(SanctumScene);
@@ -144,6 +144,11 @@ public static class GameHost
         map._mapData = GameManager._current._cachedScriptableMapDatas["sanctum"];
         map._zoneType = ZoneType.Safe;
         GamePrefabs.Npc("_npc_Skrit", Resources.Load<ScriptableDialogData>("_prefab/_entity/_npc/_skrit/dialogdata_skrit"), new Vector3(10f, 0f, 4f));
+        GamePrefabs.Npc("_npc_vanityMirror", Resources.Load<ScriptableDialogData>("_prefab/_entity/_npc/_vanitymirror/dialogdata_vanitymirror"), new Vector3(-6f, 0f, 6f));
+        var portal = new GameObject("_entity_worldPortal").AddComponent<DialogTrigger>();
+        portal.transform.position = new Vector3(0f, 0f, 12f);
+        portal._scriptDialogData = Resources.Load<ScriptableDialogData>("_prefab/_entity/_worldportal/dialogdata_worldportal");
+        portal._worldPortalMapData = map._mapData;
         return map;
     }
 
