@@ -63,6 +63,7 @@ public class CharacterSelectManager : MonoBehaviour
     }
 
     /// <summary>Shows the selected character's looks on a display model.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Init_Display(PlayerRaceModel _setRaceModel)
     {
         PlayerAppearance_Profile profile = ProfileDataManager._current._characterFile._appearanceProfile;

@@ -65,6 +65,7 @@ public class Player : NetworkBehaviour
     private void Update() => Handle_NameTagDisplay();
 
     /// <summary>Shows the name tag while the local player is near.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Handle_NameTagDisplay()
     {
         if (!_nameTagObject || !_mainPlayer) return;
@@ -272,6 +273,7 @@ public class StatusEntity : NetworkBehaviour
     }
 
     /// <summary>A player at no health dies, except in a safe zone, which keeps it at 1.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Handle_PlayerStatus()
     {
         if (_currentHealth > 0 || _isPlayer._isDead) return;
