@@ -13,12 +13,14 @@ public static class GameHost
     private static GameObject _inGameUI;
 
     /// <summary>Registers the game's placeholder assets; runs once, before plugins load (they read them in Awake).</summary>
-    public static void RegisterAssets() => GameAssets.Register();
+    public static void RegisterAssets() => EngineHost.Invoke(GameAssets.Register);
 
     /// <summary>Starts the game: assets, persistent managers, the main menu on character select.</summary>
-    public static void Boot()
+    public static void Boot() => EngineHost.Invoke(Start_Game);
+
+    private static void Start_Game()
     {
-        RegisterAssets();
+        GameAssets.Register();
         var managers = new GameObject("_GameManagers");
         UnityEngine.Object.DontDestroyOnLoad(managers);
         managers.SetActive(false);
@@ -86,6 +88,13 @@ public static class GameHost
     /// <summary>Loads (or makes) the slot's character and spawns it, local and alone, in the sanctum.</summary>
     public static Player EnterGame(int slot = 0)
     {
+        Player player = null;
+        EngineHost.Invoke(() => player = Spawn_LocalPlayer(slot));
+        return player;
+    }
+
+    private static Player Spawn_LocalPlayer(int slot)
+    {
         ProfileDataManager profiles = ProfileDataManager._current;
         profiles.Load_ProfileData(slot);
         if (profiles._characterFile._isEmptySlot)
@@ -111,6 +120,13 @@ public static class GameHost
     /// <summary>Another player joining the lobby; the game leaves solo mode.</summary>
     public static Player SpawnRemotePlayer(string nickname, string steamId)
     {
+        Player player = null;
+        EngineHost.Invoke(() => player = Spawn_RemotePlayer(nickname, steamId));
+        return player;
+    }
+
+    private static Player Spawn_RemotePlayer(string nickname, string steamId)
+    {
         AtlyssNetworkManager._current._soloMode = false;
         Player player = GamePrefabs.Player(nickname, steamId, false, new Vector3(2f, 0f, 2f));
         Enter_Map(player, Player._mainPlayer ? Player._mainPlayer._playerMapInstance : null);
@@ -120,11 +136,11 @@ public static class GameHost
     }
 
     /// <summary>The player types a line into chat and presses Enter.</summary>
-    public static void SendChat(string line)
+    public static void SendChat(string line) => EngineHost.Invoke(() =>
     {
         if (ChatBehaviour._current) ChatBehaviour._current.Send_ChatMessage(line);
         else Debug.LogWarning("[Chat] No player is in game to chat.");
-    }
+    });
 
     private static void Enter_Map(Player player, MapInstance map)
     {
