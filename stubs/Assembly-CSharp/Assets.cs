@@ -15,7 +15,7 @@ public static class GameAssets
     private static string[] Names(string names) => names.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 
     /// <summary>Races in the order of their folders; parts named as the models hold them.</summary>
-    private static readonly RaceLayout[] _layouts =
+    public static readonly RaceLayout[] _layouts =
     {
         new() { _name = "Imp", _folder = "imp", _hairs = Names("imp_hair00 imp_hair01 imp_hair02 imp_hair03 imp_hair04 imp_hair05 imp_hair06 imp_hair07 imp_spikeHair imp_bonbonHair imp_helmHair"),
             _horns = Names("imp_devilHorns imp_satyrHorns imp_stubHorns"), _tails = Names("_empty _impTail_impTail _impTail_sharkTail _impTail_sharkTail02"),

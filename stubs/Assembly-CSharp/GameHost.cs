@@ -55,6 +55,7 @@ public static class GameHost
         managers.AddComponent<ChatBehaviourAssets>()._chatInput = GamePrefabs.Node("_chatInput", m).gameObject.AddComponent<InputField>();
         managers.AddComponent<GameManager>();
         managers.SetActive(true);
+        Build_InGameUI();
         Build_MainMenu().Set_MenuCondition(MainMenuCondition.CharacterSelect);
     }
 
@@ -104,7 +105,7 @@ public static class GameHost
         }
         MainMenuManager._current.Set_MenuCondition(MainMenuCondition.Inactive);
         MapInstance map = Load_Sanctum();
-        Build_InGameUI();
+        _inGameUI.SetActive(true);
         AtlyssNetworkManager._current._soloMode = true;
         NetworkClient.active = NetworkServer.active = true;
         Player player = GamePrefabs.Player(profiles._characterFile._nickName, LocalSteamId, true, Vector3.zero);
@@ -168,10 +169,9 @@ public static class GameHost
         return map;
     }
 
-    /// <summary>The in-game UI: camera rig, inventory cell with preview models, vanity mirror.</summary>
+    /// <summary>The in-game UI, inactive until the game is entered: camera rig, inventory cell with preview models, vanity mirror.</summary>
     private static void Build_InGameUI()
     {
-        if (_inGameUI) return;
         _inGameUI = new GameObject("_GameUI_InGame");
         UnityEngine.Object.DontDestroyOnLoad(_inGameUI);
         _inGameUI.SetActive(false);
@@ -207,7 +207,6 @@ public static class GameHost
         mirror._resetAppearanceButton = GamePrefabs.Button(mirrorUI.transform, "_resetAppearanceButton", "Reset");
         mirror._applyAppearanceButton = GamePrefabs.Button(mirrorUI.transform, "_applyAppearanceButton", "Apply");
         mirror._mirrorModelHolder = GamePrefabs.Node("_mirrorModel", mirrorObject.transform).gameObject;
-        _inGameUI.SetActive(true);
         mirrorObject.SetActive(true);
         cellObject.SetActive(true);
     }

@@ -71,20 +71,8 @@ public class GameWorldManager : MonoBehaviour
     public ClockSetting _clockSetting;
     public int _timeDisplay = 8;
     public WorldTime _worldTime;
-    private float _clockTimer;
 
     private void Awake() => _current = this;
-
-    /// <summary>Advances the clock one hour per interval; day from 6 AM to 8 PM.</summary>
-    private void Update()
-    {
-        if (_dayNightCycleInterval <= 0f || (_clockTimer += Time.deltaTime) < _dayNightCycleInterval) return;
-        _clockTimer = 0f;
-        if (++_timeDisplay == 12) _clockSetting = _clockSetting == ClockSetting._AM ? ClockSetting._PM : ClockSetting._AM;
-        if (_timeDisplay > 12) _timeDisplay = 1;
-        int hour = _timeDisplay % 12 + (_clockSetting == ClockSetting._PM ? 12 : 0);
-        _worldTime = hour >= 6 && hour < 20 ? WorldTime._DAY : WorldTime._NIGHT;
-    }
 }
 
 public class AtlyssNetworkManager : MonoBehaviour
@@ -119,11 +107,6 @@ public class MapInstance : NetworkBehaviour
 
     private void Update()
     {
-        if (_currentWeatherIntervalBuffer > 0f && (_currentWeatherIntervalBuffer -= Time.deltaTime) <= 0f)
-        {
-            _currentWeatherIntervalBuffer = 60f;
-            Network_isWeatherEnabled = UnityEngine.Random.Range(0f, 1f) < _mapVisuals._chanceForWeather;
-        }
         if (Player._mainPlayer && Player._mainPlayer._playerMapInstance == this) Handle_VisualSettings();
     }
 

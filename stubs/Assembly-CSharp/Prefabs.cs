@@ -76,12 +76,13 @@ public static class GamePrefabs
         return Skinned(root, "mesh", 1, BlankMesh(name));
     }
 
-    /// <summary>An inactive race model as its prefab holds it.</summary>
-    public static GameObject RaceModel(RaceLayout l, ScriptablePlayerRace race)
+    /// <summary>An inactive race model as its prefab (or a menu's scene copy under a parent) holds it.</summary>
+    public static GameObject RaceModel(RaceLayout l, ScriptablePlayerRace race, Transform parent = null)
     {
         var root = new GameObject($"_raceModel_{l._name.ToLowerInvariant()}");
         root.SetActive(false);
-        UnityEngine.Object.DontDestroyOnLoad(root);
+        if (parent) root.transform.SetParent(parent, false);
+        else UnityEngine.Object.DontDestroyOnLoad(root);
         Transform t = root.transform;
         var m = root.AddComponent<PlayerRaceModel>();
         var e = root.AddComponent<RaceModelEquipDisplay>();
@@ -286,14 +287,13 @@ public static class GamePrefabs
         c._torsoIcoSprite = GameAssets.Icon("_torsoIco");
     }
 
-    /// <summary>Race models for menus and previews, one per race, inactive, under a holder.</summary>
+    /// <summary>Race models for menus and previews, one per race, inactive, under a holder: scene copies, not prefab clones.</summary>
     public static PlayerRaceModel[] DisplayModels(Transform holder)
-        => Array.ConvertAll(GameAssets._races, r =>
-        {
-            GameObject model = UnityEngine.Object.Instantiate(r._raceModel, holder);
-            model.name = r._raceModel.name;
-            return model.GetComponent<PlayerRaceModel>();
-        });
+    {
+        var models = new PlayerRaceModel[GameAssets._races.Length];
+        for (int i = 0; i < models.Length; i++) models[i] = RaceModel(GameAssets._layouts[i], GameAssets._races[i], holder).GetComponent<PlayerRaceModel>();
+        return models;
+    }
 
     public static AudioMixer Mixer()
     {

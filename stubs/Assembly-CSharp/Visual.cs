@@ -196,8 +196,22 @@ public class PlayerRaceModel : MonoBehaviour
     public int SetTailIndex { get => _setTailIndex; set { _setTailIndex = value; Apply_PartDisplays(); } }
     public int SetHairIndex { get => _setHairIndex; set { _setHairIndex = value; Apply_PartDisplays(); } }
 
+    /// <summary>Caches the part displays the containers hold, one per child, in child order.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void Awake() { }
+    public void Awake()
+    {
+        _cachedTails = Part_Renderers<SkinnedMeshRenderer>(_tailDisplayContainer);
+        _cachedEarDisplays = Part_Renderers<SkinnedMeshRenderer>(_earDisplayContainer);
+        if (_cachedSkinnedMiscDisplays.Length > 0) _cachedSkinnedMiscDisplays = Part_Renderers<SkinnedMeshRenderer>(_miscDisplayContainer);
+        else _cachedMiscDisplays = Part_Renderers<MeshRenderer>(_miscDisplayContainer);
+    }
+
+    private static T[] Part_Renderers<T>(Transform container) where T : Renderer
+    {
+        var renderers = new T[container.childCount];
+        for (int i = 0; i < renderers.Length; i++) renderers[i] = container.GetChild(i).GetComponentInChildren<T>(true);
+        return renderers;
+    }
 
     private void Update()
     {
