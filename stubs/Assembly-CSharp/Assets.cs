@@ -1,5 +1,4 @@
-// Stand-in for the game's built-in assets (Assembly-CSharp Resources): blank placeholders registered
-// at the paths and under the names the game's Resources hold them. No game art or data.
+// Stand-in for the game's built-in assets (Assembly-CSharp): blank placeholders registered at the game's Resources paths.
 using System;
 using System.Collections.Generic;
 using System.Linq;

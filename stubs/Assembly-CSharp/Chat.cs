@@ -1,5 +1,4 @@
-// Stand-in for the game's chat (Assembly-CSharp): ChatBehaviour prints chat lines ("[Chat] ...")
-// and game logic messages ("[GameLogic] ...") to the console and keeps them in a list.
+// Stand-in for the game's chat (Assembly-CSharp): prints and keeps chat lines and game logic messages.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

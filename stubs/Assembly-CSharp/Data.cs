@@ -1,5 +1,4 @@
-// Stand-in for the game's plain data classes and structs (Assembly-CSharp): items, appearance,
-// character files, stats, dialogs and shop tables.
+// Stand-in for the game's plain data classes (Assembly-CSharp): items, looks, character files, stats, dialogs, shop tables.
 using System;
 using UnityEngine;
 

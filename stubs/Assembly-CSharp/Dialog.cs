@@ -1,5 +1,4 @@
-// Stand-in for the game's NPC dialogs and shops (Assembly-CSharp): dialog triggers, the dialog
-// window with its selection buttons, NPCs, and the shopkeep window with its listings.
+// Stand-in for the game's NPC dialogs and shops (Assembly-CSharp): triggers, the dialog window, NPCs and the shop window.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
-// Stand-in for DynamicBone (the spring-bone component the game's models use): a chain of particles
-// from a root bone that spring back to their rest pose with the particle's settings.
+// Stand-in for DynamicBone: spring bones whose particles pull back to rest with their own settings.
 using System.Collections.Generic;
 using UnityEngine;
 

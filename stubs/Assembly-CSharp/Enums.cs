@@ -1,5 +1,4 @@
-// Stand-in for the game's enums (Assembly-CSharp). Where the plugin names one game member under two
-// spellings, both spellings share one value.
+// Stand-in for the game's enums (Assembly-CSharp); two spellings of one game member share one value.
 public enum GameCondition { LOBBY, IN_GAME }
 public enum MainMenuCondition
 {

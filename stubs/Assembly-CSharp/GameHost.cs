@@ -1,5 +1,4 @@
-// Stand-in for the game's start-up and scenes (Assembly-CSharp), driven by the host: the game's
-// assets, persistent managers, main menu and the sanctum with the local and other players.
+// Stand-in for the game's start-up and scenes (Assembly-CSharp), driven by the host program.
 using System;
 using Mirror;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for the game's items in play (Assembly-CSharp): the player's inventory, equipment,
-// professions and quests, and items lying in the world. Messages name items as players see them.
+// Stand-in for the game's items in play (Assembly-CSharp): inventory, equipment, professions, quests, dropped items.
 using System;
 using System.Collections;
 using System.Collections.Generic;

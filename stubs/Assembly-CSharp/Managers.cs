@@ -1,5 +1,4 @@
-// Stand-in for the game's managers (Assembly-CSharp): game data caches, world, network mode,
-// maps, settings, loading screen, input, prompts, camera and character profiles.
+// Stand-in for the game's managers (Assembly-CSharp): caches, world, maps, settings, input, prompts, camera, profiles.
 using System;
 using System.Collections.Generic;
 using System.IO;

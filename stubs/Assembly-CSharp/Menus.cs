@@ -1,5 +1,4 @@
-// Stand-in for the game's menus (Assembly-CSharp): the main menu with character select and the
-// character creator, and the in-game vanity mirror.
+// Stand-in for the game's menus (Assembly-CSharp): main menu, character select and creator, vanity mirror.
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for the game's player and its parts (Assembly-CSharp): Player, movement, sound, combat,
-// casting, stats, pvp, interaction, status and combat colliders. One machine is host and client.
+// Stand-in for the game's player and its parts (Assembly-CSharp); one machine is host and client.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

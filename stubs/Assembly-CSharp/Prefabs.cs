@@ -1,6 +1,4 @@
-// Stand-in for the game's prefabs and scene layouts (Assembly-CSharp): blank race models, the
-// player, NPCs and the menu and in-game UI, built with the parts, children and names the game's
-// objects have. Nothing is drawn; meshes and textures are blank.
+// Stand-in for the game's prefabs and scene layouts (Assembly-CSharp): blank models, player, NPCs and UI as the game holds them.
 using System;
 using System.Collections.Generic;
 using Mirror;

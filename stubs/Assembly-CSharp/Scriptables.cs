@@ -1,5 +1,4 @@
-// Stand-in for the game's ScriptableObject assets (Assembly-CSharp): items and their subclasses,
-// races, armour renders, weapon types, conditions, dialogs, shops, maps and stat tables.
+// Stand-in for the game's ScriptableObject assets (Assembly-CSharp): items, races, renders, conditions, dialogs, shops.
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for the game's item UI (Assembly-CSharp): inventory listings and the item prompt,
-// tooltips, equip slots, quest tracking and the enchanter. Texts are kept as the shown strings.
+// Stand-in for the game's item UI (Assembly-CSharp): listings, item prompt, tooltips, slots, quest tracker, enchanter.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

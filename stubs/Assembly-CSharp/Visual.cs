@@ -1,5 +1,4 @@
-// Stand-in for the game's character display (Assembly-CSharp): PlayerVisual, the race model with
-// its parts and expressions, the equipment display on it and the model's animation sounds.
+// Stand-in for the game's character display (Assembly-CSharp): PlayerVisual, race models, equipment display, model sounds.
 using System;
 using System.Runtime.CompilerServices;
 using Mirror;
