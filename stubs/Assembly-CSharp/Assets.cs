@@ -1,5 +1,4 @@
-// Stand-in for the game's built-in assets (Assembly-CSharp Resources): blank placeholders registered
-// at the paths and under the names the game's Resources hold them. No game art or data.
+// Stand-in for the game's built-in assets (Assembly-CSharp): blank placeholders registered at the game's Resources paths.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +14,7 @@ public static class GameAssets
     private static string[] Names(string names) => names.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 
     /// <summary>Races in the order of their folders; parts named as the models hold them.</summary>
-    private static readonly RaceLayout[] _layouts =
+    public static readonly RaceLayout[] _layouts =
     {
         new() { _name = "Imp", _folder = "imp", _hairs = Names("imp_hair00 imp_hair01 imp_hair02 imp_hair03 imp_hair04 imp_hair05 imp_hair06 imp_hair07 imp_spikeHair imp_bonbonHair imp_helmHair"),
             _horns = Names("imp_devilHorns imp_satyrHorns imp_stubHorns"), _tails = Names("_empty _impTail_impTail _impTail_sharkTail _impTail_sharkTail02"),
@@ -161,6 +160,8 @@ public static class GameAssets
         Asset<ScriptableMapData>("_mapdata", "mapData_sanctum", m => { m._mapName = "sanctum"; m._subScene = "Assets/Scenes/00_zone_forest/_zone00_sanctum.unity"; });
         Resources.Register("_graphic/_ui/_currencyBagIco", Icon("_currencyBagIco"));
         Register_Skrit();
+        Register_Dialog("_prefab/_entity/_npc/_vanitymirror", "dialogData_vanityMirror", "Vanity Mirror", DialogUIPrompt._selection);
+        Register_Dialog("_prefab/_entity/_worldportal", "dialogData_worldPortal", "World Portal", DialogUIPrompt._teleporter);
         Register_OrcaCivilian();
     }
 
@@ -232,6 +233,11 @@ public static class GameAssets
             };
         });
     }
+
+    /// <summary>A one-dialog data whose dialog opens a window (the mirror, the portal list).</summary>
+    private static void Register_Dialog(string path, string name, string nameTag, DialogUIPrompt prompt)
+        => Asset<ScriptableDialogData>(path, name, d => d._dialogBranches = new[] { new DialogBranch { _dialogIndexTag = nameTag, dialogs = new[]
+            { new Dialog { _dialogKey = nameTag, _dialogInput = "...", _dialogUI = prompt, _dialogSelections = new[] { new DialogSelection { _selectionCaption = "Close", _setDialogIndex = -1 } } } } } });
 
     /// <summary>
     /// The blue sanctum civilian: root children npc, audio and four sound emotes; under npc chest,

@@ -1,5 +1,4 @@
-// Stand-in for the game's chat (Assembly-CSharp): ChatBehaviour prints chat lines ("[Chat] ...")
-// and game logic messages ("[GameLogic] ...") to the console and keeps them in a list.
+// Stand-in for the game's chat (Assembly-CSharp): prints and keeps chat lines and game logic messages.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -18,7 +17,7 @@ public class ChatBehaviourAssets : MonoBehaviour
 
 public class ChatBehaviour : NetworkBehaviour
 {
-    public enum ChatChannel { GLOBAL, ZONE, PARTY }
+    public enum ChatChannel { GLOBAL }
 
     public static ChatBehaviour _current;
     /// <summary>Every chat line and game logic message shown, oldest first.</summary>

@@ -1,5 +1,4 @@
-// Stand-in for the game's plain data classes and structs (Assembly-CSharp): items, appearance,
-// character files, stats, dialogs and shop tables.
+// Stand-in for the game's plain data classes (Assembly-CSharp): items, looks, character files, stats, dialogs, shop tables.
 using System;
 using UnityEngine;
 
@@ -9,8 +8,6 @@ public class ItemData
     public string _itemName = "";
     public int _quantity = 1;
     public int _maxQuantity = 1;
-    public int _slotNumber;
-    public bool _isEquipped;
 }
 
 [Serializable]
@@ -59,8 +56,6 @@ public class CharacterFile
     public string _nickName = "";
     public PlayerAppearance_Profile _appearanceProfile = new();
     public ItemVanityStruct _vanityStruct;
-    public ItemData[] _equippedItems = Array.Empty<ItemData>();
-    public ItemData[] _inventoryItems = Array.Empty<ItemData>();
 }
 
 [Serializable]
@@ -104,8 +99,8 @@ public class ItemCost
     public int _setQuantity;
 }
 
-[Serializable] public class SkillBonus { public ScriptableSkill _scriptSkill; public int _bonus; }
-[Serializable] public class WeaponTypeBonus { public ScriptableWeaponType _scriptWeaponType; public int _bonus; }
+[Serializable] public class SkillBonus { }
+[Serializable] public class WeaponTypeBonus { }
 
 [Serializable]
 public class SkinTextureGroup

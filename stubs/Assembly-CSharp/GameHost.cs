@@ -1,5 +1,4 @@
-// Stand-in for the game's start-up and scenes (Assembly-CSharp), driven by the host: the game's
-// assets, persistent managers, main menu and the sanctum with the local and other players.
+// Stand-in for the game's start-up and scenes (Assembly-CSharp), driven by the host program.
 using System;
 using Mirror;
 using UnityEngine;
@@ -13,12 +12,14 @@ public static class GameHost
     private static GameObject _inGameUI;
 
     /// <summary>Registers the game's placeholder assets; runs once, before plugins load (they read them in Awake).</summary>
-    public static void RegisterAssets() => GameAssets.Register();
+    public static void RegisterAssets() => EngineHost.Invoke(GameAssets.Register);
 
     /// <summary>Starts the game: assets, persistent managers, the main menu on character select.</summary>
-    public static void Boot()
+    public static void Boot() => EngineHost.Invoke(Start_Game);
+
+    private static void Start_Game()
     {
-        RegisterAssets();
+        GameAssets.Register();
         var managers = new GameObject("_GameManagers");
         UnityEngine.Object.DontDestroyOnLoad(managers);
         managers.SetActive(false);
@@ -53,6 +54,7 @@ public static class GameHost
         managers.AddComponent<ChatBehaviourAssets>()._chatInput = GamePrefabs.Node("_chatInput", m).gameObject.AddComponent<InputField>();
         managers.AddComponent<GameManager>();
         managers.SetActive(true);
+        Build_InGameUI();
         Build_MainMenu().Set_MenuCondition(MainMenuCondition.CharacterSelect);
     }
 
@@ -86,6 +88,13 @@ public static class GameHost
     /// <summary>Loads (or makes) the slot's character and spawns it, local and alone, in the sanctum.</summary>
     public static Player EnterGame(int slot = 0)
     {
+        Player player = null;
+        EngineHost.Invoke(() => player = Spawn_LocalPlayer(slot));
+        return player;
+    }
+
+    private static Player Spawn_LocalPlayer(int slot)
+    {
         ProfileDataManager profiles = ProfileDataManager._current;
         profiles.Load_ProfileData(slot);
         if (profiles._characterFile._isEmptySlot)
@@ -95,7 +104,7 @@ public static class GameHost
         }
         MainMenuManager._current.Set_MenuCondition(MainMenuCondition.Inactive);
         MapInstance map = Load_Sanctum();
-        Build_InGameUI();
+        _inGameUI.SetActive(true);
         AtlyssNetworkManager._current._soloMode = true;
         NetworkClient.active = NetworkServer.active = true;
         Player player = GamePrefabs.Player(profiles._characterFile._nickName, LocalSteamId, true, Vector3.zero);
@@ -111,6 +120,13 @@ public static class GameHost
     /// <summary>Another player joining the lobby; the game leaves solo mode.</summary>
     public static Player SpawnRemotePlayer(string nickname, string steamId)
     {
+        Player player = null;
+        EngineHost.Invoke(() => player = Spawn_RemotePlayer(nickname, steamId));
+        return player;
+    }
+
+    private static Player Spawn_RemotePlayer(string nickname, string steamId)
+    {
         AtlyssNetworkManager._current._soloMode = false;
         Player player = GamePrefabs.Player(nickname, steamId, false, new Vector3(2f, 0f, 2f));
         Enter_Map(player, Player._mainPlayer ? Player._mainPlayer._playerMapInstance : null);
@@ -120,11 +136,11 @@ public static class GameHost
     }
 
     /// <summary>The player types a line into chat and presses Enter.</summary>
-    public static void SendChat(string line)
+    public static void SendChat(string line) => EngineHost.Invoke(() =>
     {
         if (ChatBehaviour._current) ChatBehaviour._current.Send_ChatMessage(line);
         else Debug.LogWarning("[Chat] No player is in game to chat.");
-    }
+    });
 
     private static void Enter_Map(Player player, MapInstance map)
     {
@@ -133,7 +149,7 @@ public static class GameHost
         player.Network_playerZoneType = map ? map._zoneType : ZoneType.Field;
     }
 
-    /// <summary>The sanctum scene: its map instance, Skrit and the world portal.</summary>
+    /// <summary>The sanctum scene: its map instance, Skrit, the vanity mirror and the world portal.</summary>
     private static MapInstance Load_Sanctum()
     {
         Scene scene = SceneManager.GetSceneByName(SanctumScene);
@@ -144,13 +160,17 @@ public static class GameHost
         map._mapData = GameManager._current._cachedScriptableMapDatas["sanctum"];
         map._zoneType = ZoneType.Safe;
         GamePrefabs.Npc("_npc_Skrit", Resources.Load<ScriptableDialogData>("_prefab/_entity/_npc/_skrit/dialogdata_skrit"), new Vector3(10f, 0f, 4f));
+        GamePrefabs.Npc("_npc_vanityMirror", Resources.Load<ScriptableDialogData>("_prefab/_entity/_npc/_vanitymirror/dialogdata_vanitymirror"), new Vector3(-6f, 0f, 6f));
+        var portal = new GameObject("_entity_worldPortal").AddComponent<DialogTrigger>();
+        portal.transform.position = new Vector3(0f, 0f, 12f);
+        portal._scriptDialogData = Resources.Load<ScriptableDialogData>("_prefab/_entity/_worldportal/dialogdata_worldportal");
+        portal._worldPortalMapData = map._mapData;
         return map;
     }
 
-    /// <summary>The in-game UI: camera rig, inventory cell with preview models, vanity mirror.</summary>
+    /// <summary>The in-game UI, inactive until the game is entered: camera rig, inventory cell with preview models, vanity mirror.</summary>
     private static void Build_InGameUI()
     {
-        if (_inGameUI) return;
         _inGameUI = new GameObject("_GameUI_InGame");
         UnityEngine.Object.DontDestroyOnLoad(_inGameUI);
         _inGameUI.SetActive(false);
@@ -186,7 +206,6 @@ public static class GameHost
         mirror._resetAppearanceButton = GamePrefabs.Button(mirrorUI.transform, "_resetAppearanceButton", "Reset");
         mirror._applyAppearanceButton = GamePrefabs.Button(mirrorUI.transform, "_applyAppearanceButton", "Apply");
         mirror._mirrorModelHolder = GamePrefabs.Node("_mirrorModel", mirrorObject.transform).gameObject;
-        _inGameUI.SetActive(true);
         mirrorObject.SetActive(true);
         cellObject.SetActive(true);
     }

@@ -1,5 +1,4 @@
-// Stand-in for the game's menus (Assembly-CSharp): the main menu with character select and the
-// character creator, and the in-game vanity mirror.
+// Stand-in for the game's menus (Assembly-CSharp): main menu, character select and creator, vanity mirror.
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -63,6 +62,7 @@ public class CharacterSelectManager : MonoBehaviour
     }
 
     /// <summary>Shows the selected character's looks on a display model.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Init_Display(PlayerRaceModel _setRaceModel)
     {
         PlayerAppearance_Profile profile = ProfileDataManager._current._characterFile._appearanceProfile;

@@ -1,5 +1,4 @@
-// Stand-in for the game's player and its parts (Assembly-CSharp): Player, movement, sound, combat,
-// casting, stats, pvp, interaction, status and combat colliders. One machine is host and client.
+// Stand-in for the game's player and its parts (Assembly-CSharp); one machine is host and client.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -65,6 +64,7 @@ public class Player : NetworkBehaviour
     private void Update() => Handle_NameTagDisplay();
 
     /// <summary>Shows the name tag while the local player is near.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Handle_NameTagDisplay()
     {
         if (!_nameTagObject || !_mainPlayer) return;
@@ -155,7 +155,7 @@ public class PlayerSound : NetworkBehaviour
 {
     public float _voicePitch = 1f;
     public AudioSource _aSrcCombat, _aSrcGeneral;
-    public AudioClip _portalInteract, _weaponSwing, _weaponTakeOut, _weaponStow;
+    public AudioClip _portalInteract;
 }
 
 public class PlayerCombat : NetworkBehaviour
@@ -186,15 +186,12 @@ public class PlayerCombat : NetworkBehaviour
         }
     }
 
-    /// <summary>Hook of the sheathe state: plays the stow or draw sound and shows the weapon.</summary>
+    /// <summary>Hook of the sheathe state: the draw sound, and the weapon shown in hand or stowed.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnWeaponSheatheChange(WeaponSheatheCondition _oldValue, WeaponSheatheCondition _newValue)
     {
-        if (_newValue == WeaponSheatheCondition.Sheathed)
-        {
-            if (_pSound._weaponStow) _pSound._aSrcGeneral.PlayOneShot(_pSound._weaponStow);
-        }
-        else if (_pVisual._raceModelAnimManager) _pVisual._raceModelAnimManager.PlayWeaponTakeOutSound();
+        if (_newValue == WeaponSheatheCondition.Unsheathed && _pVisual._raceModelAnimManager) _pVisual._raceModelAnimManager.PlayWeaponTakeOutSound();
+        if (_pVisual._playerRaceModel) _pVisual._playerRaceModel._equipDisplay.Apply_WeaponDisplay(_equippedWeapon);
     }
 
     public bool Check_CanCommandSwap() => _equippedWeapon && !_player._pCasting._isCasting;
@@ -275,6 +272,7 @@ public class StatusEntity : NetworkBehaviour
     }
 
     /// <summary>A player at no health dies, except in a safe zone, which keeps it at 1.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Handle_PlayerStatus()
     {
         if (_currentHealth > 0 || _isPlayer._isDead) return;
