@@ -1122,6 +1122,26 @@ public partial class HB
 		return _self._stopwatch.Elapsed;
 	}
 
+	#region [[~~Debug Weener 5000~~]]
+	[DebuggerNonUserCode]
+	private static void DumpAllScriptables()
+	{
+		 DataExtractor.DumpAllScriptables();
+	}
+	[DebuggerNonUserCode]
+	private static string MaximumStats()
+	{
+		return DataExtractor.MaximumStats();
+	}
+
+	[DebuggerNonUserCode]
+	private static String WeaponDamageCurve()
+	{
+		return DataExtractor.CurveProbe(GameManager._current._statLogics._logicCurveTable._weaponDamageCurve, 65);
+	}
+
+	#endregion [[~~Debug Weener 5000~~]]
+
 	/// <summary>
 	/// The controller is disabled around the move, because an enabled CharacterController can
 	/// override a direct position change. The player is lifted one unit and turned to face world

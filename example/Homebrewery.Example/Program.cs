@@ -55,7 +55,7 @@ public static class GameLauncher
         Chainloader.Initialize(root);
         EngineHost.Invoke(GameHost.RegisterAssets);
         Chainloader.Start();
-        EngineHost.RunFrame();
+        Frames(60);
         EngineHost.Invoke(GameHost.Boot);
         Frames(60);
         EngineHost.Invoke(() => GameHost.EnterGame());
