@@ -20,6 +20,7 @@ public sealed class GameFixture : ILogListener
     public GameFixture()
     {
         if (Directory.Exists(Root)) Directory.Delete(Root, true);
+        TestPacks.WriteAll(Root);
         BepInEx.Logging.Logger.Listeners.Add(this);
         GameLauncher.Start(Root);
     }
