@@ -84,7 +84,7 @@ namespace Homebrewery.Patches
                 Component.Shop.TabChange(ShopTab.GEAR);
             }
             // Name
-            _dM._scriptableDialog._scriptableShopkeep._shopName = Component.Shop._current.ModShopNow.Name;
+            _dM._scriptableDialog._scriptableShopkeep._shopName = Component.Shop._current.ModShopNow.ShopName;
             // Flags
             _dM._canSkipPress = false;
             // Text

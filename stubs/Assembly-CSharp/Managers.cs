@@ -273,8 +273,14 @@ public class CameraCollision : MonoBehaviour
         transform.localPosition = dollyDir * _distance;
     }
 
-    /// <summary>Whether ground lies between the player and the camera; the world here has none.</summary>
-    public bool Handle_DetectGroundLayer() => false;
+    /// <summary>Whether ground lies between the rig and the wanted camera spot; the ground is the floor plane y = 0.</summary>
+    public bool Handle_DetectGroundLayer()
+    {
+        Vector3 from = transform.parent.position, to = transform.parent.TransformPoint(dollyDir * _maxDistance);
+        if (from.y <= 0f || to.y >= 0f) return false;
+        _hit.distance = Vector3.Distance(from, to) * from.y / (from.y - to.y);
+        return true;
+    }
 }
 
 /// <summary>Loads, saves and deletes the character profiles of the save slots.</summary>

@@ -1171,9 +1171,6 @@ internal sealed class CharDisplayManager : MonoBehaviour
             _playerRaceModel._heightWeight = _equipDisplay._player._pVisual._playerAppearanceStruct._heightWeight;
             _playerRaceModel._widthWeight = _equipDisplay._player._pVisual._playerAppearanceStruct._widthWeight;
         }
-        // Depth is reset to width every frame before clamping, so any stored depth value is
-        // replaced each time.
-        _saveFile._depth = _playerRaceModel._widthWeight;
         if (MainConfig._current._clampPlayerProportions.Value)
         {
             // Without the range override, the race's own slider ranges apply, and depth borrows
