@@ -329,4 +329,152 @@ public sealed class ComponentTests(GameFixture game)
             rig._mainCamera.farClipPlane = rig._UICamera.farClipPlane = far;
         }
     });
+    // CondEffectManager and Cond
+
+    private static CondEffectManager Effects => Me.GetComponent<CondEffectManager>();
+
+    /// <summary>Runs an effects test, then ends every effect and puts the player's looks, health, pose and zone back.</summary>
+    private static void WithEffects(Action test)
+    {
+        PlayerAppearanceStruct looks = Me._pVisual._playerAppearanceStruct;
+        float depth = Display.GetDepth();
+        Vector3 at = Me.transform.position;
+        try
+        {
+            test();
+        }
+        finally
+        {
+            Me.Network_playerZoneType = ZoneType.Safe;
+            Run(Effects.RemoveEvery);
+            Run(() => Me._pVisual.Cmd_SendNew_PlayerAppearanceStruct(looks));
+            Display.GetDepth() = depth;
+            Me._statusEntity._conditions.Clear();
+            Me._statusEntity._currentHealth = 100;
+            (Me._isDead, Me._pMove._velocity, Me.transform.position, Me.transform.rotation) = (false, Vector3.zero, at, Quaternion.identity);
+            ErrorPromptTextManager.current._errorPromptText = "";
+            Frames(2);
+        }
+    }
+
+    [Fact]
+    public void TimedEffectsTickUntilTheyEndAndAllEndOnDeath() => WithEffects(() =>
+    {
+        float speed = Me._pMove._movSpeed;
+        Assert.Contains("Applying Speed for 1s at 1 power!", game.Type("/hb fx speed 1 1"));
+        Assert.Equal(2f * speed, Me._pMove._movSpeed);
+        game.Type("/hb fx spin 1 60");
+        Frames(60);
+        Assert.Equal(speed, Me._pMove._movSpeed);
+        float turned = Me.transform.rotation.eulerAngles.y;
+        Near(60f, turned, 3f);
+        Frames(10);
+        Assert.Equal(turned, Me.transform.rotation.eulerAngles.y);
+
+        game.Type("/hb fx speed 30 1");
+        Run(Me.Player_OnDeath);
+        Assert.Equal(speed, Me._pMove._movSpeed);
+    });
+
+    [Fact]
+    public void TheEffectsListHoldsTwentyAtMost() => WithEffects(() =>
+    {
+        for (int i = 0; i < 20; i++) game.Type("/hb fx hunger 30");
+        float speed = Me._pMove._movSpeed;
+        game.Type("/hb fx speed 30 1");
+        Assert.Equal("Condition Effects list is full!", Prompt);
+        Assert.Equal(speed, Me._pMove._movSpeed);
+    });
+
+    [Fact]
+    public void SafeZoneOnlyEffectsNeedASafeZoneAndEndOnLeavingIt() => WithEffects(() =>
+    {
+        float speed = Me._pMove._movSpeed;
+        Me.Network_playerZoneType = ZoneType.Field;
+        game.Type("/hb fx speed 30 1");
+        Assert.Equal("Condition is for Safe Zones Only!", Prompt);
+        Assert.Equal(speed, Me._pMove._movSpeed);
+
+        Me.Network_playerZoneType = ZoneType.Safe;
+        game.Type("/hb fx speed 30 1");
+        Assert.Equal(2f * speed, Me._pMove._movSpeed);
+        Me.Network_playerZoneType = ZoneType.Field;
+        Frames();
+        Assert.Equal(speed, Me._pMove._movSpeed);
+    });
+
+    [Fact]
+    public void EffectGroupsChangeThePlayerAsTheirNamesSay() => WithEffects(() =>
+    {
+        PlayerMove move = Me._pMove;
+        StatusEntity status = Me._statusEntity;
+        PlayerRaceModel model = Model;
+        bool Has(ScriptableStatusCondition condition) => status._conditions.Any(c => c.condition == condition);
+        void Fx(string effect, Func<bool> changed) => Assert.True(changed(), effect + " did not change the player");
+
+        Fx("damage", () => game.Type("/hb fx damage 0 3") != null && status._currentHealth == 97);
+        Fx("gash", () => game.Type("/hb fx gash") != null && Has(Cond._bleed));
+        Fx("cold", () => game.Type("/hb fx cold") != null && Has(Cond._cold));
+        Fx("spicy", () => game.Type("/hb fx spicy") != null && Has(Cond._burn));
+        Fx("poison", () => game.Type("/hb fx poison") != null && Has(Cond._poison));
+        Fx("gravity", () => game.Type("/hb fx gravity 5 3") != null && move.gravityScale == 3f * move.defaultGravScale);
+        Fx("jump", () => game.Type("/hb fx jump 5 2") != null && move._jumpForce == 2f * move._standardJumpForce);
+        Fx("knockback", () => game.Type("/hb fx knockback 0 50") != null && move._velocity.y > 0f);
+        Fx("fallforwards", () => game.Type("/hb fx fallforwards") != null && Me.transform.rotation.eulerAngles.x > 80f);
+        Fx("dance", () => game.Type("/hb fx dance").Contains("[Chat] " + Me._nickname + ": /dance"));
+        Fx("drunk", () => game.Type("/hb fx drunk 5 20") != null && Effects._drunkness == 20f);
+        Fx("sober", () => game.Type("/hb fx sober") != null && Effects._drunkness == 0f);
+        float roll = Me.transform.rotation.eulerAngles.z;
+        Fx("roll", () => game.Type("/hb fx roll 5 90") != null && Me.transform.rotation.eulerAngles.z != roll);
+        Fx("hunger", () => game.Type("/hb fx hunger 5") != null && Effects._hunger);
+        Fx("belly", () => game.Type("/hb fx belly 5 1") != null && model._bellyWeight >= 5f);
+        Fx("height", () => game.Type("/hb fx height 5 100") != null && model._armatureTransform.localScale.y > 1.2f);
+        Fx("depth", () => game.Type("/hb fx depth 5 100") != null && model._armatureTransform.localScale.z > model._armatureTransform.localScale.x);
+        Me._pInventory.Add_Item(new ItemData { _itemName = "Leather Top", _quantity = 1 }, false);
+        Run(() => Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = "Leather Top", _quantity = 1 }));
+        Frames(2);
+        try
+        {
+            Fx("boobson", () => game.Type("/hb fx boobson") != null && model._displayBoobs);
+            Fx("chestbinded", () => game.Type("/hb fx chestbinded") != null && !model._displayBoobs);
+        }
+        finally
+        {
+            Run(() => Me._pEquipment.Init_UnEquipItem(new ItemData { _itemName = "Leather Top", _quantity = 1 }));
+            Me._pInventory.Remove_Item("Leather Top", 1);
+        }
+        Fx("rainbowhair", () => game.Type("/hb fx rainbowhair") != null && model._setHairColorProfile._hue >= 9f);
+        Fx("hairwash", () => game.Type("/hb fx hairwash") != null && model._setHairColorProfile._hue == Me._pVisual._playerAppearanceStruct._hairStyleHue);
+        Fx("invisible", () => game.Type("/hb fx invisible 5") != null && !Me._pVisual._raceModelRenderMod.activeSelf);
+        Fx("eyesup", () => game.Type("/hb fx eyesup 5") != null && model._currentEyeCondition == EyeCondition.Up);
+        Fx("mouthopen", () => game.Type("/hb fx mouthopen 5") != null && model._currentMouthCondition == MouthCondition.Open);
+        Fx("clear", () => game.Type("/hb fx clear") != null && move.gravityScale == move.defaultGravScale && !Effects._hunger && Me._pVisual._raceModelRenderMod.activeSelf);
+    });
+
+    [Fact]
+    public void BodyShapeEffectsStopAtTheLimitsAndAreSavedWhenSoSet() => WithEffects(() =>
+    {
+        PlayerAppearance_Profile profile = ProfileDataManager._current._characterFile._appearanceProfile;
+        float belly = profile._bellyWeight, max = ConfigManager._yourLimitsBinds[Display._race][CondType.Belly][MinMax.Max].Value;
+        try
+        {
+            game.Type("/hb fx belly 0.5 100");
+            Frames(30);
+            Assert.Equal(max, Model._bellyWeight);
+            Assert.Equal(belly, profile._bellyWeight);
+
+            using (Set(Cfg._resizeEffectsGetSaved, true))
+            {
+                game.Type("/hb fx belly 0.5 -100");
+                Frames(30);
+                Assert.Equal(max - 100f * 3, Model._bellyWeight);
+                Assert.Equal(Model._bellyWeight, profile._bellyWeight);
+            }
+        }
+        finally
+        {
+            profile._bellyWeight = belly;
+            Run(ProfileDataManager._current.Save_ProfileData);
+        }
+    });
 }
