@@ -477,4 +477,219 @@ public sealed class ComponentTests(GameFixture game)
             Run(ProfileDataManager._current.Save_ProfileData);
         }
     });
+    // CharDisplayManager, JigglerPlayer and TailWagger
+
+    [Fact]
+    public void ThePlayersScaleFollowsItsLooksWithinTheLimitsAndSizesItsShadowAndSpeechBubble()
+    {
+        PlayerAppearanceStruct looks = Me._pVisual._playerAppearanceStruct;
+        Transform armature = Model._armatureTransform, shadow = Me._pVisual._shadowProjectionObject.transform, bubble = Me._chatBehaviour._chatBubbleObject.transform;
+        try
+        {
+            Me._pVisual._playerAppearanceStruct._heightWeight = 2f;
+            Frames();
+            Assert.Equal(2f, armature.localScale.y);
+            Assert.Equal(armature.localScale, shadow.localScale);
+            Near(6.2f * 1.75f, bubble.localPosition.y);
+            using (Set(Cfg._shadowScaleMult, 0.5f))
+            {
+                Frames();
+                Assert.Equal(1f, shadow.localScale.y);
+            }
+            using (Set(Cfg._overrideShadowScale, false))
+            {
+                Frames();
+                Assert.Equal(Vector3.one, shadow.localScale);
+            }
+
+            Me._pVisual._playerAppearanceStruct._heightWeight = 100f;
+            using (Set(Cfg._clampPlayerProportions, true))
+            {
+                using (Set(Cfg._sliderRangeOverride, true))
+                {
+                    Frames();
+                    Assert.Equal(ConfigManager._yourLimitsBinds[Display._race][CondType.Height][MinMax.Max].Value, armature.localScale.y);
+                }
+                Frames();
+                Assert.Equal(Model._scriptablePlayerRace._raceDisplayParams._heightRange.y, armature.localScale.y);
+            }
+        }
+        finally
+        {
+            Me._pVisual._playerAppearanceStruct = looks;
+            Frames();
+        }
+    }
+
+    [Fact]
+    public void JiggleSettingsReachTheModelsBonesAndTheTailRootIsSetEachFrame()
+    {
+        DynamicBone.Particle boob = Model._boobDynamicBones[0].m_Particles[1];
+        JigglerCfg.TryGetEntry(Jiggle.Boob, BoneProp.Stiffness, out ConfigEntry<float> stiffness);
+        float own = boob.m_Stiffness, configured = stiffness.Value;
+        try
+        {
+            Assert.Contains("Custom Jiggle is now on!", game.Type("/hb jiggle"));
+            Assert.Equal(configured, boob.m_Stiffness);
+            game.Type("/hb jiggle boob stiffness 0.9");
+            Assert.Equal(0.9f, boob.m_Stiffness);
+            game.Type("/hb jiggle");
+            Assert.Equal(own, boob.m_Stiffness);
+        }
+        finally
+        {
+            if (JigglerCfg._jiggleOn.Value) game.Type("/hb jiggle");
+            stiffness.Value = configured;
+        }
+
+        Transform tail = Model._tailDisplayContainer.GetComponentsInChildren<TailWagger>().Single().transform;
+        tail.localRotation = Quaternion.Euler(0f, 30f, 0f);
+        Frames();
+        Assert.Equal(Quaternion.identity, tail.localRotation);
+    }
+    // CharGenDX and VanityMirrorDX
+
+    private static Text Label(string root, string name) => GameObject.Find(root).GetComponentsInChildren<Text>(true).Single(t => t.name == name);
+
+    /// <summary>The index of a tail the plugin shares to this race from another one.</summary>
+    private static int SharedTail(PlayerRaceModel model) => Array.FindIndex(model._cachedTails, t => t && t.transform.parent.name.Contains("byrdle_tail01"));
+
+    [Fact]
+    public void CharacterCreatorShowsPartNamesMirrorTogglesSliderRangesAndPreviewKeys()
+    {
+        MainMenuManager menu = MainMenuManager._current;
+        CharacterCreationManager creator = menu._characterCreationManager;
+        Run(() => menu.Set_MenuCondition(MainMenuCondition.CharacterCreation));
+        Frames(2);
+        try
+        {
+            foreach (PlayerRaceModel race in creator._raceDisplayModels)
+            {
+                Run(() => creator.Select_Race(Array.IndexOf(creator._raceDisplayModels, race)));
+                Frames();
+                Assert.NotNull(race.GetComponent<CharDisplayManager>());
+            }
+            Run(() => creator.Select_Race(0));
+            PlayerRaceModel model = creator._currentRaceModel;
+            model._setTailIndex = SharedTail(model);
+            Frames();
+            Assert.Equal($"{model._setTailIndex}: Atlyss-Imp-Tail-byrdle tail01", Label("_dolly_customizer", "HB CharGenDX Tail Name Text").text);
+            Assert.Equal(6, GameObject.Find("_dolly_customizer").GetComponentsInChildren<Toggle>(true).Count(t => t.name.StartsWith("HB CharGenDX Mirror")));
+
+            (KeyCode key, EyeCondition eyes)[] keys = [(KeyCode.W, EyeCondition.happy), (KeyCode.S, EyeCondition.sad), (KeyCode.A, EyeCondition.angry),
+                (KeyCode.D, EyeCondition.shocked), (KeyCode.E, EyeCondition.sparkle), (KeyCode.Q, EyeCondition.seduce), (KeyCode.R, EyeCondition.hurt)];
+            foreach ((KeyCode key, EyeCondition eyes) in keys)
+            {
+                Press(key);
+                Assert.Equal(eyes, model._currentEyeCondition);
+            }
+            Press(KeyCode.F);
+            Assert.Equal(MouthCondition.talk, model._currentMouthCondition);
+            Press(KeyCode.Z);
+            Assert.Equal(0f, model._raceAnimator.speed);
+            Press(KeyCode.Z);
+            Assert.Equal(1f, model._raceAnimator.speed);
+
+            Slider height = creator._bodySlider_height;
+            height.isPointerInside = true;
+            float value = height.value;
+            Scroll(-1f);
+            Near(value + 0.4f * height.stepSize, height.value, 1e-4f);
+            height.isPointerInside = false;
+            using (Set(Cfg._sliderRangeOverride, true))
+            {
+                Run(() => creator.Select_Race(1));
+                Frames();
+                Assert.Equal(ConfigManager._yourLimitsBinds[RaceType.Poon][CondType.Height][MinMax.Max].Value, height.maxValue);
+            }
+        }
+        finally
+        {
+            Run(() => creator.Select_Race(0));
+            creator._currentRaceModel._setTailIndex = 0;
+            Run(() => menu.Set_MenuCondition(MainMenuCondition.Inactive));
+            Frames(2);
+        }
+    }
+
+    [Fact]
+    public void VanityMirrorShowsPartNamesFlipTogglesSliderRangesAndPreviewKeys()
+    {
+        VanityMirrorManager mirror = VanityMirrorManager._current;
+        try
+        {
+            using (Set(Cfg._sliderRangeOverride, true))
+            {
+                Talk("_npc_vanityMirror");
+                Assert.True(mirror._isOpen);
+                Assert.Equal(ConfigManager._yourLimitsBinds[Display._race][CondType.Height][MinMax.Max].Value, mirror._bodySlider_height.maxValue);
+            }
+            PlayerRaceModel model = mirror._setRaceModel;
+            model._setTailIndex = SharedTail(model);
+            Frames();
+            Assert.Equal($"{model._setTailIndex}: Atlyss-Imp-Tail-byrdle tail01", Label("_dolly_vanityMirrorBox_00", "HB VanityMirrorDX Tail Name Text").text);
+            Toggle[] flips = GameObject.Find("_dolly_vanityMirrorBox_00").GetComponentsInChildren<Toggle>(true).Where(t => t.name.StartsWith("HB VanityMirrorDX Flip")).ToArray();
+            Assert.Equal(6, flips.Length);
+            Assert.All(flips, t => Assert.False(t.isOn));
+
+            (KeyCode key, EyeCondition eyes)[] keys = [(KeyCode.W, EyeCondition.Peeved), (KeyCode.S, EyeCondition.Happy), (KeyCode.A, EyeCondition.Squint),
+                (KeyCode.D, EyeCondition.Angry), (KeyCode.E, EyeCondition.Sleepy), (KeyCode.Q, EyeCondition.Focused), (KeyCode.R, EyeCondition.Sad)];
+            foreach ((KeyCode key, EyeCondition eyes) in keys)
+            {
+                Press(key);
+                Assert.Equal(eyes, model._currentEyeCondition);
+            }
+            Press(KeyCode.F);
+            Assert.Equal(MouthCondition.Sad, model._currentMouthCondition);
+
+            Slider belly = mirror._bodySlider_bellySize;
+            belly.isPointerInside = true;
+            float value = belly.value;
+            Input.SetKey(KeyCode.LeftShift, true);
+            Scroll(-1f);
+            Input.SetKey(KeyCode.LeftShift, false);
+            Near(value + 0.8f * belly.stepSize, belly.value, 1e-4f);
+            belly.isPointerInside = false;
+        }
+        finally
+        {
+            CloseDialog();
+        }
+    }
+
+    [Fact]
+    public void TheMirrorsChosenTailShowsOnThePlayerFlippedAndItsModeFollowsTheCommand()
+    {
+        VanityMirrorManager mirror = VanityMirrorManager._current;
+        Toggle flip = GameObject.Find("HB VanityMirrorDX Flip Tail Toggle").GetComponent<Toggle>();
+        int tail = Model._setTailIndex;
+        Vector3 scale = Model._tailDisplayContainer.localScale;
+        try
+        {
+            Talk("_npc_vanityMirror");
+            mirror._setRaceModel._setTailIndex = SharedTail(mirror._setRaceModel);
+            flip.isOn = true;
+            Run(mirror._applyAppearanceButton.Press);
+            Frames();
+            Assert.Equal(SharedTail(Model), Model._setTailIndex);
+            Assert.True(Model._cachedTails[Model._setTailIndex].gameObject.activeInHierarchy);
+            Assert.Equal(-scale.x, Model._tailDisplayContainer.localScale.x);
+
+            Animator wag = Model._cachedTails[Model._setTailIndex].transform.parent.GetComponent<Animator>();
+            game.Type("/hb tail down");
+            Assert.True(wag.GetBool("_capeTailMode"));
+            game.Type("/hb tail up");
+            Assert.False(wag.GetBool("_capeTailMode"));
+        }
+        finally
+        {
+            game.Type("/hb tail cape");
+            mirror._setRaceModel._setTailIndex = tail;
+            flip.isOn = false;
+            Run(mirror._applyAppearanceButton.Press);
+            CloseDialog();
+        }
+        Assert.Equal(tail, Model._setTailIndex);
+        Assert.Equal(scale, Model._tailDisplayContainer.localScale);
+    }
 }
