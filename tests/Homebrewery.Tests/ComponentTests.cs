@@ -692,4 +692,168 @@ public sealed class ComponentTests(GameFixture game)
         Assert.Equal(tail, Model._setTailIndex);
         Assert.Equal(scale, Model._tailDisplayContainer.localScale);
     }
+    // Phone
+
+    [Fact]
+    public void CtrlPCallsThePhoneWhoseShortcutsOpenTheirWindows()
+    {
+        DialogManager dialogs = DialogManager._current;
+        try
+        {
+            using (Set(Cfg._easterEggChance, 0)) Press(KeyCode.P, KeyCode.LeftControl);
+            Assert.Equal("Homebrewery Phone : Intro", dialogs._currentDialog._dialogKey);
+            Assert.Equal(["Exit", "Vanity Mirror", "World Portal", "Storage", "Dungeon Portal"], Captions);
+            Click("Vanity Mirror");
+            Assert.True(VanityMirrorManager._current._isOpen);
+            Click("Return");
+            Click("World Portal");
+            Assert.Equal(DialogUIPrompt._teleporter, dialogs._currentDialogUIPrompt);
+            Assert.Same(Me._playerMapInstance._mapData, dialogs._currentTrigger._worldPortalMapData);
+            Click("Return");
+            Click("Storage");
+            Assert.Equal(DialogUIPrompt._storage, dialogs._currentDialogUIPrompt);
+            Click("Return");
+            Click("Exit");
+            Assert.False(dialogs._isDialogEnabled);
+
+            using (Set(Cfg._easterEggChance, 1)) Press(KeyCode.P, KeyCode.LeftControl);
+            Assert.Equal("Based : Intro", dialogs._currentDialog._dialogKey);
+            CloseDialog();
+
+            Me._pMove._movementLockType = MovementLockType.ForTime;
+            Press(KeyCode.P, KeyCode.LeftControl);
+            Assert.Equal("Can't use HB Phone right now!", Prompt);
+            Assert.False(dialogs._isDialogEnabled);
+        }
+        finally
+        {
+            Me._pMove._movementLockType = MovementLockType.None;
+            CloseDialog();
+        }
+    }
+
+    [Fact]
+    public void ThePhoneRescuesThePlayerFromTheVoidUnlessSwitchedOff()
+    {
+        Vector3 at = Me.transform.position;
+        try
+        {
+            using (Set(Cfg._rescueFromVoid, false))
+            {
+                Me.transform.position = new Vector3(5f, -700f, 5f);
+                Frames();
+                Assert.Equal(-700f, Me.transform.position.y);
+            }
+            Frames();
+            Assert.Equal(Vector3.zero, Me.transform.position);
+            Assert.Equal("HB Phone is rescuing you from the void!", Prompt);
+        }
+        finally
+        {
+            Me.transform.position = at;
+            ErrorPromptTextManager.current._errorPromptText = "";
+            Frames(2);
+        }
+    }
+
+    [Fact]
+    public void CallingSomeoneShowsTheCallOverlayUntilTheDialogEnds()
+    {
+        Camera overlay = LoadSceneManager._current._renderLoadSceneCamera;
+        try
+        {
+            game.Type("/hb call mirror");
+            Assert.True(DialogManager._current._isDialogEnabled);
+            Assert.True(overlay.enabled);
+            Assert.True(LoadSceneManager._current._loadSwirlEffect.isPlaying);
+        }
+        finally
+        {
+            CloseDialog();
+        }
+        Assert.False(overlay.enabled);
+    }
+    // Shop
+
+    private const string TestShop = "Component Test Shop";
+    private static Shop HBShop => Shop._current;
+    private static string[] Listed => ShopkeepManager._current._listDataEntries.Select(e => e._scriptableItem._itemName.Split('-')[0]).ToArray();
+
+    /// <summary>Opens the shop through Skrit's option, runs the test, then puts the shop back on its first source, page and sort and closes it.</summary>
+    private static void InShop(Action test)
+    {
+        Talk("_npc_Skrit");
+        Click("ery?");
+        try
+        {
+            test();
+        }
+        finally
+        {
+            while (HBShop._modShopNowInd != 0) Click("<- Previous Source");
+            while (!Captions.Contains("Sort:Mod>Index>Name")) Click("Sort:" + Captions[5].Split(':')[1]);
+            Click("Thanks!");
+        }
+    }
+
+    private static void ToTestShop()
+    {
+        while (!DialogManager._current._dialogTextField.text.Contains("Current: " + TestShop)) Click("Next Source ->");
+    }
+
+    [Fact]
+    public void SkritsHomebreweryOptionOpensTheShopOfPackItemsWithTheirIcons()
+    {
+        Talk("_npc_Skrit");
+        Assert.Contains(Captions, c => c.EndsWith("ery?"));
+        CloseDialog();
+        InShop(() =>
+        {
+            Assert.Equal("#HB", DialogManager._current._currentDialog._dialogKey);
+            Assert.True(ShopkeepManager._current._isOpen);
+            Assert.Same(HBShop._shopkeep, ShopkeepManager._current._scriptShopkeep);
+            Assert.Contains("Current: All Items.", DialogManager._current._dialogTextField.text);
+            ToTestShop();
+            Assert.Equal(ShopTab.Trade, ShopkeepManager._current._currentShopTab);
+            Assert.Equal(32, Listed.Length);
+            Assert.True(EngineHost.RunUntil(() => ShopkeepManager._current._listDataEntries.All(e => !e._priceIcon.transform.parent.gameObject.activeSelf), 10));
+
+            CloseDialog();
+            Talk("_npc_Skrit");
+            Click("ery?");
+            Assert.Equal(TestShop, ShopkeepManager._current._scriptShopkeep._shopName);
+
+            Assert.True(EngineHost.RunUntil(() => ShopkeepManager._current._listDataEntries.All(e => e._scriptableItem._itemIcon.texture.width == 4), 600));
+        });
+    }
+
+    [Fact]
+    public void ShopPagesSourcesAndSortsByItsButtonsAndWASD() => InShop(() =>
+    {
+        ToTestShop();
+        Assert.Equal("Token 33", Listed[0]);
+        Click("Next Page ->");
+        Assert.Equal(["Token 01", "Token 00"], Listed);
+        Click("Next Page ->");
+        Assert.Equal(32, Listed.Length);
+        Click("<- Previous Page");
+        Assert.Equal(("Token 31", 32), (Listed[0], Listed.Length));
+
+        Frames(60);
+        Press(KeyCode.D);
+        Assert.Equal(("Token 33", 32), (Listed[0], Listed.Length));
+        Frames(15);
+        Press(KeyCode.A);
+        Assert.Equal("Token 31", Listed[0]);
+        Frames(15);
+        Press(KeyCode.S);
+        Assert.DoesNotContain("Current: " + TestShop, DialogManager._current._dialogTextField.text);
+        Frames(15);
+        Press(KeyCode.W);
+        Assert.Contains("Current: " + TestShop, DialogManager._current._dialogTextField.text);
+
+        Click("Sort:Mod>Index>Name");
+        Assert.Equal("Sort:Type>Name", Captions[5]);
+        Assert.Equal(["Token 00", "Token 01"], Listed[..2]);
+    });
 }
