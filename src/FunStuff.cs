@@ -24,7 +24,7 @@ namespace Homebrewery
             
             // The chosen value is written into the config entry, so it replaces any value that was
             // already set.
-            MainConfig._current._bumpscosity.Value = bumpsOptions[Random.Range(0, 6)];
+            MainConfig._current._bumpscosity.Value = bumpsOptions[Random.Range(0, bumpsOptions.Length)];
 
             // Reads the stored value back; the bands below start at the option values 12, 50, 76,
             // 100 and 1000, so each of those lands at the start of its own band.

@@ -856,4 +856,78 @@ public sealed class ComponentTests(GameFixture game)
         Assert.Equal("Sort:Type>Name", Captions[5]);
         Assert.Equal(["Token 00", "Token 01"], Listed[..2]);
     });
+    // Per-frame queues, unloading and start-up
+
+    [Fact]
+    public void MainThreadJobsAndMeshAssignmentsRunOnePerFrame()
+    {
+        List<int> ran = [];
+        MainThreadJobber.AddJob(() => ran.Add(1));
+        MainThreadJobber.AddJob(() => ran.Add(2));
+        Assert.True(EngineHost.RunUntil(() => ran.Count > 0, 100));
+        Assert.Equal([1], ran);
+        Frames();
+        Assert.Equal([1, 2], ran);
+
+        Assert.True(MeshObj.LookupMeshObj("Nothing", out MeshObj nothing));
+        MeshFilter[] filters = null;
+        Run(() => filters = [new GameObject("HBTestFilterA").AddComponent<MeshFilter>(), new GameObject("HBTestFilterB").AddComponent<MeshFilter>()]);
+        try
+        {
+            nothing._loaded = false;
+            Run(() => Array.ForEach(filters, f => MeshObj.RequestMeshAssignment(nothing, f)));
+            Frames(3);
+            Assert.All(filters, f => Assert.Null(f.sharedMesh));
+            nothing._loaded = true;
+            Assert.True(EngineHost.RunUntil(() => filters[0].sharedMesh, 100));
+            Assert.Null(filters[1].sharedMesh);
+            Frames();
+            Assert.Same(MeshObj.NothingMesh, filters[1].sharedMesh);
+        }
+        finally
+        {
+            nothing._loaded = true;
+            Run(() => Array.ForEach(filters, f => Object.Destroy(f.gameObject)));
+        }
+    }
+
+    [Fact]
+    public void ContentLoaderUnloadsFilesLeftUnusedWhileTheInventorysIconsStayLoaded()
+    {
+        ScriptableItem Token(int i) => GameManager._current._cachedScriptableItems[$"Token {i:00}-Component-Tests-TradeItem-Token{i:00}"];
+        ScriptableItem held = Token(10), unused = Token(11);
+        ItemMenuCell inventory = TabMenu._current._itemCell;
+        try
+        {
+            foreach (ScriptableItem item in new[] { held, unused })
+            {
+                item.IsIDNegative(out int id);
+                Run(() => ItemFolder.LookupForAssetLoadAndAssign(id));
+            }
+            Assert.True(EngineHost.RunUntil(() => held._itemIcon.texture.width == 4 && unused._itemIcon.texture.width == 4, 600));
+            Me._pInventory.Add_Item(new ItemData { _itemName = held._itemName, _quantity = 1 }, false);
+            Run(inventory.Refresh_ListDataEntries);
+
+            for (int i = 0; i < 25; i++) EngineHost.RunFrame(30f);
+            Assert.Equal(1, unused._itemIcon.texture.width);
+            Assert.Equal(4, held._itemIcon.texture.width);
+        }
+        finally
+        {
+            Me._pInventory.Remove_Item(held._itemName, 1);
+            Run(inventory.Refresh_ListDataEntries);
+            Frames();
+        }
+    }
+
+    [Fact]
+    public void BumpscosityIsRolledAtTheStart()
+    {
+        string line = Cfg._bumpscosity.Value switch
+        {
+            0 => "where did all the bumpscosity go?", 1 => "Only a single bumpscosit.", 12 => "Just a light breeze", 50 => "quite a pleasant amount",
+            76 => "really getting up there", 100 => "Who turned up the bumpscosity", 1000 => "A thousand?!", _ => "(not one of the options)",
+        };
+        Assert.Contains(game.Lines(), l => l.Contains(line));
+    }
 }
