@@ -908,9 +908,9 @@ public sealed class ComponentTests(GameFixture game)
             Me._pInventory.Add_Item(new ItemData { _itemName = held._itemName, _quantity = 1 }, false);
             Run(inventory.Refresh_ListDataEntries);
 
-            for (int i = 0; i < 25; i++) EngineHost.RunFrame(30f);
-            Assert.Equal(1, unused._itemIcon.texture.width);
-            Assert.Equal(4, held._itemIcon.texture.width);
+            // Half-minute frames: stale files are unloaded one per frame after each five-minute check.
+            Assert.True(EngineHost.RunUntil(() => unused._itemIcon.texture.width == 1, 400, 30f));
+            Assert.False(EngineHost.RunUntil(() => held._itemIcon.texture.width == 1, 200, 30f));
         }
         finally
         {
