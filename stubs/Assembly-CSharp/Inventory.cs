@@ -119,7 +119,7 @@ public class PlayerEquipment : NetworkBehaviour
     public ScriptableChestpiece _chestpiece;
     public ScriptableLeggings _leggings;
     public ScriptableRing _ring;
-    public ScriptableWeapon _weapon;
+    public ScriptableWeapon _weapon, _altWeapon;
     public ScriptableShield _shield;
     public EquipSyncStruct _vanityStruct;
 

@@ -155,7 +155,7 @@ public class PlayerSound : NetworkBehaviour
 {
     public float _voicePitch = 1f;
     public AudioSource _aSrcCombat, _aSrcGeneral;
-    public AudioClip _portalInteract;
+    public AudioClip _portalInteract, _sheatheWeapon;
 }
 
 public class PlayerCombat : NetworkBehaviour
@@ -182,26 +182,30 @@ public class PlayerCombat : NetworkBehaviour
             if (value == _currentSheathCondition) return;
             WeaponSheatheCondition old = _currentSheathCondition;
             _currentSheathCondition = value;
+            if (_pVisual._playerRaceModel) _pVisual._playerRaceModel._equipDisplay._displayBuffer++;
             OnWeaponSheatheChange(old, value);
         }
     }
 
-    /// <summary>Hook of the sheathe state: the draw sound, and the weapon shown in hand or stowed.</summary>
+    /// <summary>Hook of the sheathe state: the draw sound, or the stow sound.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnWeaponSheatheChange(WeaponSheatheCondition _oldValue, WeaponSheatheCondition _newValue)
     {
         if (_newValue == WeaponSheatheCondition.Unsheathed && _pVisual._raceModelAnimManager) _pVisual._raceModelAnimManager.PlayWeaponTakeOutSound();
-        if (_pVisual._playerRaceModel) _pVisual._playerRaceModel._equipDisplay.Apply_WeaponDisplay(_equippedWeapon);
+        else if (_newValue == WeaponSheatheCondition.Sheathed) _pSound._aSrcGeneral.PlayOneShot(_pSound._sheatheWeapon);
     }
 
     public bool Check_CanCommandSwap() => _equippedWeapon && !_player._pCasting._isCasting;
 
-    /// <summary>Draws the weapon or puts it away.</summary>
+    /// <summary>Swaps the weapon for the alternate one.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void UserCode_Cmd_QuickSwapWeapon()
     {
-        if (!Check_CanCommandSwap()) return;
-        Network_currentSheathCondition = _currentSheathCondition == WeaponSheatheCondition.Sheathed ? WeaponSheatheCondition.Unsheathed : WeaponSheatheCondition.Sheathed;
+        PlayerEquipment equip = _player._pEquipment;
+        if (!Check_CanCommandSwap() || !equip._altWeapon) return;
+        (equip._weapon, equip._altWeapon) = (equip._altWeapon, equip._weapon);
+        _equippedWeapon = equip._weapon;
+        equip._setToDisplay = true;
     }
 
     public void Server_InterruptCombat(bool _resetSheathe) { _inCombat = false; }

@@ -189,6 +189,7 @@ public static class GamePrefabs
         sound._aSrcCombat = combat;
         sound._aSrcGeneral = general;
         sound._portalInteract = GameAssets.Clip("_portalInteract");
+        sound._sheatheWeapon = GameAssets.Clip("_sheatheWeapon");
         ChatBehaviour chat = go.GetComponent<ChatBehaviour>();
         chat.aSrc = general;
         chat._focusInputSfx = GameAssets.Clip("_focusInput");
