@@ -217,4 +217,171 @@ public sealed class PatchTests(GameFixture game)
         Open();
         Assert.Equal("[GameLogic] Player1 shows off Blue Dye!", Messages(Button("HB_showItemButton").Press));
     }
+
+    [Fact]
+    public void JiggleThresholdsBlinkFixAndExpressionRefresh()
+    {
+        PlayerRaceModel model = Me._pVisual._playerRaceModel;
+        (float bottom, float belly) = (model._bottomWeight, model._bellyWeight);
+        using var undo = new Undo(() => { (model._bottomWeight, model._bellyWeight) = (bottom, belly); model.Apply_CharacterDisplay(); model.Set_EyeCondition(EyeCondition.OPEN, 0.01f); });
+        Run(() => { (model._bottomWeight, model._bellyWeight) = (40f, 40f); model.Apply_CharacterDisplay(); });
+        Assert.True(model._assDynamicBones[1].enabled && model._bellyDynamicBone[0].enabled);
+        using (Setting(Cfg._buttJiggleThreshold, 45f))
+        {
+            Run(model.Apply_CharacterDisplay);
+            Assert.False(model._assDynamicBones[1].enabled);
+        }
+        Run(() => model.Set_EyeCondition(EyeCondition.Hurt, 0.5f));
+        Run(model.Handle_CharacterBlinkEffect);
+        Assert.True(model._restBlink);
+        GameLauncher.Frames(70);
+        Assert.False(model._restBlink);
+        Run(() => { model._blinkTimer = 0f; model.Handle_CharacterBlinkEffect(); });
+        Assert.Equal(EyeCondition.SURPRISED, model._currentEyeCondition);
+        Run(() => model.Set_EyeCondition(EyeCondition.LeftClosed, 1f));
+        Assert.Same(model._scriptablePlayerRace._eyeTextures[model._setEyeIndex]._right, model._faceMesh.materials[0].mainTexture);
+    }
+
+    [Fact]
+    public void MirrorPreviewJigglesByTheSettingThresholds()
+    {
+        VanityMirrorManager mirror = VanityMirrorManager._current;
+        using var close = OpenMirror();
+        Run(() => mirror._bodySlider_bottomWidth.value = 40f);
+        GameLauncher.Frames(2);
+        Assert.True(mirror._setRaceModel._assDynamicBones[0].enabled);
+        using (Setting(Cfg._buttJiggleThreshold, 45f))
+        {
+            GameLauncher.Frames(2);
+            Assert.False(mirror._setRaceModel._assDynamicBones[0].enabled);
+        }
+    }
+
+    private static IDisposable OpenMirror()
+    {
+        DialogTrigger mirror = GameObject.Find("_npc_vanityMirror").GetComponent<NetNPC>()._dialogTrigger;
+        Run(() => mirror.BeginDialog(mirror._scriptDialogData));
+        GameLauncher.Frames(2);
+        return new Undo(() => DialogManager._current.End_Dialog());
+    }
+
+    [Fact]
+    public void MainMenuShowsTheLabelAndTheUpdateMessageOncePerUpdate()
+    {
+        Transform canvas = GameObject.Find("_GameUI_MainMenu/_mainMenu/Canvas_MainMenu").transform;
+        Text[] Texts(string name) => canvas.Cast<Transform>().Where(t => t.name == name).Select(t => t.GetComponent<Text>()).ToArray();
+        Assert.Contains(Texts("HomebreweryMainMenuLabel").Single().text, new[] { "& Homebrewery 4.7.64", "& Knuckles" });
+        Assert.StartsWith("Thank you for using Homebrewery 4.7.64!", Texts("HomebreweryMainMenuMessage").Single().text);
+        Assert.Equal(HB.UpdateCount, Cfg._updateMessage.Value);
+        Assert.Contains($"UpdateMessage = {HB.UpdateCount}", System.IO.File.ReadAllText(Cfg._updateMessage.ConfigFile.ConfigFilePath));
+        Assert.NotNull(HB._homebreweryGameObject.GetComponent<Shop>());
+        Assert.Same(GameManager._current._cachedScriptableMapDatas["sanctum"], Phone._current.DTri._worldPortalMapData);
+        string Parts(PlayerRaceModel m) => string.Join(",", new[] { m._miscDisplayContainer, m._tailDisplayContainer, m._earDisplayContainer }.SelectMany(c => c.Cast<Transform>()).Select(t => t.name));
+        Assert.All(HB._menuRaceModels.Concat(HB._inventoryRaceModels), m => Assert.Equal(Parts(m._scriptablePlayerRace._raceModel.GetComponent<PlayerRaceModel>()), Parts(m)));
+        using var clean = new Undo(() =>
+        {
+            foreach (Transform t in canvas.Cast<Transform>().Where(t => t.name.StartsWith("Homebrewery")).Skip(2).ToArray()) UnityEngine.Object.Destroy(t.gameObject);
+        });
+        Run(MainMenuManager._current.Awake);
+        Assert.Equal((2, 1), (Texts("HomebreweryMainMenuLabel").Length, Texts("HomebreweryMainMenuMessage").Length));
+        using (Setting(Cfg._alwaysShowUpdateMsg, true)) Run(MainMenuManager._current.Awake);
+        Assert.Equal(2, Texts("HomebreweryMainMenuMessage").Length);
+    }
+
+    [Fact]
+    public void ProportionsFollowTheLimitFilesWhenClampingIsOn()
+    {
+        PlayerVisual visual = Me._pVisual;
+        PlayerAppearanceStruct looks = visual._playerAppearanceStruct, tall = looks;
+        PlayerAppearance_Profile saved = ProfileDataManager._current._characterFile._appearanceProfile;
+        using var undo = new Undo(() => { ProfileDataManager._current._characterFile._appearanceProfile = saved; visual.Cmd_SendNew_PlayerAppearanceStruct(looks); });
+        tall._heightWeight = 9f;
+        Run(() => visual.Cmd_SendNew_PlayerAppearanceStruct(tall));
+        Assert.Equal(1.1f, visual._playerRaceModel._heightWeight);
+        using (Setting(Cfg._clampPlayerProportions, true))
+        {
+            Run(() => visual.Cmd_SendNew_PlayerAppearanceStruct(tall));
+            Assert.Equal(7f, visual._playerRaceModel._heightWeight);
+            Run(TabMenu._current._itemCell.Apply_RaceModelDisplayParams);
+            Assert.Equal(7f, TabMenu._current._itemCell._setRaceModel._heightWeight);
+        }
+        Run(() =>
+        {
+            ProfileDataManager._current._characterFile._appearanceProfile = AppearanceConvert.ToProfile(tall);
+            Me.GetComponent<ProfileDataSender>().Assign_PlayerVisual();
+        });
+        Assert.Equal(9f, visual._playerAppearanceStruct._heightWeight);
+        VanityMirrorManager mirror = VanityMirrorManager._current;
+        using (OpenMirror()) Assert.Equal((0.85f, 1.1f), (mirror._bodySlider_height.minValue, mirror._bodySlider_height.maxValue));
+        using (Setting(Cfg._sliderRangeOverride, true))
+        using (OpenMirror()) Assert.Equal((0.1f, 7f), (mirror._bodySlider_height.minValue, mirror._bodySlider_height.maxValue));
+    }
+
+    [Fact]
+    public void NametagsShowWithinTheSetDistance()
+    {
+        DialogTrigger skrit = GameObject.Find("_npc_Skrit").GetComponent<NetNPC>()._dialogTrigger;
+        Player other = GameHost.SpawnRemotePlayer("Nametag", "76561198000000077");
+        using var leave = new Undo(() => { UnityEngine.Object.Destroy(other.gameObject); AtlyssNetworkManager._current._soloMode = true; });
+        GameLauncher.Frames(2);
+        Assert.True(skrit._nameTagRenderer.enabled && other._nameTagObject.activeSelf);
+        using (Setting(Cfg._nametagDistance, 1f))
+        {
+            GameLauncher.Frames(2);
+            Assert.False(skrit._nameTagRenderer.enabled || other._nameTagObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void CharacterSelectClearsLostVanityZoomsAndShowsTheSavedDyes()
+    {
+        MainMenuManager menu = MainMenuManager._current;
+        CharacterSelectManager select = menu._characterSelectManager;
+        CharacterFile file = ProfileDataManager._current._characterFile;
+        SaveFile save = SaveFile._saveFiles[1];
+        ColorAdjustShader_Profile dye = save.GetColourAdjust(Folder.Chestpiece);
+        using var undo = new Undo(() =>
+        {
+            menu.Set_MenuCondition(MainMenuCondition.Inactive);
+            file._vanityStruct._chestTag = "";
+            save.SetColourAdjust(Folder.Chestpiece, dye);
+        });
+        save.SetColourAdjust(Folder.Chestpiece, new ColorAdjustShader_Profile { _hue = 0.3f });
+        (file._vanityStruct._capeTag, file._vanityStruct._chestTag) = ("Lost Cape", "Leather Top");
+        Run(() => menu.Set_MenuCondition(MainMenuCondition.CharacterSelect));
+        GameLauncher.Frames(3);
+        Assert.Equal("", file._vanityStruct._capeTag);
+        Assert.Contains(game.Lines(), l => l.StartsWith("[InvalidVanityItem] Removed null Cape Vanity: Lost Cape"));
+        Assert.Equal(0.3f, select._setRaceModelED._armorBoobMesh.material.GetFloat("_Hue"));
+        Assert.Equal(Vector3.one, select._baseCamTransform.localScale);
+        Input.Scroll(1f);
+        GameLauncher.Frames(2);
+        Assert.True(select._baseCamTransform.localScale.z > 1f);
+        Input.SetKey(KeyCode.C, true);
+        GameLauncher.Frames(1);
+        Input.SetKey(KeyCode.C, false);
+        GameLauncher.Frames(2);
+        Assert.Equal(Vector3.one, select._baseCamTransform.localScale);
+    }
+
+    [Fact]
+    public void NpcCollidersAreSwitchedOffBySetting()
+    {
+        NetNPC npc = null;
+        bool[] Enabled() => npc.GetComponentsInChildren<CapsuleCollider>().Select(c => c.enabled).ToArray();
+        using (Setting(Cfg._disableNPCKnockback, true))
+        {
+            Run(() => npc = GamePrefabs.Npc("_npc_knockback", null, new Vector3(40f, 0f, 40f)));
+            GameLauncher.Frames(1);
+            Assert.Equal([true, false, true], Enabled());
+            Run(() => UnityEngine.Object.Destroy(npc.gameObject));
+        }
+        using (Setting(Cfg._disableNPCCollision, true))
+        {
+            Run(() => npc = GamePrefabs.Npc("_npc_collision", null, new Vector3(40f, 0f, 40f)));
+            GameLauncher.Frames(1);
+            Assert.Equal([false, true, false], Enabled());
+            Run(() => UnityEngine.Object.Destroy(npc.gameObject));
+        }
+    }
 }

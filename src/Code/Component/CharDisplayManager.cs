@@ -1267,14 +1267,15 @@ internal sealed class CharDisplayManager : MonoBehaviour
     {
         UncacheAll();
         // A new save gets depth from the current x scale, all four slots dyed from the profile's
-        // helm dye index, and part markers recorded from the current indexes. An existing save
-        // re-applies its stored dyes.
+        // helm dye index, and part markers recorded from the current indexes, once. An existing
+        // save re-applies its stored dyes.
         _saveFile = await SaveFile.GetSaveFileAsync(ProfileDataManager._current.SelectedFileIndex);
         if (_saveFile._newSave)
         {
             _saveFile._depth = _playerRaceModel._armatureTransform.localScale.x;
             foreach (Folder slot in _itemSlots) SetSlotDye(slot, GameManager._current._statLogics._armorDyes[ProfileDataManager._current._characterFile._appearanceProfile._helmDyeIndex]._dyeParams);
             StorePartMarkers();
+            _saveFile._newSave = false;
         }
         else
         {
