@@ -8,6 +8,7 @@ using Homebrewery.Code.Component;
 using Homebrewery.Code.Config;
 using Homebrewery.Code.Content;
 using Folder = Homebrewery.Code.Enums.Folder;
+using SFXTarg = Homebrewery.Code.Enums.SFXTarg;
 using Homebrewery.Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -383,5 +384,299 @@ public sealed class PatchTests(GameFixture game)
             Assert.Equal([false, true, false], Enabled());
             Run(() => UnityEngine.Object.Destroy(npc.gameObject));
         }
+    }
+
+    /// <summary>A game action that plays a sound, then the frames a first sound needs to load.</summary>
+    private static void Sound(Action action)
+    {
+        Run(action);
+        GameLauncher.Frames(5);
+    }
+
+    private static string LastClip(Player player, SFXTarg target) => player.GetComponent<CondEffectManager>()._audioSources[target].playedClips.LastOrDefault()?.name;
+
+    [Fact]
+    public void CustomWeaponPlaysItsSoundsAndTrailColours()
+    {
+        using var _ = KeepPlayer();
+        var blade = (ScriptableWeapon)Item("Test Blade");
+        Run(() => { Me._pInventory.Add_Item(Data(blade), false); Me._pEquipment.Cmd_EquipItem(Data(blade)); });
+        GameLauncher.Frames(3);
+        Sound(() => Me._pCombat.Network_currentSheathCondition = WeaponSheatheCondition.Unsheathed);
+        Assert.Equal("PatchTest-SFX-draw", LastClip(Me, SFXTarg._drawSound));
+        Sound(Me._pVisual._raceModelAnimManager.PlayWeaponSwingSound);
+        Assert.Equal("PatchTest-SFX-swing", LastClip(Me, SFXTarg._swingSound));
+        List<AudioClip> stows = Me.GetComponent<CondEffectManager>()._audioSources[SFXTarg._stowSound].playedClips;
+        int count = stows.Count;
+        Sound(() => { Me._pEquipment._altWeapon = blade; Me._pCombat.UserCode_Cmd_QuickSwapWeapon(); });
+        Sound(() => Me._pCombat.Network_currentSheathCondition = WeaponSheatheCondition.Sheathed);
+        Assert.Equal(["PatchTest-SFX-stow", "PatchTest-SFX-stow"], stows.Skip(count).Select(c => c.name));
+        Assert.DoesNotContain(Me._pSound._aSrcGeneral.playedClips, c => c == Me._pSound._sheatheWeapon);
+        var target = new GameObject("_hitTarget");
+        Sound(() =>
+        {
+            var collider = new GameObject("_weaponCollider").AddComponent<CombatCollider>();
+            (collider._isParentPlayer, collider._scriptWeapon) = (Me._pCombat, blade);
+            collider.Init_ProjectileCallback(target.transform);
+            UnityEngine.Object.Destroy(collider.gameObject);
+            UnityEngine.Object.Destroy(target);
+        });
+        Assert.Equal("PatchTest-SFX-hit", LastClip(Me, SFXTarg._hitSound));
+        Assert.Equal([Color.green, Color.blue], blade.Get_TrailColors());
+    }
+
+    [Fact]
+    public void CustomFoodFillsHurtsGivesEffectsSoundsAndTurnsIntoItsWrapper()
+    {
+        using var _ = KeepPlayer();
+        float food = HB._foodLevel;
+        CondEffectManager effects = Me.GetComponent<CondEffectManager>();
+        using var undo = new Undo(() => { HB._foodLevel = food; effects.RemoveEvery(); });
+        ScriptableItem snack = Item("Test Snack"), wrapper = Item("Test Wrapper");
+        (float speed, int health) = (Me._pMove._movSpeed, Me._statusEntity._currentHealth);
+        Run(() => { Me._pInventory.Add_Item(Data(snack, 3), false); HB._foodLevel = 0f; });
+        Assert.Equal("[GameLogic] Obtained Test Wrapper (x1).", Messages(() => Me._pInventory.Cmd_UseConsumable(Data(snack))));
+        Assert.Equal(2f, HB._foodLevel, 1);
+        Assert.Equal(health - 5, Me._statusEntity._currentHealth);
+        Assert.Equal(EyeCondition.EyesClosedHappy, Me._pVisual._playerRaceModel._currentEyeCondition);
+        Assert.Equal("PatchTest-SFX-eat", LastClip(Me, SFXTarg.usesound));
+        Assert.True(Me._pMove._movSpeed > speed);
+        Assert.Contains(Me._pInventory._heldItems, d => d._itemName == wrapper._itemName);
+        Run(() => { HB._foodLevel = 4f; Me._pInventory.Cmd_UseConsumable(Data(snack)); });
+        Assert.Equal(("Too Full to Eat", 2), (ErrorPromptTextManager.current._errorPromptText, Me._pInventory.Count_Item(snack)));
+        using (Setting(Cfg._bypassFoodCapacity, true)) Run(() => Me._pInventory.Cmd_UseConsumable(Data(snack)));
+        Assert.Equal(1, Me._pInventory.Count_Item(snack));
+        Player other = GameHost.SpawnRemotePlayer("Eater", "76561198000000078");
+        using var leave = new Undo(() => { UnityEngine.Object.Destroy(other.gameObject); AtlyssNetworkManager._current._soloMode = true; });
+        GameLauncher.Frames(10);
+        Sound(() => other._pInventory.Spawn_ConsumableObject(snack._itemName, other.transform.position));
+        Assert.Equal("PatchTest-SFX-eat", LastClip(other, SFXTarg.usesound));
+    }
+
+    [Fact]
+    public void HomebrewerySavesFollowTheGameProfiles()
+    {
+        ProfileDataManager profiles = ProfileDataManager._current;
+        string folder = System.IO.Path.Combine(profiles._dataPath, "Homebrewery");
+        (CharacterFile file, CharacterFile[] files) = (profiles._characterFile, profiles._characterFiles.ToArray());
+        using var undo = new Undo(() => { profiles._selectedFileIndex = 0; profiles._characterFile = file; files.CopyTo(profiles._characterFiles, 0); });
+        Run(profiles.Save_ProfileData);
+        GameLauncher.Frames(3);
+        Assert.Contains("_depth", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Slot001")));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "Slot003"), "{\"_depth\": 0.5}");
+        Run(profiles.Start);
+        GameLauncher.Frames(3);
+        Assert.Equal(0.5f, SaveFile._saveFiles[3]._depth);
+        Run(() => { profiles._selectedFileIndex = 2; profiles.Delete_ProfileData(); });
+        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(folder, "Slot003")) || SaveFile._saveFiles.ContainsKey(3));
+    }
+
+    [Fact]
+    public void CustomGearShowsOnTheModelFollowsHideTogglesAndStowsWithItsOwnLook()
+    {
+        using var _ = KeepPlayer();
+        ScriptableItem cap = Item("Test Cap"), blade = Item("Test Blade");
+        PlayerRaceModel model = Me._pVisual._playerRaceModel;
+        CharDisplayManager display = model.GetComponent<CharDisplayManager>();
+        void Toggle() { Run(() => Me._pVisual.UserCode_Cmd_ToggleArmorRender__Int32__EquipCellTab(0, EquipCellTab.Equipment)); GameLauncher.Frames(2); }
+        Run(() => { Me._pInventory.Add_Item(Data(cap), false); Me._pEquipment.Cmd_EquipItem(Data(cap)); });
+        GameLauncher.Frames(3);
+        Assert.Equal((cap, false), (display._cachedHelm, model._hairStyleMeshRenderer.enabled));
+        Toggle();
+        Assert.Equal((null, true), (display._cachedHelm, model._hairStyleMeshRenderer.enabled));
+        Toggle();
+        Assert.Equal((cap, false), (display._cachedHelm, model._hairStyleMeshRenderer.enabled));
+        Run(() => { Me._pInventory.Add_Item(Data(blade), false); Me._pEquipment.Cmd_EquipItem(Data(blade)); });
+        GameLauncher.Frames(10);
+        Run(Me._pEquipment.Init_SendEquipStruct);
+        GameLauncher.Frames(2);
+        RaceModelEquipDisplay gear = model._equipDisplay;
+        MeshRenderer back = gear._backWeaponRenders[((ScriptableWeapon)blade).weaponType._backWeaponIndex];
+        Assert.True(back.enabled);
+        Assert.EndsWith("weaponstowed", back.material.mainTexture.name);
+    }
+
+    [Fact]
+    public void MirrorApplyStoresTheNewPartsAndTheDisplayKeepsThem()
+    {
+        PlayerVisual visual = Me._pVisual;
+        PlayerAppearanceStruct looks = visual._playerAppearanceStruct;
+        PlayerAppearance_Profile profile = ProfileDataManager._current._characterFile._appearanceProfile;
+        PlayerRaceModel model = visual._playerRaceModel;
+        SaveFile save = SaveFile._saveFiles[1];
+        string eyes = save[Folder.Eyes];
+        int eye = model._scriptablePlayerRace._eyeTextures.Length - 1;
+        using var undo = new Undo(() =>
+        {
+            ProfileDataManager._current._characterFile._appearanceProfile = profile;
+            save[Folder.Eyes] = eyes;
+            visual.Cmd_SendNew_PlayerAppearanceStruct(looks);
+        });
+        VanityMirrorManager mirror = VanityMirrorManager._current;
+        using (OpenMirror())
+        {
+            Run(() => mirror._setRaceModel.SetEyeIndex = eye);
+            GameLauncher.Frames(2);
+            Run(mirror._applyAppearanceButton.Press);
+        }
+        Assert.Equal(eye, model._setEyeIndex);
+        Assert.NotEqual(eyes, save[Folder.Eyes]);
+        Run(() => { model._setEyeIndex = looks._setEye; model.Apply_CharacterDisplay(); });
+        Assert.Equal(eye, model._setEyeIndex);
+    }
+
+    [Fact]
+    public void SanctuaryCanKillAndZoneChangesHeal()
+    {
+        using var _ = KeepPlayer();
+        StatusEntity status = Me._statusEntity;
+        void Enter(ZoneType zone) => Run(() => { status._currentHealth = 10; Me.Network_playerZoneType = zone; });
+        Assert.Equal(ZoneType.Safe, Me._playerZoneType);
+        Enter(ZoneType.Field);
+        Assert.Equal(100, status._currentHealth);
+        Enter(ZoneType.Safe);
+        Assert.Equal(100, status._currentHealth);
+        Assert.Contains("[GameLogic] Player1 has fallen.", Messages(() => status.Subtract_Health(500)));
+        Assert.True(Me._isDead);
+        Run(() => Me._isDead = false);
+        using (Setting(Cfg._canDieInSanctuary, false))
+        {
+            Enter(ZoneType.Field);
+            Enter(ZoneType.Safe);
+            Assert.Equal(10, status._currentHealth);
+            Assert.Equal("", Messages(() => status.Subtract_Health(500)));
+            Assert.Equal((false, 1), (Me._isDead, status._currentHealth));
+        }
+    }
+
+    [Fact]
+    public void SkritOpensTheHomebreweryShop()
+    {
+        DialogTrigger skrit = GameObject.Find("_npc_Skrit").GetComponent<NetNPC>()._dialogTrigger;
+        DialogManager dialog = DialogManager._current;
+        ShopkeepManager shop = ShopkeepManager._current;
+        using var end = new Undo(dialog.End_Dialog);
+        string[] Buttons() => dialog._selectionButtons.Where(b => b.gameObject.activeSelf).Select(b => b.GetComponentInChildren<Text>().text).ToArray();
+        Run(() => skrit.BeginDialog(skrit._scriptDialogData));
+        Assert.Contains(Buttons()[2], new[] { "Homebrewery?", "Hgamblingery?" });
+        Run(dialog._selectionButtons[2].Press);
+        GameLauncher.Frames(5);
+        Assert.Equal(["Thanks!", "Next Page ->", "<- Previous Page", "Next Source ->", "<- Previous Source"], Buttons()[..5]);
+        Assert.StartsWith("<size=18>Previous: ", dialog._dialogTextField.text);
+        Assert.All(shop._tabButtons, t => Assert.True(t.activeSelf));
+        Assert.Contains(shop._listDataEntries, e => e._scriptableItem == Item("Test Cap"));
+        Assert.All(shop._listDataEntries, e => Assert.False(e._priceIcon.transform.parent.gameObject.activeSelf));
+        Run(() => shop.Apply_Tab(ShopTab.Consumables));
+        GameLauncher.Frames(3);
+        Assert.Contains(shop._listDataEntries, e => e._scriptableItem == Item("Test Snack"));
+        Run(dialog._selectionButtons[0].Press);
+        Assert.False(dialog._isDialogEnabled);
+    }
+
+    [Fact]
+    public void KillMessagesOnlyInPvpAndTextureFilteringFollowsTheGameSetting()
+    {
+        Player other = GameHost.SpawnRemotePlayer("Rival", "76561198000000079");
+        using var leave = new Undo(() =>
+        {
+            UnityEngine.Object.Destroy(other.gameObject);
+            AtlyssNetworkManager._current._soloMode = true;
+            Me._pPvp._currentVersusFlag = VersusFlag.Out;
+        });
+        GameLauncher.Frames(2);
+        Assert.Equal("", Messages(() => Me._statusEntity.Init_PvpFragMessage(other)));
+        Run(() => Me._pPvp._currentVersusFlag = other._pPvp._currentVersusFlag = VersusFlag.In);
+        Assert.Contains("[GameLogic] Rival defeated Player1!", Messages(() => Me._statusEntity.Init_PvpFragMessage(other)));
+        FilterMode mode = SettingsManager._current._settingsProfile._textureFilterMode;
+        using var filter = new Undo(() => VisualManager._current.Apply_FilteringMode(mode));
+        Texture2D icon = Item("Test Gem")._itemIcon.texture;
+        foreach (FilterMode set in new[] { FilterMode.Point, FilterMode.Bilinear })
+        {
+            Run(() => VisualManager._current.Apply_FilteringMode(set));
+            Assert.Equal(((int)set, set), (Cfg._filterMode.Value, icon.filterMode));
+        }
+    }
+
+    [Fact]
+    public void DroppedItemsLastUnstuckJumpsAndNoFog()
+    {
+        using var _ = KeepPlayer();
+        ScriptableItem blade = Item("Test Blade");
+        Assert.True(blade.GetInstanceID() < 0);
+        Run(() => { Me._pInventory.Add_Item(Data(blade), false); Me._pInventory.Cmd_DropItem(Data(blade), 1); });
+        ItemObject dropped = UnityEngine.Object.FindObjectsByType<ItemObject>(FindObjectsSortMode.None).First(o => o._foundItem == blade);
+        Assert.Equal(5f, dropped._currentDestroyObjectTimer, 1);
+        Run(() => UnityEngine.Object.Destroy(dropped.gameObject));
+        Vector3 at = Me.transform.position;
+        using var back = new Undo(() => { Me._pMove._velocity = Vector3.zero; Me.transform.position = at; });
+        Run(() => { Me._pMove.JumpPress(); Me._pMove.JumpPress(); Me._pMove.JumpPress(); });
+        Assert.Equal(at.y + 1f, Me.transform.position.y, 3);
+        Assert.Equal("HB - Nudging you out of terrain.", ErrorPromptTextManager.current._errorPromptText);
+        GameLauncher.Frames(1);
+        Assert.True(RenderSettings.fog);
+        using (Setting(Cfg._noFog, true))
+        {
+            GameLauncher.Frames(1);
+            Assert.False(RenderSettings.fog);
+        }
+        GameLauncher.Frames(1);
+    }
+
+    [Fact]
+    public void DrunkPlayersMissAndTheCameraSways()
+    {
+        CondEffectManager effects = Me.GetComponent<CondEffectManager>();
+        Camera camera = CameraFunction._current._mainCamera;
+        var target = new GameObject("_drunkTarget").AddComponent<StatusEntity>();
+        var collider = target.gameObject.AddComponent<CombatCollider>();
+        collider._isParentPlayer = Me._pCombat;
+        using var sober = new Undo(() => { effects._drunkness = 0f; UnityEngine.Object.Destroy(target.gameObject); });
+        Run(() => collider.Server_ApplyColliderValue(target, 10));
+        GameLauncher.Frames(2);
+        Assert.Equal((90, SettingsManager._current._cameraFieldOfViewSlider.value), (target._currentHealth, camera.fieldOfView));
+        effects._drunkness = 10f;
+        Run(() => collider.Server_ApplyColliderValue(target, 10));
+        GameLauncher.Frames(30);
+        Assert.Equal(90, target._currentHealth);
+        Assert.NotEqual(SettingsManager._current._cameraFieldOfViewSlider.value, camera.fieldOfView);
+        Assert.InRange(camera.fieldOfView, 25f, 160f);
+    }
+
+    [Fact]
+    public void MirrorStoneSparkleHurtEyesMalePresetDeathCleanupAndCameraPatches()
+    {
+        Assert.Equal((0, 1), (Me._pInventory.Count_Item(GameManager._current._cachedScriptableItems["Illusion Stone"]), VanityMirrorManager._current.Retrieve_IllusionStoneCount()));
+        PlayerVisual visual = Me._pVisual;
+        Run(() => visual._lastSparkleTime = -1f);
+        using (Setting(Cfg._disableVanitySparkle, true)) Run(visual.UserCode_Rpc_VanitySparkleEffect);
+        Assert.Equal(-1f, visual._lastSparkleTime);
+        Run(visual.UserCode_Rpc_VanitySparkleEffect);
+        Assert.NotEqual(-1f, visual._lastSparkleTime);
+        PlayerRaceModel model = visual._playerRaceModel;
+        using var eyes = new Undo(() => model.Set_EyeCondition(EyeCondition.OPEN, 0.01f));
+        using (Setting(Cfg._lowHealthConstantHurtEyes, true)) Run(visual.Flash_PlayerLowHealth);
+        Assert.Equal((EyeCondition.Hurt, 2.6f), (model._currentEyeCondition, model._eyeConditionTimer));
+        MainMenuManager menu = MainMenuManager._current;
+        CharacterCreationManager creator = menu._characterCreationManager;
+        using (new Undo(() => menu.Set_MenuCondition(MainMenuCondition.Inactive)))
+        {
+            Run(() => { menu.Set_MenuCondition(MainMenuCondition.CharacterCreation); creator.SelectBodyPreset_Male(); });
+            Assert.Equal(creator._currentRaceModel._scriptablePlayerRace._raceDisplayParams._heightRange.y, creator._bodySlider_height.value);
+        }
+        float speed = Me._pMove._movSpeed;
+        Run(() => Me.GetComponent<CondEffectManager>().CreateEffect(Homebrewery.Code.Enums.CondType.Speed, 30f));
+        GameLauncher.Frames(2);
+        Assert.NotEqual(speed, Me._pMove._movSpeed);
+        using (new Undo(() => Me._isDead = false)) Run(Me.Player_OnDeath);
+        Assert.Equal(speed, Me._pMove._movSpeed);
+        CameraCollision collision = CameraCollision._current;
+        using (Setting(Cfg._cameraDX, true))
+        using (new Undo(() => CameraDX._current.enabled = false))
+        {
+            Run(() => { CameraDX._current.enabled = true; collision._distance = 3f; collision.Update(); });
+            Assert.Equal(3f, collision._distance);
+        }
+        Assert.Equal((Cfg._camera_VerticalMin.Value, Cfg._camera_HorrizontalRight.Value),
+            (SettingsManager._current._cameraVertPosSlider.minValue, SettingsManager._current._cameraHorizPosSlider.maxValue));
     }
 }
