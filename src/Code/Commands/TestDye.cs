@@ -17,7 +17,7 @@ namespace Homebrewery.Code.Commands
             get
             {
                 if (_item == null &&
-                    GameManager._current._cachedScriptableItems.TryGetValue("#HB#TEST Dye`Galrenex-Homebrewery-Dye-Homebrewery_Dye_Test#HB#", out var test))
+                    GameManager._current._cachedScriptableItems.TryGetValue("TEST Dye-Galrenex-Homebrewery-Dye-Homebrewery_Dye_Test", out var test))
                 {
                     // An entry under this key that is not a ScriptableArmorDye leaves _item null,
                     // so the getter falls through to the throw below.
