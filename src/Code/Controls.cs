@@ -55,6 +55,6 @@ internal static class Controls
         return axis >= 0.05;
     }
 
-    internal static KeyCode _zoomIn = KeyCode.PageDown;
-    internal static KeyCode _zoomOut = KeyCode.PageUp;
+    internal static KeyCode _zoomIn = KeyCode.PageUp;
+    internal static KeyCode _zoomOut = KeyCode.PageDown;
 }

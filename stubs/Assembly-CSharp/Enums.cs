@@ -20,7 +20,7 @@ public enum EyeCondition
     Peeved, Squint, Focused, LeftClosed, RightClosed
 }
 public enum MouthCondition { Closed, Neutral = Closed, Open, talk = Open, Sad }
-public enum MovementLockType { None, Free = None, Action, FreeCamLock = Action, ForTime }
+public enum MovementLockType { None, Free = None, Action, ForTime }
 public enum ZoneType { Field, Safe, _safeZone = Safe }
 public enum ZoneDifficulty { Zone0_D }
 public enum ShopTab { Gear, GEAR = Gear, Consumables, Cons = Consumables, Trade, Book = Trade, Dyes, Money }

@@ -217,13 +217,13 @@ namespace Homebrewery.Code.Commands
             }
             if (input1.Equals("reset", StringComparison.OrdinalIgnoreCase))
             {
-                // Zoom In resets to PageDown and Zoom Out to PageUp. A confirmation is printed
-                // only for each bind that was actually applied.
-                if (Controls.TrySetKeyCode(MainConfig._current._cameraDX_ExtraKeys_ZoomIn, "PageDown", ref Controls._zoomIn))
+                // Zoom In resets to PageUp and Zoom Out to PageDown, the config defaults. A
+                // confirmation is printed only for each bind that was actually applied.
+                if (Controls.TrySetKeyCode(MainConfig._current._cameraDX_ExtraKeys_ZoomIn, "PageUp", ref Controls._zoomIn))
                 {
                     Message(_caller, $"CameraDX ExtraKeys Zoom In bind reset to {Controls._zoomIn}");
                 }
-                if (Controls.TrySetKeyCode(MainConfig._current._cameraDX_ExtraKeys_ZoomOut, "PageUp", ref Controls._zoomOut))
+                if (Controls.TrySetKeyCode(MainConfig._current._cameraDX_ExtraKeys_ZoomOut, "PageDown", ref Controls._zoomOut))
                 {
                     Message(_caller, $"CameraDX ExtraKeys Zoom Out bind reset to {Controls._zoomOut}");
                 }

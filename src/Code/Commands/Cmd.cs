@@ -2,6 +2,7 @@ using AtlyssCommandLib.API;
 using BepInEx.Configuration;
 using Homebrewery.Code.Component;
 using Homebrewery.Code.Config;
+using Homebrewery.Code.Content;
 using Homebrewery.Code.Content.Items;
 using Homebrewery.Code.Enums;
 using Mirror;
@@ -861,9 +862,7 @@ internal static class Cmd
         // needs a value after it.
         if(inputs.Length == 2)
         {
-            // Note that ReadYourLimits is given only the slider, so the race shown here is just
-            // text in the message.
-            Message(caller, $"Your {race} range for {slider} is {CharMan.ReadYourLimits(slider)}");
+            Message(caller, $"Your {race} range for {slider} is {CharMan.ReadYourLimits(slider, race)}");
             return true;
         }
         if(inputs.Length == 3)
@@ -874,7 +873,7 @@ internal static class Cmd
         switch(inputs[2])
         {
             case var min when min.Equals("min", StringComparison.OrdinalIgnoreCase):
-                if(inputs.Length > 3 && Float(inputs[3], out float m)) CharMan.SetYourLimits(slider, m, true);
+                if(inputs.Length > 3 && Float(inputs[3], out float m)) CharMan.SetYourLimits(slider, m, true, race);
                 else 
                 {
                     Error(caller, "Couldn't parse value!");
@@ -883,7 +882,7 @@ internal static class Cmd
                 break;
 
             case var max when max.Equals("max", StringComparison.OrdinalIgnoreCase):
-                if(inputs.Length > 3 && Float(inputs[3], out float x)) CharMan.SetYourLimits(slider, x, false);
+                if(inputs.Length > 3 && Float(inputs[3], out float x)) CharMan.SetYourLimits(slider, x, false, race);
                 else 
                 {
                     Error(caller, "Couldn't parse value!");
@@ -896,8 +895,8 @@ internal static class Cmd
             case var val when Float(val, out float v):
                 if(inputs.Length > 3 && Float(inputs[3], out float bval)) 
                 {
-                    CharMan.SetYourLimits(slider, v, true);
-                    CharMan.SetYourLimits(slider, bval, false);
+                    CharMan.SetYourLimits(slider, v, true, race);
+                    CharMan.SetYourLimits(slider, bval, false, race);
                 }
                 else 
                 {
@@ -912,7 +911,7 @@ internal static class Cmd
         }
         CT.LimitsPacketOut();
 
-        Message(caller, $"Your {race} range for {slider} is now {CharMan.ReadYourLimits(slider)}");
+        Message(caller, $"Your {race} range for {slider} is now {CharMan.ReadYourLimits(slider, race)}");
 
         return true;
     }
@@ -1092,7 +1091,7 @@ internal static class Cmd
                     CameraDX._current._freecamLock = false;
                     // When the lock is released, the player's movement lock is cleared, but only
                     // if freecam set it.
-                    if (CondMan._player._pMove._movementLockType == MovementLockType.FreeCamLock)
+                    if (CondMan._player._pMove._movementLockType == MovementLockType.Action)
                         CondMan._player._pMove._movementLockType = MovementLockType.None;
                 }
                 else
@@ -1479,6 +1478,10 @@ internal static class Cmd
 
     private static bool Reload(Caller caller, string[] input)
     {
+        bool force = input.Length > 0 && input[0].Equals("force", StringComparison.OrdinalIgnoreCase);
+        foreach (ContentPack pack in ContentLoader._current._modFolders.Values)
+            pack.Reload(force);
+        Message(caller, force ? "Reloading all files!" : "Reloading changed files!");
         return true;
     }
 
@@ -1495,6 +1498,7 @@ internal static class Cmd
         if(Float(input[0], out float f)) f = Mathf.Clamp(f, 0f, 2f);
         else f = 1f;
         MainConfig._current._shadowScaleMult.Value = f;
+        Message(caller, $"Character Shadow Scale multiplier is now {f}");
         return true;
     }
 }

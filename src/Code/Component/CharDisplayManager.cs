@@ -207,17 +207,18 @@ internal sealed class CharDisplayManager : MonoBehaviour
 
     // RaceDisplayDesignerMenu
     // RaceDisplayDesignerMenu.UpdatePlayer_YourLimits
-    internal void SetYourLimits(CondType slider, float value, bool miniftrue)
+    internal void SetYourLimits(CondType slider, float value, bool miniftrue, RaceType? race = null)
     {
         MinMax index = miniftrue ? MinMax.Min : MinMax.Max;
-        _limits[slider][index] = value;
+        // Another race's limits only go to its config entries.
+        if ((race ?? _race) == _race) _limits[slider][index] = value;
         // Only the main player's edits are written back to the per-race config entries. Other
         // characters change only their in-memory limits.
-        if (_isMainPlayer) _yourLimitsBinds[_race][slider][index].Value = value;
+        if (_isMainPlayer) _yourLimitsBinds[race ?? _race][slider][index].Value = value;
     }
 
     // RaceDisplayDesignerMenu.UpdatePlayer_YourLimits
-    internal string ReadYourLimits(CondType slider) => $"Min: {_limits[slider == CondType.Depth ? CondType.Width : slider][MinMax.Min]} / Max: {_limits[slider == CondType.Depth ? CondType.Width : slider][MinMax.Max]}";
+    internal string ReadYourLimits(CondType slider, RaceType race) => $"Min: {_yourLimitsBinds[race][slider][MinMax.Min].Value} / Max: {_yourLimitsBinds[race][slider][MinMax.Max].Value}";
 
     // RaceDisplayDesignerMenu.UpdatePlayer_Depth
     internal ref float GetDepth() => ref _saveFile._depth;
@@ -1171,9 +1172,6 @@ internal sealed class CharDisplayManager : MonoBehaviour
             _playerRaceModel._heightWeight = _equipDisplay._player._pVisual._playerAppearanceStruct._heightWeight;
             _playerRaceModel._widthWeight = _equipDisplay._player._pVisual._playerAppearanceStruct._widthWeight;
         }
-        // Depth is reset to width every frame before clamping, so any stored depth value is
-        // replaced each time.
-        _saveFile._depth = _playerRaceModel._widthWeight;
         if (MainConfig._current._clampPlayerProportions.Value)
         {
             // Without the range override, the race's own slider ranges apply, and depth borrows

@@ -31,7 +31,7 @@ namespace Homebrewery.Code.Component
         /// Keyed by folder name ignoring case; the first pack found with a name wins and later ones
         /// are skipped.
         /// </summary>
-        private readonly Dictionary<string, ContentPack> _modFolders = new Dictionary<string, ContentPack>(StringComparer.OrdinalIgnoreCase);
+        internal readonly Dictionary<string, ContentPack> _modFolders = new Dictionary<string, ContentPack>(StringComparer.OrdinalIgnoreCase);
         internal readonly List<ContentPack> _modsWithItems = new List<ContentPack>();
         internal readonly ContentPack _allItemsPack = ContentPack.Setup(new ContentPack(), "All Items");
 

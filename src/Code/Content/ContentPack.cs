@@ -440,6 +440,14 @@ internal sealed class ContentPack : HBFolder
   protected override void ReloadChangedFile(string file)
   {
   }
+
+  internal override void Reload(bool force)
+  {
+    if (_directoryInfo == null) { return; }
+    foreach (var folder in _assetFolderDictionary.Values) { folder.Reload(force); }
+    foreach (var folders in _itemFolderDictionaries.Values) { foreach (var folder in folders.Values) { folder.Reload(force); } }
+    foreach (var folder in _partFolderDictionary.Values) { folder.Reload(force); }
+  }
 }
 
 internal sealed class HB_Info

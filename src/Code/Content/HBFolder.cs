@@ -48,6 +48,16 @@ internal abstract class HBFolder
 
   protected abstract void ReloadChangedFile(string file);
 
+  /// <summary>
+  /// Hands each file of this folder to ReloadChangedFile, as the watcher would, when the folder
+  /// changed since it was last looked at, or always when forced.
+  /// </summary>
+  internal virtual void Reload(bool force)
+  {
+    if (!force && !HB.FolderCheck(_directoryInfo)) { return; }
+    foreach (FileInfo file in _directoryInfo.EnumerateFiles()) { ReloadChangedFile(file.Name); }
+  }
+
   public static readonly EnumerationOptions EnumOptInsens = new()
   {
     MatchCasing = MatchCasing.CaseInsensitive

@@ -62,6 +62,15 @@ namespace Homebrewery.Code.Content
             ReloadModelParts();
         }
 
+        /// <summary>
+        /// A forced reload redoes the whole folder, meshes included.
+        /// </summary>
+        internal override void Reload(bool force)
+        {
+            if (force) TotalReload().ContinueWith(ContentLoader.TaskExceptionHandler);
+            else base.Reload(force);
+        }
+
         protected virtual void ReloadModelParts()
         {
         }

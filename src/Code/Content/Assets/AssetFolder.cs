@@ -15,6 +15,8 @@ internal abstract class AssetFolder : HBFolder
 
     protected abstract AssetFolder _parentAssetFolder { set; }
 
+    private readonly List<AssetFolder> _subFolders = [];
+
     internal static T Setup<T>(T assetFolder, ContentPack contentPack, DirectoryInfo directoryInfo, T parentFolder = null) where T : AssetFolder
     {
         assetFolder._contentPack = contentPack;
@@ -42,6 +44,16 @@ internal abstract class AssetFolder : HBFolder
         foreach (DirectoryInfo subDirectoryInfo in directoryInfo.EnumerateDirectories())
         {
             folders[subDirectoryInfo.Name] = Setup(new T(), contentPack, subDirectoryInfo, parentFolder);
+            parentFolder._subFolders.Add(folders[subDirectoryInfo.Name]);
+        }
+    }
+
+    internal override void Reload(bool force)
+    {
+        base.Reload(force);
+        foreach (AssetFolder folder in _subFolders)
+        {
+            folder.Reload(force);
         }
     }
 

@@ -19,6 +19,8 @@ namespace Homebrewery.Code.Content.Parts
 
         protected readonly Dictionary<RaceType, DirectoryInfo> RaceDirectoryInfos = [];
 
+        private IEnumerable<PartFolder> _parts = [];
+
         internal static T Setup<T>(T partsContainer, ContentPack contentPack, DirectoryInfo directoryInfo) where T : PartsContainer
         {
             partsContainer.ContentPack = contentPack;
@@ -30,6 +32,14 @@ namespace Homebrewery.Code.Content.Parts
         internal abstract void GetPartFolders();
         internal abstract int Count { get; }
         internal abstract void InitParts();
+
+        internal override void Reload(bool force)
+        {
+            foreach (PartFolder part in _parts)
+            {
+                part.Reload(force);
+            }
+        }
 
         protected override void ReloadChangedFile(string file)
         {
@@ -71,8 +81,9 @@ namespace Homebrewery.Code.Content.Parts
             }
         }
 
-        protected static void InitParts<T>(Dictionary<string, T> parts) where T : PartFolder
+        protected void InitParts<T>(Dictionary<string, T> parts) where T : PartFolder
         {
+            _parts = parts.Values;
             foreach (T part in parts.Values)
             {
                 // Init is started and not awaited, so parts finish in no set order and this method
