@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Homebrewery.Tests;
 
-/// <summary>The pack the patch tests use: a helm with a marked-up name, a weapon with sounds and trail colours, a consumable turning into a trade item.</summary>
+/// <summary>The pack the patch tests use: a helm with a marked-up name, a weapon with sounds and trail colours, a shield with a stowed look, a consumable turning into a trade item.</summary>
 internal static partial class TestPacks
 {
     internal const string PatchPack = "PatchTest";
@@ -11,11 +11,14 @@ internal static partial class TestPacks
     {
         string pack = PackFolder(root, "PatchTestPack");
         Write(Path.Combine(pack, "HB_Info.json"), $"{{\"Name\":\"{PatchPack}\"}}");
-        foreach (string sound in new[] { "draw", "stow", "swing", "hit", "eat" }) Write(Path.Combine(pack, "SFX", sound + ".mp3"), new byte[] { 0xFF, 0xFB, 0x90, 0x64 });
+        foreach (string sound in new[] { "draw", "stow", "swing", "hit", "idle", "charging", "startcharge", "chargeattack", "eat" }) Write(Path.Combine(pack, "SFX", sound + ".mp3"), new byte[] { 0xFF, 0xFB, 0x90, 0x64 });
         Write(Path.Combine(pack, "Helm", "TestCap", "param.txt"), "{\"_itemName\":\"<b>Test</b> Cap\",\"_canDyeArmor\":true,\"_hideHair\":true}");
         Write(Path.Combine(pack, "Weapon", "TestBlade", "param.txt"), "{\"_itemName\":\"Test Blade\",\"weaponType\":\"Blade\",\"dropitemtime\":5,"
             + "\"_drawSound\":\"#local#-SFX-draw\",\"_stowSound\":\"#local#-SFX-stow\",\"_swingSound\":\"#local#-SFX-swing\",\"_hitSound\":\"#local#-SFX-hit\","
-            + "\"_trailColor1\":\"#00FF00\",\"_trailColor2\":\"#0000FF\"}");
+            + "\"_idleSound\":\"#local#-SFX-idle\",\"_chargingSound\":\"#local#-SFX-charging\",\"_startChargeSound\":\"#local#-SFX-startcharge\","
+            + "\"_chargeAttackSound\":\"#local#-SFX-chargeattack\",\"_trailColor1\":\"#00FF00\",\"_trailColor2\":\"#0000FF\"}");
+        Write(Path.Combine(pack, "Shield", "TestShield", "param.txt"), "{\"_itemName\":\"Test Shield\"}");
+        Write(Path.Combine(pack, "Shield", "TestShield", "shieldstowed.png"), Png(4, 4, 0, 0, 255));
         Write(Path.Combine(pack, "Consumable", "TestSnack", "param.txt"), "{\"_itemName\":\"Test Snack\",\"food\":2,\"damage\":5,\"usesound\":\"#local#-SFX-eat\","
             + "\"cond1name\":\"SPEED\",\"cond1duration\":3,\"_onUseTurnsInto\":\"Test Wrapper-#local#-TradeItem-TestWrapper\"}");
         Write(Path.Combine(pack, "TradeItem", "TestWrapper", "param.txt"), "{\"_itemName\":\"Test Wrapper\"}");

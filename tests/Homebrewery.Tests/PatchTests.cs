@@ -9,6 +9,7 @@ using Homebrewery.Code.Config;
 using Homebrewery.Code.Content;
 using Folder = Homebrewery.Code.Enums.Folder;
 using SFXTarg = Homebrewery.Code.Enums.SFXTarg;
+using FlipStates = Homebrewery.Code.Enums.FlipStates;
 using Homebrewery.Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -83,7 +84,7 @@ public sealed class PatchTests(GameFixture game)
         Assert.True(patchClasses.Length > 50);
         Assert.All(patchClasses, t => Assert.Contains(t, applied));
         Assert.DoesNotContain(game.Lines(LogLevel.Warning | LogLevel.Error | LogLevel.Fatal),
-            l => l.Contains("[PatchFail]") || l.Contains("Didn't find") || l.Contains("Patched") || l.Contains("Exception"));
+            l => l.Contains("[PatchFail]") || l.Contains("Didn't find") || l.Contains("Did not manage") || l.Contains("Patched") || l.Contains("Exception"));
     }
 
     [Fact]
@@ -237,6 +238,13 @@ public sealed class PatchTests(GameFixture game)
         Assert.True(model._restBlink);
         GameLauncher.Frames(70);
         Assert.False(model._restBlink);
+        using (Setting(Cfg._blinkPatch, false))
+        {
+            Run(() => { model.Set_EyeCondition(EyeCondition.Hurt, 0.01f); model.Handle_CharacterBlinkEffect(); });
+            GameLauncher.Frames(2);
+            Run(() => { model._blinkTimer = 0f; model.Handle_CharacterBlinkEffect(); });
+            Assert.Equal((false, EyeCondition.OPEN), (model._restBlink, model._currentEyeCondition));
+        }
         Run(() => { model._blinkTimer = 0f; model.Handle_CharacterBlinkEffect(); });
         Assert.Equal(EyeCondition.SURPRISED, model._currentEyeCondition);
         Run(() => model.Set_EyeCondition(EyeCondition.LeftClosed, 1f));
@@ -244,17 +252,23 @@ public sealed class PatchTests(GameFixture game)
     }
 
     [Fact]
-    public void MirrorPreviewJigglesByTheSettingThresholds()
+    public void MirrorAndCreatorPreviewsJiggleByTheSettingThresholds()
     {
         VanityMirrorManager mirror = VanityMirrorManager._current;
+        CharacterCreationManager creator = MainMenuManager._current._characterCreationManager;
         using var close = OpenMirror();
-        Run(() => mirror._bodySlider_bottomWidth.value = 40f);
+        using var back = new Undo(() => MainMenuManager._current.Set_MenuCondition(MainMenuCondition.Inactive));
+        Run(() =>
+        {
+            MainMenuManager._current.Set_MenuCondition(MainMenuCondition.CharacterCreation);
+            mirror._bodySlider_bellySize.value = creator._bodySlider_bellySize.value = 40f;
+        });
         GameLauncher.Frames(2);
-        Assert.True(mirror._setRaceModel._assDynamicBones[0].enabled);
-        using (Setting(Cfg._buttJiggleThreshold, 45f))
+        Assert.True(mirror._setRaceModel._bellyDynamicBone[0].enabled && creator._currentRaceModel._bellyDynamicBone[0].enabled);
+        using (Setting(Cfg._bellyJiggleThreshold, 45f))
         {
             GameLauncher.Frames(2);
-            Assert.False(mirror._setRaceModel._assDynamicBones[0].enabled);
+            Assert.False(mirror._setRaceModel._bellyDynamicBone[0].enabled || creator._currentRaceModel._bellyDynamicBone[0].enabled);
         }
     }
 
@@ -403,9 +417,14 @@ public sealed class PatchTests(GameFixture game)
         Run(() => { Me._pInventory.Add_Item(Data(blade), false); Me._pEquipment.Cmd_EquipItem(Data(blade)); });
         GameLauncher.Frames(3);
         Sound(() => Me._pCombat.Network_currentSheathCondition = WeaponSheatheCondition.Unsheathed);
-        Assert.Equal("PatchTest-SFX-draw", LastClip(Me, SFXTarg._drawSound));
-        Sound(Me._pVisual._raceModelAnimManager.PlayWeaponSwingSound);
+        Assert.Equal(("PatchTest-SFX-draw", "PatchTest-SFX-idle"), (LastClip(Me, SFXTarg._drawSound), LastClip(Me, SFXTarg._idleSound)));
+        PlayerModelAnimManager anim = Me._pVisual._raceModelAnimManager;
+        Sound(anim.PlayWeaponSwingSound);
         Assert.Equal("PatchTest-SFX-swing", LastClip(Me, SFXTarg._swingSound));
+        Sound(() => anim.Init_ChargeEffect(true));
+        Assert.Equal(("PatchTest-SFX-charging", "PatchTest-SFX-startcharge"), (LastClip(Me, SFXTarg._chargingSound), LastClip(Me, SFXTarg._startChargeSound)));
+        Sound(() => anim.Init_ChargeEffect(false));
+        Assert.Equal("PatchTest-SFX-chargeattack", LastClip(Me, SFXTarg._chargeAttackSound));
         List<AudioClip> stows = Me.GetComponent<CondEffectManager>()._audioSources[SFXTarg._stowSound].playedClips;
         int count = stows.Count;
         Sound(() => { Me._pEquipment._altWeapon = blade; Me._pCombat.UserCode_Cmd_QuickSwapWeapon(); });
@@ -475,7 +494,7 @@ public sealed class PatchTests(GameFixture game)
     public void CustomGearShowsOnTheModelFollowsHideTogglesAndStowsWithItsOwnLook()
     {
         using var _ = KeepPlayer();
-        ScriptableItem cap = Item("Test Cap"), blade = Item("Test Blade");
+        ScriptableItem cap = Item("Test Cap"), blade = Item("Test Blade"), shield = Item("Test Shield");
         PlayerRaceModel model = Me._pVisual._playerRaceModel;
         CharDisplayManager display = model.GetComponent<CharDisplayManager>();
         void Toggle() { Run(() => Me._pVisual.UserCode_Cmd_ToggleArmorRender__Int32__EquipCellTab(0, EquipCellTab.Equipment)); GameLauncher.Frames(2); }
@@ -486,14 +505,21 @@ public sealed class PatchTests(GameFixture game)
         Assert.Equal((null, true), (display._cachedHelm, model._hairStyleMeshRenderer.enabled));
         Toggle();
         Assert.Equal((cap, false), (display._cachedHelm, model._hairStyleMeshRenderer.enabled));
-        Run(() => { Me._pInventory.Add_Item(Data(blade), false); Me._pEquipment.Cmd_EquipItem(Data(blade)); });
+        Run(() =>
+        {
+            Me._pInventory.Add_Item(Data(blade), false);
+            Me._pInventory.Add_Item(Data(shield), false);
+            Me._pEquipment.Cmd_EquipItem(Data(blade));
+            Me._pEquipment.Cmd_EquipItem(Data(shield));
+        });
         GameLauncher.Frames(10);
         Run(Me._pEquipment.Init_SendEquipStruct);
         GameLauncher.Frames(2);
         RaceModelEquipDisplay gear = model._equipDisplay;
         MeshRenderer back = gear._backWeaponRenders[((ScriptableWeapon)blade).weaponType._backWeaponIndex];
-        Assert.True(back.enabled);
+        Assert.True(back.enabled && gear._putAwayShieldRender.enabled);
         Assert.EndsWith("weaponstowed", back.material.mainTexture.name);
+        Assert.EndsWith("shieldstowed", gear._putAwayShieldRender.material.mainTexture.name);
     }
 
     [Fact]
@@ -515,9 +541,13 @@ public sealed class PatchTests(GameFixture game)
         VanityMirrorManager mirror = VanityMirrorManager._current;
         using (OpenMirror())
         {
-            Run(() => mirror._setRaceModel.SetEyeIndex = eye);
+            Toggle flip = UnityEngine.Object.FindObjectsByType<Toggle>(FindObjectsSortMode.None).First(t => t.name == "HB VanityMirrorDX Flip Eyes Toggle");
+            using var unflip = new Undo(() => { flip.isOn = false; save.FlipStateSet(FlipStates.Eyes, false); });
+            Run(() => { mirror._setRaceModel.SetEyeIndex = eye; flip.isOn = true; });
             GameLauncher.Frames(2);
             Run(mirror._applyAppearanceButton.Press);
+            GameLauncher.Frames(1);
+            Assert.Equal(-1f, model._faceMesh.materials[0].mainTextureScale.x);
         }
         Assert.Equal(eye, model._setEyeIndex);
         Assert.NotEqual(eyes, save[Folder.Eyes]);
