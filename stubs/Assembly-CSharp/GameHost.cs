@@ -10,6 +10,7 @@ public static class GameHost
     public const string LocalSteamId = "76561198000000001";
     private const string SanctumScene = "Assets/Scenes/00_zone_forest/_zone00_sanctum.unity";
     private static GameObject _inGameUI;
+    private static bool _soloLobby = true;
 
     /// <summary>Registers the game's placeholder assets; runs once, before plugins load (they read them in Awake).</summary>
     public static void RegisterAssets() => EngineHost.Invoke(GameAssets.Register);
@@ -85,15 +86,24 @@ public static class GameHost
         return main;
     }
 
-    /// <summary>Loads (or makes) the slot's character and spawns it, local and alone, in the sanctum.</summary>
-    public static Player EnterGame(int slot = 0)
+    /// <summary>Loads (or makes) the slot's character and spawns it, local, in the sanctum: alone, or hosting a lobby others can join.</summary>
+    public static Player EnterGame(int slot = 0, bool solo = true)
     {
         Player player = null;
-        EngineHost.Invoke(() => player = Spawn_LocalPlayer(slot));
+        EngineHost.Invoke(() => player = Spawn_LocalPlayer(slot, solo));
         return player;
     }
 
-    private static Player Spawn_LocalPlayer(int slot)
+    /// <summary>Quits to the main menu: every player leaves the game, the menu shows character select.</summary>
+    public static void LeaveGame() => EngineHost.Invoke(() =>
+    {
+        foreach (Player player in UnityEngine.Object.FindObjectsOfType<Player>()) UnityEngine.Object.Destroy(player.gameObject);
+        NetworkClient.localPlayer = null;
+        _inGameUI.SetActive(false);
+        MainMenuManager._current.Set_MenuCondition(MainMenuCondition.CharacterSelect);
+    });
+
+    private static Player Spawn_LocalPlayer(int slot, bool solo)
     {
         ProfileDataManager profiles = ProfileDataManager._current;
         profiles.Load_ProfileData(slot);
@@ -105,7 +115,7 @@ public static class GameHost
         MainMenuManager._current.Set_MenuCondition(MainMenuCondition.Inactive);
         MapInstance map = Load_Sanctum();
         _inGameUI.SetActive(true);
-        AtlyssNetworkManager._current._soloMode = true;
+        AtlyssNetworkManager._current._soloMode = _soloLobby = solo;
         NetworkClient.active = NetworkServer.active = true;
         Player player = GamePrefabs.Player(profiles._characterFile._nickName, LocalSteamId, true, Vector3.zero);
         NetworkClient.localPlayer = player.netIdentity;
@@ -134,6 +144,14 @@ public static class GameHost
         player._pEquipment.Init_SendEquipStruct();
         return player;
     }
+
+    /// <summary>A remote player leaves the lobby; a solo game is solo again once the last one has left.</summary>
+    public static void RemoveRemotePlayer(Player player) => EngineHost.Invoke(() =>
+    {
+        UnityEngine.Object.Destroy(player.gameObject);
+        if (_soloLobby && !Array.Exists(UnityEngine.Object.FindObjectsOfType<Player>(), p => p != player && !p.isLocalPlayer))
+            AtlyssNetworkManager._current._soloMode = true;
+    });
 
     /// <summary>The player types a line into chat and presses Enter.</summary>
     public static void SendChat(string line) => EngineHost.Invoke(() =>
