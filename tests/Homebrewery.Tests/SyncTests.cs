@@ -222,6 +222,9 @@ public sealed class SyncTests : IDisposable
         FromRemote(sent);
         Assert.Equal(starry.Name, Remote.GetPartMarker(Folder.Eyes));
         Assert.Equal(eyes, _remote._pVisual._playerRaceModel._setEyeIndex);
+        // A newcomer's hello gets the markers addressed to it.
+        CodeTalkerNetwork.ReceivePacket(RemoteSteamId, new BF(RemoteId));
+        Assert.Equal(["0", _local.netId.ToString(), RemoteId.ToString(), "", "", starry.Name, ""], Sent(_sent).OfType<S>().Last().V);
     }
 
     [Fact]
