@@ -337,7 +337,7 @@ public sealed class PatchTests(GameFixture game)
     {
         DialogTrigger skrit = GameObject.Find("_npc_Skrit").GetComponent<NetNPC>()._dialogTrigger;
         Player other = GameHost.SpawnRemotePlayer("Nametag", "76561198000000077");
-        using var leave = new Undo(() => { UnityEngine.Object.Destroy(other.gameObject); AtlyssNetworkManager._current._soloMode = true; });
+        using var leave = new Undo(() => GameHost.RemoveRemotePlayer(other));
         GameLauncher.Frames(2);
         Assert.True(skrit._nameTagRenderer.enabled && other._nameTagObject.activeSelf);
         using (Setting(Cfg._nametagDistance, 1f))
@@ -466,7 +466,7 @@ public sealed class PatchTests(GameFixture game)
         using (Setting(Cfg._bypassFoodCapacity, true)) Run(() => Me._pInventory.Cmd_UseConsumable(Data(snack)));
         Assert.Equal(1, Me._pInventory.Count_Item(snack));
         Player other = GameHost.SpawnRemotePlayer("Eater", "76561198000000078");
-        using var leave = new Undo(() => { UnityEngine.Object.Destroy(other.gameObject); AtlyssNetworkManager._current._soloMode = true; });
+        using var leave = new Undo(() => GameHost.RemoveRemotePlayer(other));
         GameLauncher.Frames(10);
         Sound(() => other._pInventory.Spawn_ConsumableObject(snack._itemName, other.transform.position));
         Assert.Equal("PatchTest-SFX-eat", LastClip(other, SFXTarg.usesound));
@@ -609,8 +609,7 @@ public sealed class PatchTests(GameFixture game)
         Player other = GameHost.SpawnRemotePlayer("Rival", "76561198000000079");
         using var leave = new Undo(() =>
         {
-            UnityEngine.Object.Destroy(other.gameObject);
-            AtlyssNetworkManager._current._soloMode = true;
+            GameHost.RemoveRemotePlayer(other);
             Me._pPvp._currentVersusFlag = VersusFlag.Out;
         });
         GameLauncher.Frames(2);
