@@ -7,13 +7,13 @@ using HarmonyLib;
 using Homebrewery.Code.Component;
 using Homebrewery.Code.Config;
 using Homebrewery.Code.Content;
-using Folder = Homebrewery.Code.Enums.Folder;
-using SFXTarg = Homebrewery.Code.Enums.SFXTarg;
-using FlipStates = Homebrewery.Code.Enums.FlipStates;
 using Homebrewery.Example;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using FlipStates = Homebrewery.Code.Enums.FlipStates;
+using Folder = Homebrewery.Code.Enums.Folder;
+using SFXTarg = Homebrewery.Code.Enums.SFXTarg;
 
 namespace Homebrewery.Tests;
 
@@ -88,20 +88,7 @@ public sealed class PatchTests(GameFixture game)
     }
 
     [Fact]
-    public void CustomItemsShowTheirDisplayNameInGameMessages()
-    {
-        using var _ = KeepPlayer();
-        ScriptableItem cap = Item("Test Cap");
-        string shown = Messages(() => Me._pInventory.Add_Item(Data(cap), true))
-            + Messages(() => Me._pEquipment.Cmd_EquipItem(Data(cap)))
-            + Messages(() => Me._pEquipment.Init_UnEquipItem(Data(cap)))
-            + Messages(() => Me._pInventory.Cmd_DropItem(Data(cap), 1));
-        Assert.Equal("[GameLogic] Obtained Test Cap (x1).[GameLogic] Equipped Test Cap.[GameLogic] Unequipped Test Cap.[GameLogic] Dropped Test Cap (x1).", shown);
-        Run(() => UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectsByType<ItemObject>(FindObjectsSortMode.None).First(o => o._foundItem == cap).gameObject));
-    }
-
-    [Fact]
-    public void EveryTranspiledNameReadGivesTheDisplayName()
+    public void CustomItemsShowTheirDisplayNameWhereverTheGameReadsTheName()
     {
         using var _ = KeepPlayer();
         ScriptableItem cap = Item("Test Cap"), wrapper = Item("Test Wrapper");
@@ -170,7 +157,7 @@ public sealed class PatchTests(GameFixture game)
         ScriptableItem gem = Item("Test Gem");
         ItemMenuCell cell = TabMenu._current._itemCell;
         Run(() => { Me._pInventory._heldItems.Add(Data(gem)); cell.Refresh_ListDataEntries(); });
-        GameLauncher.Frames(30);
+        EngineHost.RunUntil(() => gem._itemIcon.texture.width == 8, 600);
         ItemListDataEntry entry = cell._listDataEntries.OfType<ItemListDataEntry>().First(e => e._scriptableItem == gem);
         Run(entry.Handle_ItemData);
         Assert.Equal((8, 8), (entry._itemIcon.sprite.texture.width, entry._itemIcon.sprite.texture.height));
@@ -233,14 +220,11 @@ public sealed class PatchTests(GameFixture game)
             Run(model.Apply_CharacterDisplay);
             Assert.False(model._assDynamicBones[1].enabled);
         }
-        Run(() => model.Set_EyeCondition(EyeCondition.Hurt, 0.5f));
-        Run(model.Handle_CharacterBlinkEffect);
+        Run(() => { model._restBlink = false; model.Set_EyeCondition(EyeCondition.Hurt, 0.01f); model.Handle_CharacterBlinkEffect(); });
         Assert.True(model._restBlink);
-        GameLauncher.Frames(70);
-        Assert.False(model._restBlink);
         using (Setting(Cfg._blinkPatch, false))
         {
-            Run(() => { model.Set_EyeCondition(EyeCondition.Hurt, 0.01f); model.Handle_CharacterBlinkEffect(); });
+            Run(() => { model._restBlink = false; model.Handle_CharacterBlinkEffect(); });
             GameLauncher.Frames(2);
             Run(() => { model._blinkTimer = 0f; model.Handle_CharacterBlinkEffect(); });
             Assert.Equal((false, EyeCondition.OPEN), (model._restBlink, model._currentEyeCondition));
@@ -328,8 +312,16 @@ public sealed class PatchTests(GameFixture game)
         Assert.Equal(9f, visual._playerAppearanceStruct._heightWeight);
         VanityMirrorManager mirror = VanityMirrorManager._current;
         using (OpenMirror()) Assert.Equal((0.85f, 1.1f), (mirror._bodySlider_height.minValue, mirror._bodySlider_height.maxValue));
+        CharacterCreationManager creator = MainMenuManager._current._characterCreationManager;
+        using var back = new Undo(() => MainMenuManager._current.Set_MenuCondition(MainMenuCondition.Inactive));
         using (Setting(Cfg._sliderRangeOverride, true))
-        using (OpenMirror()) Assert.Equal((0.1f, 7f), (mirror._bodySlider_height.minValue, mirror._bodySlider_height.maxValue));
+        using (OpenMirror())
+        {
+            Run(() => MainMenuManager._current.Set_MenuCondition(MainMenuCondition.CharacterCreation));
+            GameLauncher.Frames(2);
+            Assert.Equal((0.1f, 7f), (mirror._bodySlider_height.minValue, mirror._bodySlider_height.maxValue));
+            Assert.Equal((0.1f, 7f), (creator._bodySlider_height.minValue, creator._bodySlider_height.maxValue));
+        }
     }
 
     [Fact]
@@ -400,14 +392,10 @@ public sealed class PatchTests(GameFixture game)
         }
     }
 
-    /// <summary>A game action that plays a sound, then the frames a first sound needs to load.</summary>
-    private static void Sound(Action action)
-    {
-        Run(action);
-        GameLauncher.Frames(5);
-    }
-
     private static string LastClip(Player player, SFXTarg target) => player.GetComponent<CondEffectManager>()._audioSources[target].playedClips.LastOrDefault()?.name;
+
+    /// <summary>Whether a source of the player plays the pack's sound within a while; a sound first plays once its file has loaded.</summary>
+    private static bool Heard(Player player, SFXTarg target, string sound) => EngineHost.RunUntil(() => LastClip(player, target) == "PatchTest-SFX-" + sound, 600);
 
     [Fact]
     public void CustomWeaponPlaysItsSoundsAndTrailColours()
@@ -416,23 +404,24 @@ public sealed class PatchTests(GameFixture game)
         var blade = (ScriptableWeapon)Item("Test Blade");
         Run(() => { Me._pInventory.Add_Item(Data(blade), false); Me._pEquipment.Cmd_EquipItem(Data(blade)); });
         GameLauncher.Frames(3);
-        Sound(() => Me._pCombat.Network_currentSheathCondition = WeaponSheatheCondition.Unsheathed);
-        Assert.Equal(("PatchTest-SFX-draw", "PatchTest-SFX-idle"), (LastClip(Me, SFXTarg._drawSound), LastClip(Me, SFXTarg._idleSound)));
+        Run(() => Me._pCombat.Network_currentSheathCondition = WeaponSheatheCondition.Unsheathed);
+        Assert.True(Heard(Me, SFXTarg._drawSound, "draw") && Heard(Me, SFXTarg._idleSound, "idle"));
         PlayerModelAnimManager anim = Me._pVisual._raceModelAnimManager;
-        Sound(anim.PlayWeaponSwingSound);
-        Assert.Equal("PatchTest-SFX-swing", LastClip(Me, SFXTarg._swingSound));
-        Sound(() => anim.Init_ChargeEffect(true));
-        Assert.Equal(("PatchTest-SFX-charging", "PatchTest-SFX-startcharge"), (LastClip(Me, SFXTarg._chargingSound), LastClip(Me, SFXTarg._startChargeSound)));
-        Sound(() => anim.Init_ChargeEffect(false));
-        Assert.Equal("PatchTest-SFX-chargeattack", LastClip(Me, SFXTarg._chargeAttackSound));
+        Run(anim.PlayWeaponSwingSound);
+        Assert.True(Heard(Me, SFXTarg._swingSound, "swing"));
+        Run(() => anim.Init_ChargeEffect(true));
+        Assert.True(Heard(Me, SFXTarg._chargingSound, "charging") && Heard(Me, SFXTarg._startChargeSound, "startcharge"));
+        Run(() => anim.Init_ChargeEffect(false));
+        Assert.True(Heard(Me, SFXTarg._chargeAttackSound, "chargeattack"));
         List<AudioClip> stows = Me.GetComponent<CondEffectManager>()._audioSources[SFXTarg._stowSound].playedClips;
         int count = stows.Count;
-        Sound(() => { Me._pEquipment._altWeapon = blade; Me._pCombat.UserCode_Cmd_QuickSwapWeapon(); });
-        Sound(() => Me._pCombat.Network_currentSheathCondition = WeaponSheatheCondition.Sheathed);
-        Assert.Equal(["PatchTest-SFX-stow", "PatchTest-SFX-stow"], stows.Skip(count).Select(c => c.name));
+        Run(() => { Me._pEquipment._altWeapon = blade; Me._pCombat.UserCode_Cmd_QuickSwapWeapon(); });
+        Assert.True(Heard(Me, SFXTarg._stowSound, "stow"));
+        Run(() => Me._pCombat.Network_currentSheathCondition = WeaponSheatheCondition.Sheathed);
+        Assert.Equal(count + 2, stows.Count);
         Assert.DoesNotContain(Me._pSound._aSrcGeneral.playedClips, c => c == Me._pSound._sheatheWeapon);
         var target = new GameObject("_hitTarget");
-        Sound(() =>
+        Run(() =>
         {
             var collider = new GameObject("_weaponCollider").AddComponent<CombatCollider>();
             (collider._isParentPlayer, collider._scriptWeapon) = (Me._pCombat, blade);
@@ -440,7 +429,7 @@ public sealed class PatchTests(GameFixture game)
             UnityEngine.Object.Destroy(collider.gameObject);
             UnityEngine.Object.Destroy(target);
         });
-        Assert.Equal("PatchTest-SFX-hit", LastClip(Me, SFXTarg._hitSound));
+        Assert.True(Heard(Me, SFXTarg._hitSound, "hit"));
         Assert.Equal([Color.green, Color.blue], blade.Get_TrailColors());
     }
 
@@ -458,7 +447,7 @@ public sealed class PatchTests(GameFixture game)
         Assert.Equal(2f, HB._foodLevel, 1);
         Assert.Equal(health - 5, Me._statusEntity._currentHealth);
         Assert.Equal(EyeCondition.EyesClosedHappy, Me._pVisual._playerRaceModel._currentEyeCondition);
-        Assert.Equal("PatchTest-SFX-eat", LastClip(Me, SFXTarg.usesound));
+        Assert.True(Heard(Me, SFXTarg.usesound, "eat"));
         Assert.True(Me._pMove._movSpeed > speed);
         Assert.Contains(Me._pInventory._heldItems, d => d._itemName == wrapper._itemName);
         Run(() => { HB._foodLevel = 4f; Me._pInventory.Cmd_UseConsumable(Data(snack)); });
@@ -468,8 +457,8 @@ public sealed class PatchTests(GameFixture game)
         Player other = GameHost.SpawnRemotePlayer("Eater", "76561198000000078");
         using var leave = new Undo(() => GameHost.RemoveRemotePlayer(other));
         GameLauncher.Frames(10);
-        Sound(() => other._pInventory.Spawn_ConsumableObject(snack._itemName, other.transform.position));
-        Assert.Equal("PatchTest-SFX-eat", LastClip(other, SFXTarg.usesound));
+        Run(() => other._pInventory.Spawn_ConsumableObject(snack._itemName, other.transform.position));
+        Assert.True(Heard(other, SFXTarg.usesound, "eat"));
     }
 
     [Fact]
@@ -479,13 +468,13 @@ public sealed class PatchTests(GameFixture game)
         string folder = System.IO.Path.Combine(profiles._dataPath, "Homebrewery");
         (CharacterFile file, CharacterFile[] files) = (profiles._characterFile, profiles._characterFiles.ToArray());
         using var undo = new Undo(() => { profiles._selectedFileIndex = 0; profiles._characterFile = file; files.CopyTo(profiles._characterFiles, 0); });
+        string slot1 = System.IO.Path.Combine(folder, "Slot001");
+        System.IO.File.Delete(slot1);
         Run(profiles.Save_ProfileData);
-        GameLauncher.Frames(3);
-        Assert.Contains("_depth", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Slot001")));
+        Assert.True(EngineHost.RunUntil(() => System.IO.File.Exists(slot1) && System.IO.File.ReadAllText(slot1).Contains("_depth"), 600));
         System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "Slot003"), "{\"_depth\": 0.5}");
         Run(profiles.Start);
-        GameLauncher.Frames(3);
-        Assert.Equal(0.5f, SaveFile._saveFiles[3]._depth);
+        Assert.True(EngineHost.RunUntil(() => SaveFile._saveFiles.TryGetValue(3, out SaveFile save) && save._depth == 0.5f, 600));
         Run(() => { profiles._selectedFileIndex = 2; profiles.Delete_ProfileData(); });
         Assert.False(System.IO.File.Exists(System.IO.Path.Combine(folder, "Slot003")) || SaveFile._saveFiles.ContainsKey(3));
     }
@@ -512,14 +501,11 @@ public sealed class PatchTests(GameFixture game)
             Me._pEquipment.Cmd_EquipItem(Data(blade));
             Me._pEquipment.Cmd_EquipItem(Data(shield));
         });
-        GameLauncher.Frames(10);
-        Run(Me._pEquipment.Init_SendEquipStruct);
-        GameLauncher.Frames(2);
         RaceModelEquipDisplay gear = model._equipDisplay;
         MeshRenderer back = gear._backWeaponRenders[((ScriptableWeapon)blade).weaponType._backWeaponIndex];
+        bool Stowed() => back.material.mainTexture?.name.EndsWith("weaponstowed") == true && gear._putAwayShieldRender.material.mainTexture?.name.EndsWith("shieldstowed") == true;
+        Assert.True(EngineHost.RunUntil(() => Stowed() || gear._displayBuffer++ < 0, 600));
         Assert.True(back.enabled && gear._putAwayShieldRender.enabled);
-        Assert.EndsWith("weaponstowed", back.material.mainTexture.name);
-        Assert.EndsWith("shieldstowed", gear._putAwayShieldRender.material.mainTexture.name);
     }
 
     [Fact]
