@@ -16,6 +16,8 @@ public sealed class GameFixture : ILogListener
 {
     public static readonly string Root = Path.Combine(Path.GetTempPath(), $"homebrewery-tests-{Environment.ProcessId}");
     public readonly List<LogEventArgs> Log = new();
+    /// <summary>How many log lines the start wrote.</summary>
+    public readonly int StartLogCount;
 
     public GameFixture()
     {
@@ -23,14 +25,15 @@ public sealed class GameFixture : ILogListener
         TestPacks.WriteAll(Root);
         BepInEx.Logging.Logger.Listeners.Add(this);
         GameLauncher.Start(Root);
+        lock (Log) StartLogCount = Log.Count;
     }
 
     public void LogEvent(object sender, LogEventArgs eventArgs) { lock (Log) Log.Add(eventArgs); }
 
-    /// <summary>The plugin's log lines of at least the given severity.</summary>
-    public string[] Lines(LogLevel atLeast = LogLevel.All)
+    /// <summary>The plugin's log lines of at least the given severity (of the start only, when asked).</summary>
+    public string[] Lines(LogLevel atLeast = LogLevel.All, bool startOnly = false)
     {
-        lock (Log) return Log.Where(e => e.Source.SourceName == "Homebrewery" && (e.Level & atLeast) != 0).Select(e => e.Data?.ToString() ?? "").ToArray();
+        lock (Log) return Log.Take(startOnly ? StartLogCount : Log.Count).Where(e => e.Source.SourceName == "Homebrewery" && (e.Level & atLeast) != 0).Select(e => e.Data?.ToString() ?? "").ToArray();
     }
 
     /// <summary>Types a chat line and gives back what the chat and the log gained meanwhile.</summary>

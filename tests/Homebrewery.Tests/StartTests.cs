@@ -23,6 +23,6 @@ public sealed class StartTests(GameFixture game)
         Assert.NotNull(player.GetComponent<CameraDX>());
         Assert.Null(player.GetComponent<WakeUpCall>());
         Assert.NotNull(player._pVisual._playerRaceModel.GetComponent<CharDisplayManager>());
-        Assert.DoesNotContain(game.Lines(LogLevel.Error | LogLevel.Fatal), l => !l.Contains("[NoPhoneBeeps]"));
+        Assert.Empty(game.Lines(LogLevel.Error | LogLevel.Fatal, startOnly: true));
     }
 }

@@ -231,7 +231,7 @@ public sealed class SyncTests : IDisposable
     public void PacketsFromUnknownOrForgedSendersOrBeforeReadyAreRefused()
     {
         BF up = new(7f, RemoteId, [(float)TailMode.Up]);
-        int log = _game.Lines().Length, all = _game.Log.Count;
+        int log = _game.Lines().Length;
         CodeTalkerNetwork.ReceivePacket(RemoteSteamId, new BF(7f, 999, [(float)TailMode.Up]));
         CodeTalkerNetwork.ReceivePacket("76561198000000099", up);
         CodeTalkerNetwork.ReceivePacket("76561198000000099", new S("0", RemoteId.ToString(), ["", "", "x", ""]));
@@ -239,8 +239,6 @@ public sealed class SyncTests : IDisposable
         CodeTalkerNetwork.ReceivePacket(RemoteSteamId, up);
         CT._ready = true;
         string[] refused = _game.Lines().Skip(log).ToArray();
-        // The refusals are logged as errors; they are taken out again so the start test's error check is unaffected.
-        lock (_game.Log) _game.Log.RemoveRange(all, _game.Log.Count - all);
         Assert.Equal(3, refused.Length);
         Assert.StartsWith("[MissingPlayerNetID] (999)", refused[0]);
         Assert.All(refused[1..], l => Assert.StartsWith($"[InvalidPacket] Sender SteamID did not match the SteamID of the Player the packet referenced by NetID ({RemoteId})!", l));
