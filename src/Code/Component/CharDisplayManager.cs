@@ -207,17 +207,18 @@ internal sealed class CharDisplayManager : MonoBehaviour
 
     // RaceDisplayDesignerMenu
     // RaceDisplayDesignerMenu.UpdatePlayer_YourLimits
-    internal void SetYourLimits(CondType slider, float value, bool miniftrue)
+    internal void SetYourLimits(CondType slider, float value, bool miniftrue, RaceType? race = null)
     {
         MinMax index = miniftrue ? MinMax.Min : MinMax.Max;
-        _limits[slider][index] = value;
+        // Another race's limits only go to its config entries.
+        if ((race ?? _race) == _race) _limits[slider][index] = value;
         // Only the main player's edits are written back to the per-race config entries. Other
         // characters change only their in-memory limits.
-        if (_isMainPlayer) _yourLimitsBinds[_race][slider][index].Value = value;
+        if (_isMainPlayer) _yourLimitsBinds[race ?? _race][slider][index].Value = value;
     }
 
     // RaceDisplayDesignerMenu.UpdatePlayer_YourLimits
-    internal string ReadYourLimits(CondType slider) => $"Min: {_limits[slider == CondType.Depth ? CondType.Width : slider][MinMax.Min]} / Max: {_limits[slider == CondType.Depth ? CondType.Width : slider][MinMax.Max]}";
+    internal string ReadYourLimits(CondType slider, RaceType race) => $"Min: {_yourLimitsBinds[race][slider][MinMax.Min].Value} / Max: {_yourLimitsBinds[race][slider][MinMax.Max].Value}";
 
     // RaceDisplayDesignerMenu.UpdatePlayer_Depth
     internal ref float GetDepth() => ref _saveFile._depth;
@@ -1264,14 +1265,15 @@ internal sealed class CharDisplayManager : MonoBehaviour
     {
         UncacheAll();
         // A new save gets depth from the current x scale, all four slots dyed from the profile's
-        // helm dye index, and part markers recorded from the current indexes. An existing save
-        // re-applies its stored dyes.
+        // helm dye index, and part markers recorded from the current indexes, once. An existing
+        // save re-applies its stored dyes.
         _saveFile = await SaveFile.GetSaveFileAsync(ProfileDataManager._current.SelectedFileIndex);
         if (_saveFile._newSave)
         {
             _saveFile._depth = _playerRaceModel._armatureTransform.localScale.x;
             foreach (Folder slot in _itemSlots) SetSlotDye(slot, GameManager._current._statLogics._armorDyes[ProfileDataManager._current._characterFile._appearanceProfile._helmDyeIndex]._dyeParams);
             StorePartMarkers();
+            _saveFile._newSave = false;
         }
         else
         {
