@@ -1,5 +1,6 @@
 // Stand-in for the game's start-up and scenes (Assembly-CSharp), driven by the host program.
 using System;
+using System.Collections;
 using Mirror;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,7 +15,7 @@ public static class GameHost
     /// <summary>Registers the game's placeholder assets; runs once, before plugins load (they read them in Awake).</summary>
     public static void RegisterAssets() => EngineHost.Invoke(GameAssets.Register);
 
-    /// <summary>Starts the game: assets, persistent managers, the main menu on character select.</summary>
+    /// <summary>Starts the game: assets, persistent managers, then (after the splash) the main menu on character select.</summary>
     public static void Boot() => EngineHost.Invoke(Start_Game);
 
     private static void Start_Game()
@@ -55,6 +56,13 @@ public static class GameHost
         managers.AddComponent<GameManager>();
         managers.SetActive(true);
         Build_InGameUI();
+        GameManager._current.StartCoroutine(Show_MainMenu());
+    }
+
+    /// <summary>The main menu comes up after the start-up splash, half a second after the managers wake.</summary>
+    private static IEnumerator Show_MainMenu()
+    {
+        yield return new WaitForSeconds(0.5f);
         Build_MainMenu().Set_MenuCondition(MainMenuCondition.CharacterSelect);
     }
 

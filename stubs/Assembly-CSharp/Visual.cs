@@ -190,7 +190,7 @@ public class PlayerRaceModel : MonoBehaviour
     public int SetEarIndex { get => _setEarIndex; set { _setEarIndex = value; Apply_PartDisplays(); } }
     public int SetEyeIndex { get => _setEyeIndex; set { _setEyeIndex = value; Handle_CharacterExpression(); } }
     public int SetMouthIndex { get => _setMouthIndex; set { _setMouthIndex = value; Handle_CharacterExpression(); } }
-    public int SetTextureIndex { get => _setTextureIndex; set { _setTextureIndex = value; Apply_CharacterDisplay(); } }
+    public int SetTextureIndex { get => _setTextureIndex; set { _setTextureIndex = value; Apply_SkinTexture(); } }
     public int SetMiscIndex { get => _setMiscIndex; set { _setMiscIndex = value; Apply_PartDisplays(); } }
     public int SetTailIndex { get => _setTailIndex; set { _setTailIndex = value; Apply_PartDisplays(); } }
     public int SetHairIndex { get => _setHairIndex; set { _setHairIndex = value; Apply_PartDisplays(); } }
@@ -246,19 +246,22 @@ public class PlayerRaceModel : MonoBehaviour
         _baseBoobMesh.SetBlendShapeWeight(0, _boobWeight);
         _baseBoobMesh.enabled = _displayBoobs;
         _armatureTransform.localScale = new Vector3(_widthWeight, _heightWeight, _widthWeight);
-        if (_scriptablePlayerRace._skinTextureGroups.Length > _setTextureIndex)
-        {
-            SkinTextureGroup skin = _scriptablePlayerRace._skinTextureGroups[_setTextureIndex];
-            Material[] body = _baseBodyMesh.materials;
-            body[_scriptablePlayerRace._headMaterialIndex].mainTexture = skin._headTexture;
-            body[_scriptablePlayerRace._bodyMaterialIndex].mainTexture = skin._bodyTexture;
-            foreach (Material m in body) Apply_ColorAdjust(m, _setSkinColorProfile);
-            _baseBodyMesh.materials = body;
-            _hairStyleMeshRenderer.material.mainTexture = skin._hairTexture;
-        }
+        Apply_SkinTexture();
         Apply_ColorAdjust(_hairStyleMeshRenderer.material, _hairHueIsBodyHue ? _setSkinColorProfile : _setHairColorProfile);
         Apply_PartDisplays();
         Set_DynamicBoneParams();
+    }
+
+    private void Apply_SkinTexture()
+    {
+        if (_scriptablePlayerRace._skinTextureGroups.Length <= _setTextureIndex) return;
+        SkinTextureGroup skin = _scriptablePlayerRace._skinTextureGroups[_setTextureIndex];
+        Material[] body = _baseBodyMesh.materials;
+        body[_scriptablePlayerRace._headMaterialIndex].mainTexture = skin._headTexture;
+        body[_scriptablePlayerRace._bodyMaterialIndex].mainTexture = skin._bodyTexture;
+        foreach (Material m in body) Apply_ColorAdjust(m, _setSkinColorProfile);
+        _baseBodyMesh.materials = body;
+        _hairStyleMeshRenderer.material.mainTexture = skin._hairTexture;
     }
 
     private static void Apply_ColorAdjust(Material m, ColorAdjustShader_Profile c)
