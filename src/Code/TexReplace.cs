@@ -58,7 +58,7 @@ internal sealed class TexReplace
     {
         FileSystemWatcher watcher = new(_file.DirectoryName, _file.Name)
         {
-            NotifyFilter = NotifyFilters.LastAccess | NotifyFilters.LastWrite,
+            NotifyFilter = NotifyFilters.LastWrite,
             EnableRaisingEvents = true
         };
 

@@ -26,28 +26,29 @@ internal static partial class TestPacks
         Item("Helm/Helm1", "param.txt", """
             "_itemName": "TestHelm", "_itemDescription": "A helm.", "_itemRarity": "Rare", "_level": 40, "_statTable": "defensive",
             "_bonusStatArray": {"_maxHealth": 20, "_defense": 3}, "_blendHelmValue": 150, "_spin": {"x": 500, "y": 1, "z": 0},
-            "_meshExtra": "#local#-Mesh-Cube", "_meshExtraArmorRender": "hood"
+            "_meshExtra": "#local#-Mesh-Cube", "_helmOverrideMesh": "#local#-Mesh-Cube"
             """, "icon", "_Armor", "extra");
         Item("Chestpiece/Chest1", "Chest1 params.txt", """
-            "_itemName": "TestChest", "_neckCollarMesh": "warlockArmor_collar", "_robeSkirtRender": "#local#-ArmorRender-Robe",
+            "_itemName": "TestChest", "_neckCollarMesh": "warlockArmor_collar", "_chestRenderDisplay": "#local#-ArmorRender-Robe",
             "_chestRenderTexture": "#LOCAL#-Tex-Stripes", "_robeSkirtTexture": "#local#-Tex-Missing"
-            """, "icon", "armortex", "legoverlaytex");
+            """, "icon", "armortex", "legoverlaytex", "neckcollar");
         Item("Leggings/Legs1", "legs.txthb", """ "_itemName": "TestLegs", "_legPieceRender_01": "legCuffs_00" """, "icon", "armour", "legpiece_01");
         Item("Cape/Cape1", "param.txt", """ "_itemName": "TestCape", "_keepTailUp": true """, "icon", "armor");
-        Item("Ring/Ring1", "param.txt", """ "_itemName": "TestRing", "_itemRarity": "legendary" """, "icon");
-        Item("Shield/Shield1", "param.txt", """ "_itemName": "TestShield", "_shieldMesh": "#local#-Mesh-Cube" """, "shield", "itemicon");
+        Item("Ring/Ring1", "param.txt", """ "_itemName": "TestRing", "_itemRarity": "legendary", "_nameColor": "#FF0000" """, "icon");
+        Item("Shield/Shield1", "param.txt", """ "_itemName": "TestShield", "_shieldMesh": "#local#-Mesh-Cube", "_shieldStowedMesh": "#local#-Mesh-Cube" """, "shield", "itemicon");
         Item("Weapon/Weapon1", "param.txt", """
             "_itemName": "TestSword", "weaponType": "Sword", "_weaponProjectileSet": "gun_00", "_scriptableCondition": "Bleed",
             "_chance": 0.5, "_bonusPower": 9, "_combatElement": 2, "_hitSound": "#local#-SFX-Ding", "_drawSound": "#local#-SFX-Ding",
-            "_hitSoundVolume": 9, "weaponMesh": "#local#-Mesh-Cube"
+            "_hitSoundVolume": 9, "_damageBonusRange": 2, "weaponMesh": "#local#-Mesh-Cube"
             """, "icon", "weapon");
         Item("Weapon/Bow1", "param.txt", """ "_itemName": "TestBow", "weaponType": "Bow", "_weaponProjectileSet": "gun_00" """, "icon", "weapon");
         Item("Consumable/Potion1", "param.txt", """
-            "_itemName": "TestPotion", "food": 1, "cooldown": 2, "usesound": "#local#-SFX-Ding", "cond1name": "GASH", "cond1power": 3,
-            "cond1duration": 5, "_iconTexture": "#local#-Tex-Stripes"
+            "_itemName": "TestPotion", "food": 0, "cooldown": 2, "usesound": "#local#-SFX-Ding", "cond1name": "eyesclosed", "cond1duration": 0.2,
+            "_iconTexture": "#local#-Tex-Stripes"
             """);
         Item("Dye/Dye1", "param.txt", """ "_itemName": "TestDye", "_dyeParams": {"_hue": 0.25, "_saturation": 1, "_contrast": 1} """, "icon");
         Item("TradeItem/Trade1", "param.txt", """ "_itemName": "TestTrade", "sortindex": 3 """, "icon");
+        Item("TradeItem/Reload1", "param.txt", """ "_itemName": "TestReload" """, "icon");
 
         void Part(string folder, string json, params string[] pngs)
         {
@@ -68,7 +69,7 @@ internal static partial class TestPacks
         Write(Path.Combine(pack, "Texture", "Tiny.png"), Png(16, 16)[..40]);
         Write(Path.Combine(pack, "Texture", "Fake.png"), Enumerable.Repeat((byte)0xFF, 100).ToArray());
         Write(Path.Combine(pack, "Mesh", "Cube.glb"), Glb("Cube"));
-        Write(Path.Combine(pack, "ArmorRender", "Robe.glb"), Glb([.. Races, "Elf"]));
+        Write(Path.Combine(pack, "ArmorRender", "Robe.glb"), Glb(Races));
         Write(Path.Combine(pack, "SFX", "Ding.ogg"), [1, 2, 3, 4]);
 
         // A second pack renamed to the same name: its item gets the same cache key.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BepInEx;
 using BepInEx.Logging;
 using Homebrewery.Code;
@@ -47,14 +48,22 @@ public sealed class ContentPackTests(GameFixture game)
         return tex;
     }
 
-    /// <summary>Logs at every level while the action runs; gives back the plugin lines it logged.</summary>
+    /// <summary>
+    /// Logs at every level while the action runs and gives back the plugin lines it logged; they
+    /// leave the shared log, so the expected errors are not seen by other tests.
+    /// </summary>
     private string Logged(Action action)
     {
-        int level = MainConfig._current._logLevel.Value, count = game.Lines().Length;
+        int level = MainConfig._current._logLevel.Value, count = game.Log.Count;
         MainConfig._current._logLevel.Value = 0;
         try { action(); }
         finally { MainConfig._current._logLevel.Value = level; }
-        return string.Join("\n", game.Lines().Skip(count));
+        lock (game.Log)
+        {
+            string lines = string.Join("\n", game.Log.Skip(count).Select(e => e.Data));
+            game.Log.RemoveRange(count, game.Log.Count - count);
+            return lines;
+        }
     }
 
     [Fact]
@@ -64,7 +73,7 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Equal("All Items", shops[0].Name);
         ContentPack test = shops.Single(p => p.ShopName == "Test Shop");
         Assert.Equal(TestPacks.Pack, test.Name);
-        Assert.Equal(11, test.GetItemCount());
+        Assert.Equal(12, test.GetItemCount());
         Assert.Equal("Config Pack", shops.Single(p => p.Name == "Config_Pack").ShopName);
         Assert.Contains(shops, p => p.Name == "Atlyss" && p.GetItems().Length == 23);
         Assert.True(shops[0].GetItemCount() >= 13);
@@ -155,6 +164,8 @@ public sealed class ContentPackTests(GameFixture game)
         var ring = (ScriptableRing)Show("TestRing", "Ring", "Ring1");
         Assert.Equal(ItemRarity.Legendary, ring._itemRarity);
         Assert.False(ring._canDyeArmor);
+        Assert.True(ItemFolder.TryGetItemCleanName(ring.GetInstanceID(), out string name, true));
+        Assert.Equal("<color=FF0000>TestRing</color>", name);
     }
 
     [Fact]
@@ -163,6 +174,8 @@ public sealed class ContentPackTests(GameFixture game)
         var shield = (ScriptableShield)Show("TestShield", "Shield", "Shield1");
         Assert.Equal(8, shield._shieldTexture.width);
         Assert.Equal("TestPack-Mesh-Cube", shield._shieldMesh.name);
+        Assert.True(ShieldItemFolder.TryGetStowedOverrides(shield.GetInstanceID(), out Mesh stowed, out _));
+        Assert.Equal("TestPack-Mesh-Cube", stowed.name);
     }
 
     [Fact]
@@ -175,6 +188,7 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Equal(0.12f, sword._weaponConditionSlot._chance);
         Assert.Equal(3, sword._weaponConditionSlot._conditionPower);
         Assert.Equal(3f, folder._hitSoundVolume);
+        Assert.Equal(1.5f, sword._damageBonusRange);
         Assert.True(folder.TryGetAudioClip(SFXTarg._hitSound, out _));
         Assert.Same(SFXFile.NothingAudioClip, sword._uniqueWeaponTakeOutSfx);
         Assert.Equal("TestPack-Mesh-Cube", sword.weaponMesh.name);
@@ -187,15 +201,18 @@ public sealed class ContentPackTests(GameFixture game)
     public void ConsumableCarriesItsEffectsAndSound()
     {
         var potion = (ScriptableStatusConsumable)Show("TestPotion", "Consumable", "Potion1");
-        var folder = FolderOf<ConsumableItemFolder>(potion);
-        Assert.Equal(CondType.Gash, folder._cond1ID);
+        Assert.Equal(CondType.EyesClosed, FolderOf<ConsumableItemFolder>(potion)._cond1ID);
         Assert.Equal(2f, potion._consumableCooldown);
         Assert.Equal(16, potion._itemIcon.texture.width);
         AudioSource source = CondEffectManager._local._audioSources[SFXTarg.usesound];
         int played = source.playedClips.Count;
-        EngineHost.Invoke(() => potion.Use_Consumable(Me._statusEntity));
-        GameLauncher.Frames(10);
+        var data = new ItemData { _itemName = potion._itemName };
+        EngineHost.Invoke(() => { Me._pInventory.Add_Item(data, false); Me._pInventory.Cmd_UseConsumable(data); });
+        GameLauncher.Frames(5);
+        Assert.Equal(EyeCondition.Blink, Me._pVisual._playerRaceModel._currentEyeCondition);
         Assert.Equal("TestPack-SFX-Ding", source.playedClips.Skip(played).Single().name);
+        Assert.Equal(0, Me._pInventory.Count_Item(potion));
+        GameLauncher.Frames(30);
     }
 
     [Fact]
@@ -280,5 +297,209 @@ public sealed class ContentPackTests(GameFixture game)
                 Assert.Equal("TestPack-Mesh-Cube", mesh.name);
         }
         finally { Appear(old); }
+    }
+
+    [Fact]
+    public void AssetLibrariesResolveByNameAndAlias()
+    {
+        Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Sub-Dots", null, out TextureFile dots));
+        EngineHost.Invoke(() => { dots.CreateTexture(false); _ = dots.LoadTexture(); });
+        GameLauncher.Frames(5);
+        Assert.Equal(16, Tex("TestPack-Tex-Sub-Dots").width);
+        const string gradient = "_graphic/_mesh/00_player/player_meshes/_hairgradient";
+        Assert.Same(Resources.Load<Texture2D>(gradient), Tex(gradient));
+
+        Assert.True(MeshObj.LookupMeshObj("TestPack-Mesh-Cube"));
+        Assert.True(MeshObj.LookupMeshObj("Nothing"));
+        Assert.True(ArmorRenderFile.LookupArmorRender("TestPack-ArmorRender-Robe", out _, out ScriptableArmorRender robe));
+        Assert.True(ArmorRenderFile.LookupArmorRender("hood01", out _, out ScriptableArmorRender hood01));
+        Assert.True(ArmorRenderFile.LookupArmorRender("hood", out _, out ScriptableArmorRender hood));
+        Assert.Same(hood, hood01);
+        Assert.Equal(5, robe._raceArmorRenders.Length);
+        Assert.True(SFXFile.TryGetSFXFile("TestPack-SFX-Ding", out _));
+        Assert.Same(WeaponItemFolder._weaponTypes["Mace"], WeaponItemFolder._weaponTypes["Strength_Melee_1H1"]);
+
+        var chest = (ScriptableChestpiece)Show("TestChest", "Chestpiece", "Chest1");
+        Assert.Equal("Galrenex-Homebrewery-Mesh-warlockArmor_collar", chest._neckCollarMesh.name);
+        Assert.Equal("TestPack-ArmorRender-Robe-Imp", robe._raceArmorRenders.Single(r => r._raceNameTag == "Imp")._raceArmorMesh.name);
+    }
+
+    [Fact]
+    public void WornCustomGearShowsItsMeshesRendersAndIcon()
+    {
+        string[] keys = ["TestHelm-TestPack-Helm-Helm1", "TestChest-TestPack-Chestpiece-Chest1", "TestLegs-TestPack-Leggings-Legs1"];
+        EngineHost.Invoke(() =>
+        {
+            foreach (string key in keys)
+            {
+                Me._pInventory.Add_Item(new ItemData { _itemName = key }, false);
+                Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = key });
+            }
+        });
+        GameLauncher.Frames(40);
+        try
+        {
+            RaceModelEquipDisplay display = Me._pVisual._playerRaceModel._equipDisplay;
+            Assert.Equal("TestPack-Mesh-Cube", display._helmFilter.sharedMesh.name);
+            Assert.Equal(8, display._helmRender.material.mainTexture.width);
+            Assert.Equal("TestPack-ArmorRender-Robe-Imp", display._chestPieceMeshRender.sharedMesh.name);
+            Assert.Equal("legCuffs_00_Imp", display._legPieceMeshRender_01.sharedMesh.name);
+            Assert.Contains(display.GetComponentsInChildren<MeshFilter>(true), f => f.sharedMesh && f.sharedMesh.name == "TestPack-Mesh-Cube" && f != display._helmFilter);
+            Assert.Equal(8, Me._pEquipment._chestpiece._itemIcon.texture.width);
+        }
+        finally
+        {
+            EngineHost.Invoke(() =>
+            {
+                foreach (string key in keys)
+                {
+                    Me._pEquipment.Init_UnEquipItem(new ItemData { _itemName = key });
+                    Me._pInventory.Remove_Item(key, 1);
+                }
+            });
+            GameLauncher.Frames(5);
+        }
+    }
+
+    [Fact]
+    public void SaveFileIsWrittenReadAndDeletedWithTheProfile()
+    {
+        string folder = Path.Combine(ProfileDataManager._current._dataPath, "Homebrewery");
+        File.Delete(Path.Combine(folder, "Slot001"));
+        Assert.Contains("Game just saved Slot 1", Logged(() => { EngineHost.Invoke(ProfileDataManager._current.Save_ProfileData); GameLauncher.Frames(5); }));
+        Assert.Contains("\"_eyesPartName\"", File.ReadAllText(Path.Combine(folder, "Slot001")));
+
+        string slot3 = Path.Combine(folder, "Slot003");
+        File.WriteAllText(slot3, """{"_depth": 1.5, "_eyesPartName": "TestPack-HB_ALLRACES-Eyes-Eyes1", "_tailMode": 1}""");
+        SaveFile save = null;
+        EngineHost.Invoke(async () => save = await SaveFile.GetSaveFileAsync(2));
+        Assert.True(EngineHost.RunUntil(() => save != null, 30));
+        Assert.Equal(1.5f, save._depth);
+        Assert.Equal("TestPack-HB_ALLRACES-Eyes-Eyes1", save[Kind.Eyes]);
+        Assert.False(save._newSave);
+
+        string log = Logged(() => EngineHost.Invoke(() =>
+        {
+            ProfileDataManager._current.Load_ProfileData(2);
+            ProfileDataManager._current.Delete_ProfileData();
+            ProfileDataManager._current.Load_ProfileData(0);
+        }));
+        Assert.Contains("Game just deleted Slot 3", log);
+        Assert.False(File.Exists(slot3));
+        Assert.True(File.Exists(Path.Combine(folder, "Slot001")));
+    }
+
+    [Fact]
+    public void TextureReplacementOverwritesTheGameTexture()
+    {
+        const string path = "_graphic/_mesh/02_friendlynpc/angela/angelatex_01";
+        TestPacks.Write(Path.Combine(Paths.ConfigPath, "TextureReplace", path + ".png"), TestPacks.Png(8, 8, 1, 2, 3));
+        Texture2D game = Resources.Load<Texture2D>(path);
+        TexReplacer._folder.Refresh();
+        string log = Logged(() => { EngineHost.Invoke(TexReplacer.Go); GameLauncher.Frames(5); });
+        Assert.Contains("[TexReplacer] Replaced: angelatex_01", log);
+        Assert.Same(game, Resources.Load<Texture2D>(path));
+        Assert.Equal(8, game.width);
+        Assert.Equal(new Color32(1, 2, 3, 255), (Color32)game.GetPixel(0, 0));
+    }
+
+    [Fact]
+    public void VanillaPartsAreSharedBetweenRaces()
+    {
+        Assert.True(MainConfig._current._spreadVanillaParts.Value);
+        ScriptablePlayerRace imp = GameManager.Locate_PlayerRace("Imp"), chang = GameManager.Locate_PlayerRace("Chang");
+        Assert.True(PartDictionary.TryGetPartIndex(Kind.Eyes, RaceType.Imp, "Atlyss-Eyes-Chang1", out int eyes));
+        Assert.Same(chang._eyeTextures[1], imp._eyeTextures[eyes]);
+        Assert.True(PartDictionary.TryGetPartIndex(Kind.Skin, RaceType.Imp, "Atlyss-Skin-Chang0", out int skin));
+        Assert.Same(chang._skinTextureGroups[0], imp._skinTextureGroups[skin]);
+        Assert.False(PartDictionary.TryGetPartIndex(Kind.Mouth, RaceType.Kubold, "Atlyss-Mouth-Chang0", out _));
+        Assert.True(PartDictionary.TryGetPartIndex(Kind.Hair, RaceType.Imp, "Atlyss-Imp-Hair-byrdle_hairstyle01", out int hair));
+        PlayerAppearance_Profile profile = AppearanceConvert.ToProfile(AppearanceConvert.ToStruct(ProfileDataManager._current._characterFile._appearanceProfile));
+        profile._setHairStyle = hair;
+        PlayerAppearance_Profile old = Appear(profile);
+        try
+        {
+            PlayerRaceModel model = Me._pVisual._playerRaceModel;
+            Assert.Equal("byrdle_hairstyle01", model._hairStyleMeshFilter.sharedMesh.name);
+            Assert.Same(Tex("Galrenex-Homebrewery-Tex-ByrdleHair-OnImp"), model._hairStyleMeshRenderer.material.mainTexture);
+        }
+        finally { Appear(old); }
+    }
+
+    /// <summary>Writes over a file in place, as an editor saving it does.</summary>
+    private static void Overwrite(string path, byte[] bytes)
+    {
+        using var stream = new FileStream(path, FileMode.Open, FileAccess.Write);
+        stream.Write(bytes);
+    }
+
+    [Fact]
+    public void ChangedFilesReloadAndUnusedFilesUnload()
+    {
+        ScriptableItem item = Show("TestReload", "TradeItem", "Reload1");
+        var shield = (ScriptableShield)Show("TestShield", "Shield", "Shield1");
+        Mesh cube = shield._shieldMesh;
+        ItemFolder folder = FolderOf<TradeItemFolder>(item);
+        var meshes = (MeshFolder)typeof(MeshFile).GetField("_parentFolder", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(MeshFile._dictionary["TestPack-Mesh-Cube"])!;
+        MainConfig._current._noFileSystemWatcher.Value = false;
+        try
+        {
+            ItemFolder.Setup(folder, folder._contentPack, folder._directoryInfo);
+            AssetFolder.Setup(meshes, meshes._contentPack, meshes._directoryInfo);
+        }
+        finally { MainConfig._current._noFileSystemWatcher.Value = true; }
+        Texture2D icon = Tex("TestPack-Tex-TradeItem-Reload1-icon");
+        string log = Logged(() =>
+        {
+            Overwrite(Path.Combine(folder._directoryInfo.FullName, "icon.png"), TestPacks.Png(12, 12));
+            Overwrite(Path.Combine(folder._directoryInfo.FullName, "param.txthb"), """{"_itemName": "TestReload", "_itemDescription": "Changed"}"""u8.ToArray());
+            string glb = Path.Combine(meshes._directoryInfo.FullName, "Cube.glb");
+            Overwrite(glb, File.ReadAllBytes(glb));
+            Assert.True(EngineHost.RunUntil(() => icon.width == 12 && item._itemDescription.StartsWith("Changed") && !cube, 600));
+            GameLauncher.Frames(30);
+        });
+        Assert.Equal(3, log.Split('\n').Count(l => l.StartsWith("[FSW] Changed: ")));
+        Assert.Contains("[FSW] Changed: '" + Path.Combine(folder._directoryInfo.FullName, "icon.png"), log);
+        Assert.Equal("TestPack-Mesh-Cube", shield._shieldMesh.name);
+
+        log = Logged(() =>
+        {
+            for (int i = 0; i < 4; i++) EngineHost.RunFrame(100f);
+            Assert.True(EngineHost.RunUntil(() => icon.width == 1, 600));
+        });
+        Assert.Contains("[ContentLoader] 'Unloading': TestPack-Tex-TradeItem-Reload1-icon", log);
+        Show("TestReload", "TradeItem", "Reload1");
+        Assert.Equal(12, icon.width);
+    }
+
+    [Fact]
+    public void PngNamesPickTheTargetsAndBrokenPngsAreRefused()
+    {
+        Assert.True(PartDictionary.TryGetPartIndex(Kind.Eyes, RaceType.Imp, "TestPack-HB_ALLRACES-Eyes-Eyes1", out int index));
+        EngineHost.Invoke(() => EyesPartFolder.LoadCustomPart(RaceType.Imp, index));
+        GameLauncher.Frames(5);
+        EyeTextureGroup eyes = GameManager.Locate_PlayerRace("Imp")._eyeTextures[index];
+        Assert.All(new[] { eyes._center, eyes._closed, eyes._pissed, eyes._hurt, eyes._left, eyes._right, eyes._up, eyes._down }, t => Assert.Equal(8, t.width));
+
+        Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Tiny", null, out TextureFile tiny));
+        Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Fake", null, out TextureFile fake));
+        string log = Logged(() => { EngineHost.Invoke(() => { _ = tiny.LoadTexture(); _ = fake.LoadTexture(); }); GameLauncher.Frames(5); });
+        Assert.Contains("[InvalidPNG] File is too small to be a valid PNG! File: ", log);
+        Assert.Contains("[NotTruePNG] Image is not actually a PNG", log);
+        Assert.True(tiny._notPNG && fake._notPNG && !tiny._loaded && !fake._loaded);
+    }
+
+    [Fact]
+    public void AllRacesPartsReachEachRaceAndDuplicateItemNamesAreRefused()
+    {
+        foreach (RaceType race in PartFolder._races)
+        {
+            Assert.True(PartDictionary.TryGetPartIndex(Kind.Eyes, race, "TestPack-HB_ALLRACES-Eyes-Eyes1", out _));
+            Assert.Equal(race != RaceType.Kubold, PartDictionary.TryGetPartIndex(Kind.Mouth, race, "TestPack-HB_ALLRACES-Mouth-Mouth1", out _));
+            Assert.Equal(race == RaceType.Chang, PartDictionary.TryGetPartIndex(Kind.Eyes, race, "TestPack-Chang-Eyes-ChangEyes", out _));
+        }
+        const string key = "TestTrade-TestPack-TradeItem-Trade1";
+        Assert.Single(game.Lines(BepInEx.Logging.LogLevel.Warning), l => l.StartsWith(key + " - Failed to add to cachedScriptableItems!"));
+        Assert.Single(ContentLoader._current._allItemsPack.GetItems(), i => i._shopkeepItem._itemNameTag == key);
     }
 }

@@ -10,7 +10,7 @@ internal abstract class HBFolder
 {
   /// <summary>
   /// Returns null when the config disables watching or no folder is given, so callers must
-  /// null-check. Only direct children are watched, and only for access or write changes.
+  /// null-check. Only direct children are watched, and only for write changes.
   /// </summary>
   protected static FileSystemWatcher? TheWatcher(DirectoryInfo? folder)
   {
@@ -18,7 +18,7 @@ internal abstract class HBFolder
     {
       return new(folder.FullName)
       {
-        NotifyFilter = NotifyFilters.LastAccess | NotifyFilters.LastWrite,
+        NotifyFilter = NotifyFilters.LastWrite,
         EnableRaisingEvents = true,
         InternalBufferSize = 4096,
         IncludeSubdirectories = false

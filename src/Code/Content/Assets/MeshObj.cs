@@ -282,8 +282,14 @@ internal sealed class MeshObj
 				}
 				break;
 			case ScriptableShield scriptableShield:
-				if (fieldTarg != MeshTarg._shieldMesh) break;
-				AssignMeshToField(ref scriptableShield._shieldMesh);
+				if (fieldTarg is MeshTarg._shieldMesh)
+				{
+					AssignMeshToField(ref scriptableShield._shieldMesh);
+				}
+				else if (fieldTarg is MeshTarg._shieldStowedMesh && ItemFolder.TryGetCustomItemFolder(scriptableShield.GetInstanceID(), out ShieldItemFolder shieldItemFolder))
+				{
+					shieldItemFolder.AssignCustomMesh(fieldTarg, _mesh);
+				}
 				break;
 			case ScriptableWeapon scriptableWeapon:
 				if (fieldTarg is MeshTarg.weaponMesh)

@@ -125,7 +125,7 @@ internal abstract class ItemFolder : ItemPartBaseFolder
     protected override TexTarg[] _texTargs { get; } = new TexTarg[1];
     [SerializeField] internal string _itemName = "HB_ITEM";
     private string _displayName = string.Empty;
-    internal string _nameColor = string.Empty;
+    [SerializeField] internal string _nameColor = string.Empty;
     [SerializeField] internal string _itemDescription = string.Empty;
     protected static readonly Dictionary<int, ItemFolder> Dictionary = new();
     [SerializeField] internal bool secretitem;

@@ -86,8 +86,8 @@ namespace Homebrewery.Code.Content.Items {
 			item._equipType = ItemEquipType.Primary;
 			item._logicCurveTable = EquipItemFolder._scriptableLogicCurveTable;
 			item._textureColorAdjust = folder._textureColorAdjust;
-			// The item's damage bonus range is kept within 0 to 1.5.
-			item._damageBonusRange = Math.Clamp(item._damageBonusRange, 0f, 1.5f);
+			// The folder's damage bonus range is kept within 0 to 1.5.
+			item._damageBonusRange = Math.Clamp(folder._damageBonusRange, 0f, 1.5f);
 			bool flag = false;
 			if (folder.weaponType.Length != 0)
 			{
