@@ -55,14 +55,13 @@ internal static partial class TestPacks
             if (json.Length > 0) Write(Path.Combine(pack, folder, "param.txt"), "{" + json + "}");
             foreach (string png in pngs) Write(Path.Combine(pack, folder, png + ".png"), Png(8, 8, 40, 200, 40));
         }
-        Part("Eyes/HB_ALLRACES/Eyes1", "", "center", "shut", "angry", "oof", "left", "right", "up", "down");
         Part("Mouth/HB_ALLRACES/Mouth1", "", "closed", "opened");
         Part("Skin/Imp/Skin1", """ "_scroll": {"x": 0.5, "y": 0} """, "torso", "legs", "head", "hair", "tail", "ear");
         Part("Hair/Imp/Hair1", """ "_mesh": "#local#-Mesh-Cube", "_texture": "#local#-Tex-Stripes" """);
         Part("Ears/Imp/Ears1", """ "_mesh": "#local#-Mesh-Cube" """, "ears");
         Part("Misc/Imp/Horns1", """ "_mesh": "#local#-Mesh-Cube" """, "horns");
         Part("Tail/Imp/Tail1", """ "_mesh": "#local#-Mesh-Cube" """, "tail");
-        Part("Eyes/Chang/ChangEyes", "", "center");
+        Part("Eyes/Chang/ChangEyes", "", "center", "shut", "angry", "oof", "left", "right", "up", "down");
 
         Write(Path.Combine(pack, "Texture", "Stripes.png"), Png(16, 16, 0, 0, 255));
         Write(Path.Combine(pack, "Texture", "Sub", "Dots.png"), Png(16, 16, 0, 255, 0));

@@ -248,7 +248,6 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Theory]
-    [InlineData(nameof(Kind.Eyes), "HB_ALLRACES-Eyes-Eyes1")]
     [InlineData(nameof(Kind.Mouth), "HB_ALLRACES-Mouth-Mouth1")]
     [InlineData(nameof(Kind.Skin), "Imp-Skin-Skin1")]
     [InlineData(nameof(Kind.Hair), "Imp-Hair-Hair1")]
@@ -262,7 +261,6 @@ public sealed class ContentPackTests(GameFixture game)
         PlayerAppearance_Profile profile = AppearanceConvert.ToProfile(AppearanceConvert.ToStruct(ProfileDataManager._current._characterFile._appearanceProfile));
         switch (kind)
         {
-            case Kind.Eyes: profile._setEye = index; break;
             case Kind.Mouth: profile._setMouth = index; break;
             case Kind.Skin: profile._setTexture = index; break;
             case Kind.Hair: profile._setHairStyle = index; break;
@@ -274,7 +272,7 @@ public sealed class ContentPackTests(GameFixture game)
         try
         {
             PlayerRaceModel model = Me._pVisual._playerRaceModel;
-            Texture face = model._faceMesh.materials[kind == Kind.Mouth ? 1 : 0].mainTexture;
+            Texture face = model._faceMesh.materials[1].mainTexture;
             Mesh mesh = kind switch
             {
                 Kind.Hair => model._hairStyleMeshFilter.sharedMesh,
@@ -285,7 +283,7 @@ public sealed class ContentPackTests(GameFixture game)
             };
             Texture shown = kind switch
             {
-                Kind.Eyes or Kind.Mouth => face,
+                Kind.Mouth => face,
                 Kind.Skin => model._baseBodyMesh.materials[model._scriptablePlayerRace._bodyMaterialIndex].mainTexture,
                 Kind.Hair => model._hairStyleMeshRenderer.material.mainTexture,
                 Kind.Ears => model._cachedEarDisplays[index].material.mainTexture,
@@ -370,12 +368,12 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Contains("\"_eyesPartName\"", File.ReadAllText(Path.Combine(folder, "Slot001")));
 
         string slot3 = Path.Combine(folder, "Slot003");
-        File.WriteAllText(slot3, """{"_depth": 1.5, "_eyesPartName": "TestPack-HB_ALLRACES-Eyes-Eyes1", "_tailMode": 1}""");
+        File.WriteAllText(slot3, """{"_depth": 1.5, "_eyesPartName": "TestPack-HB_ALLRACES-Mouth-Mouth1", "_tailMode": 1}""");
         SaveFile save = null;
         EngineHost.Invoke(async () => save = await SaveFile.GetSaveFileAsync(2));
         Assert.True(EngineHost.RunUntil(() => save != null, 30));
         Assert.Equal(1.5f, save._depth);
-        Assert.Equal("TestPack-HB_ALLRACES-Eyes-Eyes1", save[Kind.Eyes]);
+        Assert.Equal("TestPack-HB_ALLRACES-Mouth-Mouth1", save[Kind.Eyes]);
         Assert.False(save._newSave);
 
         string log = Logged(() => EngineHost.Invoke(() =>
@@ -473,14 +471,30 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Fact]
-    public void PngNamesPickTheTargetsAndBrokenPngsAreRefused()
+    public void EyesAreShownOnAModelOfTheirRaceUnderEveryStateName()
     {
-        Assert.True(PartDictionary.TryGetPartIndex(Kind.Eyes, RaceType.Imp, "TestPack-HB_ALLRACES-Eyes-Eyes1", out int index));
-        EngineHost.Invoke(() => EyesPartFolder.LoadCustomPart(RaceType.Imp, index));
+        Assert.True(PartDictionary.TryGetPartIndex(Kind.Eyes, RaceType.Chang, "TestPack-Chang-Eyes-ChangEyes", out int index));
+        PlayerRaceModel model = null;
+        EngineHost.Invoke(() =>
+        {
+            model = UnityEngine.Object.Instantiate(GameManager.Locate_PlayerRace("Chang")._raceModel).GetComponent<PlayerRaceModel>();
+            model.gameObject.SetActive(true);
+            model._setEyeIndex = index;
+            model.Apply_CharacterDisplay();
+        });
         GameLauncher.Frames(5);
-        EyeTextureGroup eyes = GameManager.Locate_PlayerRace("Imp")._eyeTextures[index];
-        Assert.All(new[] { eyes._center, eyes._closed, eyes._pissed, eyes._hurt, eyes._left, eyes._right, eyes._up, eyes._down }, t => Assert.Equal(8, t.width));
+        try
+        {
+            EyeTextureGroup eyes = model._scriptablePlayerRace._eyeTextures[index];
+            Assert.Same(eyes._center, model._faceMesh.materials[0].mainTexture);
+            Assert.All(new[] { eyes._center, eyes._closed, eyes._pissed, eyes._hurt, eyes._left, eyes._right, eyes._up, eyes._down }, t => Assert.Equal(8, t.width));
+        }
+        finally { UnityEngine.Object.Destroy(model.gameObject); }
+    }
 
+    [Fact]
+    public void BrokenPngsAreRefused()
+    {
         Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Tiny", null, out TextureFile tiny));
         Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Fake", null, out TextureFile fake));
         string log = Logged(() => { EngineHost.Invoke(() => { _ = tiny.LoadTexture(); _ = fake.LoadTexture(); }); GameLauncher.Frames(5); });
@@ -494,7 +508,6 @@ public sealed class ContentPackTests(GameFixture game)
     {
         foreach (RaceType race in PartFolder._races)
         {
-            Assert.True(PartDictionary.TryGetPartIndex(Kind.Eyes, race, "TestPack-HB_ALLRACES-Eyes-Eyes1", out _));
             Assert.Equal(race != RaceType.Kubold, PartDictionary.TryGetPartIndex(Kind.Mouth, race, "TestPack-HB_ALLRACES-Mouth-Mouth1", out _));
             Assert.Equal(race == RaceType.Chang, PartDictionary.TryGetPartIndex(Kind.Eyes, race, "TestPack-Chang-Eyes-ChangEyes", out _));
         }
