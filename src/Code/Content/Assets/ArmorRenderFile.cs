@@ -275,7 +275,8 @@ internal sealed class ArmorRenderFile : HBFile
 
     internal static void ReloadArmorRenderFile(ArmorRenderFile armorRenderFile)
     {
-        if (armorRenderFile is null)
+        // Game renders have no file to read again.
+        if (armorRenderFile is null || armorRenderFile._isVanillaAsset)
         {
             return;
         }
