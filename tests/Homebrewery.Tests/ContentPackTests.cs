@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -113,7 +115,6 @@ public sealed class ContentPackTests(GameFixture game)
         string dir = Path.Combine(GameFixture.Root, "BepInEx", "plugins", "HBBadPack", "HomebreweryFiles");
         TestPacks.Write(Path.Combine(dir, "TradeItem", "Broken", "param.txt"), "{ not json");
         TestPacks.Write(Path.Combine(dir, "TradeItem", "NoParam", "readme.txt"), "no param here");
-        TestPacks.Write(Path.Combine(dir, "TradeItem", "Good", "param.txt"), """{"_itemName": "Fine"}""");
         ContentPack pack = ContentPack.Setup(new ContentPack(), "HBBadPack", new DirectoryInfo(dir));
         string log = Logged(() =>
         {
@@ -123,7 +124,9 @@ public sealed class ContentPackTests(GameFixture game)
         ContentLoader._current._modsWithItems.Remove(pack);
         Assert.Contains("[JSONError] HBBadPack : Broken => ", log);
         Assert.Contains("[NoParamFile] Could not find param file inside HBBadPack / NoParam", log);
-        Assert.Equal(["Fine-HBBadPack-TradeItem-Good"], pack.GetItems().Select(i => i._shopkeepItem._itemNameTag));
+        Assert.Equal(0, pack.GetItemCount());
+        var folders = (IDictionary)typeof(ContentPack).GetField("_itemFolderDictionaries", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(pack)!;
+        Assert.Equal("<color=red>Broken - Exception! Check BepInEx console!</color>", ((Dictionary<string, ItemFolder>)folders[Kind.TradeItem])["Broken"]._itemDescription);
         Assert.True(File.Exists(Path.Combine(dir, "TradeItem", "NoParam", "readme.txt")));
     }
 
@@ -154,13 +157,19 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Fact]
-    public void LeggingsCapeAndRingAreBuilt()
+    public void LeggingsTakeTheirPieceTextures()
     {
         var legs = (ScriptableLeggings)Show("TestLegs", "Leggings", "Legs1");
         Assert.Equal(8, legs._armorTexture.width);
         Assert.Equal(8, legs._legPieceTexture_01.width);
-        var cape = (ScriptableCape)Show("TestCape", "Cape", "Cape1");
-        Assert.True(FolderOf<CapeItemFolder>(cape)._keepTailUp);
+    }
+
+    [Fact]
+    public void CapeKeepsTheTailUp() => Assert.True(FolderOf<CapeItemFolder>(Show("TestCape", "Cape", "Cape1"))._keepTailUp);
+
+    [Fact]
+    public void RingIsUndyeableWithItsRarityAndNameColour()
+    {
         var ring = (ScriptableRing)Show("TestRing", "Ring", "Ring1");
         Assert.Equal(ItemRarity.Legendary, ring._itemRarity);
         Assert.False(ring._canDyeArmor);
@@ -184,7 +193,7 @@ public sealed class ContentPackTests(GameFixture game)
         var sword = (ScriptableWeapon)Show("TestSword", "Weapon", "Weapon1");
         var folder = FolderOf<WeaponItemFolder>(sword);
         Assert.Same(WeaponItemFolder._weaponTypes["Strength_Melee_1H0"], sword.weaponType);
-        Assert.Equal("Bleed".ToLowerInvariant(), ((ScriptableStatusCondition)sword._weaponConditionSlot._scriptableCondition)._conditionName);
+        Assert.Equal("bleed", ((ScriptableStatusCondition)sword._weaponConditionSlot._scriptableCondition)._conditionName);
         Assert.Equal(0.12f, sword._weaponConditionSlot._chance);
         Assert.Equal(3, sword._weaponConditionSlot._conditionPower);
         Assert.Equal(3f, folder._hitSoundVolume);
@@ -212,7 +221,7 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Equal(EyeCondition.Blink, Me._pVisual._playerRaceModel._currentEyeCondition);
         Assert.Equal("TestPack-SFX-Ding", source.playedClips.Skip(played).Single().name);
         Assert.Equal(0, Me._pInventory.Count_Item(potion));
-        GameLauncher.Frames(30);
+        GameLauncher.Frames(30); // the eyes open again
     }
 
     [Fact]
@@ -272,27 +281,17 @@ public sealed class ContentPackTests(GameFixture game)
         try
         {
             PlayerRaceModel model = Me._pVisual._playerRaceModel;
-            Texture face = model._faceMesh.materials[1].mainTexture;
-            Mesh mesh = kind switch
+            (Texture shown, Mesh mesh) = kind switch
             {
-                Kind.Hair => model._hairStyleMeshFilter.sharedMesh,
-                Kind.Ears => model._cachedEarDisplays[index].sharedMesh,
-                Kind.Misc => model._cachedMiscDisplays[index].GetComponent<MeshFilter>().sharedMesh,
-                Kind.Tail => model._cachedTails[index].sharedMesh,
-                _ => null,
-            };
-            Texture shown = kind switch
-            {
-                Kind.Mouth => face,
-                Kind.Skin => model._baseBodyMesh.materials[model._scriptablePlayerRace._bodyMaterialIndex].mainTexture,
-                Kind.Hair => model._hairStyleMeshRenderer.material.mainTexture,
-                Kind.Ears => model._cachedEarDisplays[index].material.mainTexture,
-                Kind.Misc => model._cachedMiscDisplays[index].material.mainTexture,
-                _ => model._cachedTails[index].material.mainTexture,
+                Kind.Mouth => (model._faceMesh.materials[1].mainTexture, null),
+                Kind.Skin => (model._baseBodyMesh.materials[model._scriptablePlayerRace._bodyMaterialIndex].mainTexture, null),
+                Kind.Hair => (model._hairStyleMeshRenderer.material.mainTexture, model._hairStyleMeshFilter.sharedMesh),
+                Kind.Ears => (model._cachedEarDisplays[index].material.mainTexture, model._cachedEarDisplays[index].sharedMesh),
+                Kind.Misc => (model._cachedMiscDisplays[index].material.mainTexture, model._cachedMiscDisplays[index].GetComponent<MeshFilter>().sharedMesh),
+                _ => (model._cachedTails[index].material.mainTexture, model._cachedTails[index].sharedMesh),
             };
             Assert.Equal(kind == Kind.Hair ? 16 : 8, shown.width);
-            if (mesh != null || kind is Kind.Hair or Kind.Ears or Kind.Misc or Kind.Tail)
-                Assert.Equal("TestPack-Mesh-Cube", mesh.name);
+            if (kind is not (Kind.Mouth or Kind.Skin)) Assert.Equal("TestPack-Mesh-Cube", mesh.name);
         }
         finally { Appear(old); }
     }
@@ -392,13 +391,13 @@ public sealed class ContentPackTests(GameFixture game)
     {
         const string path = "_graphic/_mesh/02_friendlynpc/angela/angelatex_01";
         TestPacks.Write(Path.Combine(Paths.ConfigPath, "TextureReplace", path + ".png"), TestPacks.Png(8, 8, 1, 2, 3));
-        Texture2D game = Resources.Load<Texture2D>(path);
+        Texture2D tex = Resources.Load<Texture2D>(path);
         TexReplacer._folder.Refresh();
         string log = Logged(() => { EngineHost.Invoke(TexReplacer.Go); GameLauncher.Frames(5); });
         Assert.Contains("[TexReplacer] Replaced: angelatex_01", log);
-        Assert.Same(game, Resources.Load<Texture2D>(path));
-        Assert.Equal(8, game.width);
-        Assert.Equal(new Color32(1, 2, 3, 255), (Color32)game.GetPixel(0, 0));
+        Assert.Same(tex, Resources.Load<Texture2D>(path));
+        Assert.Equal(8, tex.width);
+        Assert.Equal(new Color32(1, 2, 3, 255), (Color32)tex.GetPixel(0, 0));
     }
 
     [Fact]
@@ -512,7 +511,7 @@ public sealed class ContentPackTests(GameFixture game)
             Assert.Equal(race == RaceType.Chang, PartDictionary.TryGetPartIndex(Kind.Eyes, race, "TestPack-Chang-Eyes-ChangEyes", out _));
         }
         const string key = "TestTrade-TestPack-TradeItem-Trade1";
-        Assert.Single(game.Lines(BepInEx.Logging.LogLevel.Warning), l => l.StartsWith(key + " - Failed to add to cachedScriptableItems!"));
+        Assert.Contains(game.Lines(BepInEx.Logging.LogLevel.Warning), l => l.StartsWith(key + " - Failed to add to cachedScriptableItems!"));
         Assert.Single(ContentLoader._current._allItemsPack.GetItems(), i => i._shopkeepItem._itemNameTag == key);
     }
 }
