@@ -50,22 +50,14 @@ public sealed class ContentPackTests(GameFixture game)
         return tex;
     }
 
-    /// <summary>
-    /// Logs at every level while the action runs and gives back the plugin lines it logged; they
-    /// leave the shared log, so the expected errors are not seen by other tests.
-    /// </summary>
+    /// <summary>Logs at every level while the action runs; gives back the plugin lines it logged.</summary>
     private string Logged(Action action)
     {
         int level = MainConfig._current._logLevel.Value, count = game.Log.Count;
         MainConfig._current._logLevel.Value = 0;
         try { action(); }
         finally { MainConfig._current._logLevel.Value = level; }
-        lock (game.Log)
-        {
-            string lines = string.Join("\n", game.Log.Skip(count).Select(e => e.Data));
-            game.Log.RemoveRange(count, game.Log.Count - count);
-            return lines;
-        }
+        lock (game.Log) return string.Join("\n", game.Log.Skip(count).Select(e => e.Data));
     }
 
     [Fact]
