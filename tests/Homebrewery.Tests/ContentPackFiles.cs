@@ -6,13 +6,12 @@ namespace Homebrewery.Tests;
 
 /// <summary>
 /// The content packs of the content-pack tests: "TestPack" with one folder of each item class and
-/// part kind and one file of each asset kind, a second pack of the same name, a pack under
-/// config/ContentPacks and a texture replacement.
+/// part kind and one file of each asset kind, a second pack of the same name and a pack under
+/// config/ContentPacks.
 /// </summary>
 internal static partial class TestPacks
 {
     internal const string Pack = "TestPack";
-    internal static readonly string[] Races = ["Byrdle", "Chang", "Imp", "Kubold", "Poon"];
 
     static partial void ContentPacks(string root)
     {
@@ -68,7 +67,7 @@ internal static partial class TestPacks
         Write(Path.Combine(pack, "Texture", "Tiny.png"), Png(16, 16)[..40]);
         Write(Path.Combine(pack, "Texture", "Fake.png"), Enumerable.Repeat((byte)0xFF, 100).ToArray());
         Write(Path.Combine(pack, "Mesh", "Cube.glb"), Glb("Cube"));
-        Write(Path.Combine(pack, "ArmorRender", "Robe.glb"), Glb(Races));
+        Write(Path.Combine(pack, "ArmorRender", "Robe.glb"), Glb("Byrdle", "Chang", "Imp", "Kubold", "Poon"));
         Write(Path.Combine(pack, "SFX", "Ding.ogg"), [1, 2, 3, 4]);
 
         // A second pack renamed to the same name: its item gets the same cache key.
