@@ -191,8 +191,7 @@ public sealed class ComponentTests(GameFixture game)
             }
             finally
             {
-                if (other) Run(() => Object.Destroy(other.gameObject));
-                AtlyssNetworkManager._current._soloMode = true;
+                if (other) GameHost.RemoveRemotePlayer(other);
                 Frames();
             }
         }
@@ -790,15 +789,16 @@ public sealed class ComponentTests(GameFixture game)
         }
         finally
         {
-            while (HBShop._modShopNowInd != 0) Click("<- Previous Source");
-            while (!Captions.Contains("Sort:Mod>Index>Name")) Click("Sort:" + Captions[5].Split(':')[1]);
+            for (int i = 0; i < 10 && HBShop._modShopNowInd != 0; i++) Click("<- Previous Source");
+            for (int i = 0; i < 4 && !Captions.Contains("Sort:Mod>Index>Name"); i++) Click(Captions[5]);
             Click("Thanks!");
         }
     }
 
     private static void ToTestShop()
     {
-        while (!DialogManager._current._dialogTextField.text.Contains("Current: " + TestShop)) Click("Next Source ->");
+        for (int i = 0; i < 10 && !DialogManager._current._dialogTextField.text.Contains("Current: " + TestShop); i++) Click("Next Source ->");
+        Assert.Contains("Current: " + TestShop, DialogManager._current._dialogTextField.text);
     }
 
     [Fact]
