@@ -3,6 +3,7 @@
 // start-up, spawns the local player, and hands each typed line to the game's chat.
 using System;
 using System.IO;
+using System.Threading;
 using BepInEx.Bootstrap;
 using UnityEngine;
 
@@ -55,11 +56,21 @@ public static class GameLauncher
         Chainloader.Initialize(root);
         EngineHost.Invoke(GameHost.RegisterAssets);
         Chainloader.Start();
-        Frames(60);
+        RealTimeFrames(60);
         EngineHost.Invoke(GameHost.Boot);
-        Frames(60);
+        RealTimeFrames(60);
         EngineHost.Invoke(() => GameHost.EnterGame());
-        Frames(60);
+        RealTimeFrames(60);
+    }
+
+    /// <summary>Frames at the game's pace, 60 a second, so files read in the background meanwhile are in when the game goes on.</summary>
+    private static void RealTimeFrames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineHost.RunFrame();
+            Thread.Sleep(16);
+        }
     }
 
     /// <summary>A line typed into the chat and sent, then some frames.</summary>
