@@ -70,6 +70,8 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Equal(12, test.GetItemCount());
         Assert.Equal("Config Pack", shops.Single(p => p.Name == "Config_Pack").ShopName);
         Assert.Contains(shops, p => p.Name == "Atlyss" && p.GetItems().Length == 23);
+        string[] vanillaGear = ContentPack._atylssItself.GetItems().Where(i => i.ItemClass != ItemClass.Dye).Select(i => i._shopkeepItem._itemNameTag).ToArray();
+        Assert.Equal(vanillaGear.Order(StringComparer.OrdinalIgnoreCase), vanillaGear);
         Assert.True(shops[0].GetItemCount() >= 13);
         Assert.True(SFXFile.TryGetSFXFile("Galrenex-Homebrewery-SFX-Phone-00", out _));
 

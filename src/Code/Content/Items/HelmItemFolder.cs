@@ -485,6 +485,7 @@ internal sealed class VanillaItemFolder: ItemFolder
     {
         _shopkeepItem._scriptItem = item;
         _shopkeepItem._itemNameTag = item._itemName;
+        _itemName = item._itemName;
         sortindex = sortIndex;
         ItemClass = itemClass;
         _contentPack = ContentPack._atylssItself;
