@@ -241,7 +241,7 @@ internal static class PlayerModelAnimManager_Patches
                 condEffectManager._audioSources[SFXTarg._startChargeSound].Stop();
                 condEffectManager._audioSources[SFXTarg._startChargeSound].pitch = !weaponItemFolder._noPitchShift ? Random.Range(0.98715f, 1.03847f) : 1;
 
-                startChargeSfxHolder.PlaySFX(condEffectManager._audioSources[SFXTarg._startChargeSound], weaponItemFolder._chargeAttackSoundVolume * MainConfig._current._chargeAttackSoundVolume.Value);
+                startChargeSfxHolder.PlaySFX(condEffectManager._audioSources[SFXTarg._startChargeSound], weaponItemFolder._startChargeSoundVolume * MainConfig._current._chargeAttackSoundVolume.Value);
             }
             // A charge start never plays the charge-attack sound; that only happens on release.
             return;

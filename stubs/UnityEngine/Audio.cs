@@ -37,20 +37,22 @@ namespace UnityEngine
         public AudioRolloffMode rolloffMode { get; set; }
         public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
         public Audio.AudioMixerGroup? outputAudioMixerGroup { get; set; }
-        /// <summary>The clips played, in order (Play and PlayOneShot).</summary>
+        /// <summary>The clips played, in order (Play and PlayOneShot), and the volume scale each was played at.</summary>
         public readonly List<AudioClip> playedClips = new();
+        public readonly List<float> playedVolumeScales = new();
 
         public bool isPlaying => _playing && (loop || Time.time < _playingUntil);
 
-        private void Start(AudioClip c, float speed)
+        private void Start(AudioClip c, float speed, float volumeScale = 1f)
         {
             playedClips.Add(c);
+            playedVolumeScales.Add(volumeScale);
             _playing = true;
             _playingUntil = MathF.Max(_playingUntil, Time.time + c.length / MathF.Max(MathF.Abs(speed), 0.01f));
         }
         public void Play() { if (clip != null && isActiveAndEnabled) { Stop(); Start(clip, pitch); } }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-        public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null && isActiveAndEnabled) Start(clip, pitch); }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null && isActiveAndEnabled) Start(clip, pitch, volumeScale); }
         public void Stop() { _playing = false; _playingUntil = float.NegativeInfinity; }
         public void Pause() => _playing = false;
         public void UnPause() { if (_playingUntil > Time.time) _playing = true; }

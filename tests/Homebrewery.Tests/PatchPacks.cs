@@ -16,7 +16,7 @@ internal static partial class TestPacks
         Write(Path.Combine(pack, "Weapon", "TestBlade", "param.txt"), "{\"_itemName\":\"Test Blade\",\"weaponType\":\"Blade\",\"dropitemtime\":5,"
             + "\"_drawSound\":\"#local#-SFX-draw\",\"_stowSound\":\"#local#-SFX-stow\",\"_swingSound\":\"#local#-SFX-swing\",\"_hitSound\":\"#local#-SFX-hit\","
             + "\"_idleSound\":\"#local#-SFX-idle\",\"_chargingSound\":\"#local#-SFX-charging\",\"_startChargeSound\":\"#local#-SFX-startcharge\","
-            + "\"_chargeAttackSound\":\"#local#-SFX-chargeattack\",\"_trailColor1\":\"#00FF00\",\"_trailColor2\":\"#0000FF\"}");
+            + "\"_chargeAttackSound\":\"#local#-SFX-chargeattack\",\"_startChargeSoundVolume\":0.5,\"_trailColor1\":\"#00FF00\",\"_trailColor2\":\"#0000FF\"}");
         Write(Path.Combine(pack, "Shield", "TestShield", "param.txt"), "{\"_itemName\":\"Test Shield\"}");
         Write(Path.Combine(pack, "Shield", "TestShield", "shieldstowed.png"), Png(4, 4, 0, 0, 255));
         Write(Path.Combine(pack, "Consumable", "TestSnack", "param.txt"), "{\"_itemName\":\"Test Snack\",\"food\":2,\"damage\":5,\"usesound\":\"#local#-SFX-eat\","

@@ -411,6 +411,7 @@ public sealed class PatchTests(GameFixture game)
         Assert.True(Heard(Me, SFXTarg._swingSound, "swing"));
         Run(() => anim.Init_ChargeEffect(true));
         Assert.True(Heard(Me, SFXTarg._chargingSound, "charging") && Heard(Me, SFXTarg._startChargeSound, "startcharge"));
+        Assert.Equal(0.5f, Me.GetComponent<CondEffectManager>()._audioSources[SFXTarg._startChargeSound].playedVolumeScales.Last());
         Run(() => anim.Init_ChargeEffect(false));
         Assert.True(Heard(Me, SFXTarg._chargeAttackSound, "chargeattack"));
         List<AudioClip> stows = Me.GetComponent<CondEffectManager>()._audioSources[SFXTarg._stowSound].playedClips;
