@@ -103,8 +103,7 @@ namespace UnityEngine
         {
             if (_live) return;
             _live = true;
-            if (!_awoken) { _awoken = true; Messages.Send(this, "Awake"); }
-            if (_live && !_destroyed) Messages.Send(this, "OnEnable");
+            Messages.Send(this, "OnEnable");
         }
         private void GoDead()
         {
