@@ -24,6 +24,7 @@ namespace UnityEngine
     {
         private float _playingUntil = float.NegativeInfinity;
         private bool _playing;
+        private bool _clipStarted; // Play started the source's own clip, which repeats while loop is on
 
         public AudioClip? clip { get; set; }
         public float volume { get; set; } = 1f;
@@ -41,7 +42,7 @@ namespace UnityEngine
         public readonly List<AudioClip> playedClips = new();
         public readonly List<float> playedVolumeScales = new();
 
-        public bool isPlaying => _playing && (loop || Time.time < _playingUntil);
+        public bool isPlaying => _playing && (_clipStarted && loop || Time.time < _playingUntil);
 
         private void Start(AudioClip c, float speed, float volumeScale = 1f)
         {
@@ -50,12 +51,12 @@ namespace UnityEngine
             _playing = true;
             _playingUntil = MathF.Max(_playingUntil, Time.time + c.length / MathF.Max(MathF.Abs(speed), 0.01f));
         }
-        public void Play() { if (clip != null && isActiveAndEnabled) { Stop(); Start(clip, pitch); } }
+        public void Play() { if (clip != null && isActiveAndEnabled) { Stop(); Start(clip, pitch); _clipStarted = true; } }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null && isActiveAndEnabled) Start(clip, pitch, volumeScale); }
-        public void Stop() { _playing = false; _playingUntil = float.NegativeInfinity; }
+        public void Stop() { _playing = _clipStarted = false; _playingUntil = float.NegativeInfinity; }
         public void Pause() => _playing = false;
-        public void UnPause() { if (_playingUntil > Time.time) _playing = true; }
+        public void UnPause() { if (_clipStarted && loop || _playingUntil > Time.time) _playing = true; }
 
         private void Awake() { if (playOnAwake) Play(); }
     }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Networking (UnityWebRequest modules): file requests; audio ones yield a clip named after the file.
+// Stand-in for UnityEngine.Networking (UnityWebRequest modules): file requests; audio ones yield a clip named after the file,
+// with the length, channels and frequency that NVorbis (Ogg Vorbis) or NLayer (MPEG audio) read from it.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -23,7 +24,31 @@ namespace UnityEngine.Networking
         public DownloadHandlerAudioClip(string url, AudioType audioType) : this(new Uri(url), audioType) { }
 
         public bool streamAudio { get; set; }
-        public AudioClip? audioClip => _clip ??= data == null ? null : AudioClip.Create(Path.GetFileNameWithoutExtension(_uri.LocalPath), 0, 1, 44100, streamAudio);
+        public AudioClip? audioClip => _clip ??= data == null ? null : Decode(Path.GetFileNameWithoutExtension(_uri.LocalPath));
+
+        /// <summary>A file that can't be decoded logs an error and gives an empty clip.</summary>
+        private AudioClip Decode(string name)
+        {
+            try
+            {
+                using var stream = new MemoryStream(data!);
+                if (_type == AudioType.OGGVORBIS)
+                {
+                    using var vorbis = new NVorbis.VorbisReader(stream, false);
+                    return AudioClip.Create(name, (int)vorbis.TotalSamples, vorbis.Channels, vorbis.SampleRate, streamAudio);
+                }
+                using var mpeg = new NLayer.MpegFile(stream);
+                var buffer = new float[4096];
+                long count = 0;
+                for (int read; (read = mpeg.ReadSamples(buffer, 0, buffer.Length)) > 0;) count += read;
+                return AudioClip.Create(name, (int)(count / mpeg.Channels), mpeg.Channels, mpeg.SampleRate, streamAudio);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError($"Error: Cannot create sound for clip \"{name}\" ({e.Message})");
+                return AudioClip.Create(name, 0, 1, 44100, streamAudio);
+            }
+        }
 
         public static AudioClip? GetContent(UnityWebRequest? www)
         {

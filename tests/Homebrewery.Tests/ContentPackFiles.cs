@@ -42,8 +42,8 @@ internal static partial class TestPacks
             """, "icon", "weapon");
         Item("Weapon/Bow1", "param.txt", """ "_itemName": "TestBow", "weaponType": "Bow", "_weaponProjectileSet": "gun_00" """, "icon", "weapon");
         Item("Consumable/Potion1", "param.txt", """
-            "_itemName": "TestPotion", "food": 0, "cooldown": 2, "usesound": "#local#-SFX-Ding", "cond1name": "eyesclosed", "cond1duration": 0.2,
-            "_iconTexture": "#local#-Tex-Stripes"
+            "_itemName": "TestPotion", "food": 0, "cooldown": 2, "usesound": "#local#-SFX-Long", "cond1name": "eyesclosed", "cond1duration": 0.2,
+            "_iconTexture": "#local#-Tex-PotionIcon"
             """);
         Item("Dye/Dye1", "param.txt", """ "_itemName": "TestDye", "_dyeParams": {"_hue": 0.25, "_saturation": 1, "_contrast": 1} """, "icon");
         Item("TradeItem/Trade1", "param.txt", """ "_itemName": "TestTrade", "sortindex": 3 """, "icon");
@@ -63,12 +63,14 @@ internal static partial class TestPacks
         Part("Eyes/Chang/ChangEyes", "", "center", "shut", "angry", "oof", "left", "right", "up", "down");
 
         Write(Path.Combine(pack, "Texture", "Stripes.png"), Png(16, 16, 0, 0, 255));
+        Write(Path.Combine(pack, "Texture", "PotionIcon.png"), Png(16, 16, 255, 0, 255));
         Write(Path.Combine(pack, "Texture", "Sub", "Dots.png"), Png(16, 16, 0, 255, 0));
         Write(Path.Combine(pack, "Texture", "Tiny.png"), Png(16, 16)[..40]);
         Write(Path.Combine(pack, "Texture", "Fake.png"), Enumerable.Repeat((byte)0xFF, 100).ToArray());
         Write(Path.Combine(pack, "Mesh", "Cube.glb"), Glb("Cube"));
         Write(Path.Combine(pack, "ArmorRender", "Robe.glb"), Glb("Byrdle", "Chang", "Imp", "Kubold", "Poon"));
-        Write(Path.Combine(pack, "SFX", "Ding.ogg"), [1, 2, 3, 4]);
+        Write(Path.Combine(pack, "SFX", "Ding.ogg"), File.ReadAllBytes(Path.Combine(System.AppContext.BaseDirectory, "Data", "Ding.ogg")));
+        Write(Path.Combine(pack, "SFX", "Long.mp3"), Mp3(200));
 
         // A second pack renamed to the same name: its item gets the same cache key.
         string twin = PackFolder(root, "HBTestPackTwin");

@@ -206,16 +206,58 @@ public sealed class ContentPackTests(GameFixture game)
         var potion = (ScriptableStatusConsumable)Show("TestPotion", "Consumable", "Potion1");
         Assert.Equal(CondType.EyesClosed, FolderOf<ConsumableItemFolder>(potion)._cond1ID);
         Assert.Equal(2f, potion._consumableCooldown);
-        Assert.Equal(16, potion._itemIcon.texture.width);
+        Assert.Same(Tex("TestPack-Tex-PotionIcon"), potion._itemIcon.texture);
         AudioSource source = CondEffectManager._local._audioSources[SFXTarg.usesound];
         int played = source.playedClips.Count;
-        var data = new ItemData { _itemName = potion._itemName };
-        EngineHost.Invoke(() => { Me._pInventory.Add_Item(data, false); Me._pInventory.Cmd_UseConsumable(data); });
+        Use(potion);
         GameLauncher.Frames(5);
         Assert.Equal(EyeCondition.Blink, Me._pVisual._playerRaceModel._currentEyeCondition);
-        Assert.Equal("TestPack-SFX-Ding", source.playedClips.Skip(played).Single().name);
+        Assert.Equal("TestPack-SFX-Long", source.playedClips.Skip(played).Single().name);
         Assert.Equal(0, Me._pInventory.Count_Item(potion));
         GameLauncher.Frames(30); // the eyes open again
+    }
+
+    private static void Use(ScriptableItem item)
+    {
+        var data = new ItemData { _itemName = item._itemName };
+        EngineHost.Invoke(() => { Me._pInventory.Add_Item(data, false); Me._pInventory.Cmd_UseConsumable(data); });
+    }
+
+    [Fact]
+    public void ASoundLongerThanTheResetPointCutsOffWhatItsSourcePlays()
+    {
+        var potion = Show("TestPotion", "Consumable", "Potion1");
+        AudioSource source = CondEffectManager._local._audioSources[SFXTarg.usesound];
+        EngineHost.Invoke(() => { source.clip = AudioClip.Create("Loop", 44100, 1, 44100, false); source.loop = true; source.Play(); });
+        try
+        {
+            Use(potion);
+            Assert.True(EngineHost.RunUntil(() => !source.isPlaying, 600)); // the 5.2 s sound ends and the loop with it
+            Assert.Equal(200 * 1152, source.playedClips.Last().samples);
+        }
+        finally { source.loop = false; }
+    }
+
+    [Fact]
+    public void AChangedSoundIsHeardAtItsNextPlay()
+    {
+        var potion = Show("TestPotion", "Consumable", "Potion1");
+        AudioSource source = CondEffectManager._local._audioSources[SFXTarg.usesound];
+        Assert.True(SFXFile.TryGetSFXFile("TestPack-SFX-Long", out SFXFile file));
+        var sounds = (SFXFolder)typeof(SFXFile).GetField("_parentFolder", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(file)!;
+        MainConfig._current._noFileSystemWatcher.Value = false;
+        try { AssetFolder.Setup(sounds, sounds._contentPack, sounds._directoryInfo); }
+        finally { MainConfig._current._noFileSystemWatcher.Value = true; }
+        Use(potion);
+        Assert.True(EngineHost.RunUntil(() => source.playedClips.Last().name == "TestPack-SFX-Long", 600));
+        int lines = game.Lines().Length;
+        Logged(() =>
+        {
+            Overwrite(Path.Combine(sounds._directoryInfo.FullName, "Long.mp3"), TestPacks.Mp3(250));
+            Assert.True(EngineHost.RunUntil(() => game.Lines().Skip(lines).Any(l => l.StartsWith("[FSW] Changed: ")), 600));
+        });
+        Use(potion);
+        Assert.True(EngineHost.RunUntil(() => source.playedClips.Last().samples == 250 * 1152, 600));
     }
 
     [Fact]

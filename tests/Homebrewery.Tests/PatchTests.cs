@@ -412,8 +412,11 @@ public sealed class PatchTests(GameFixture game)
         Run(() => anim.Init_ChargeEffect(true));
         Assert.True(Heard(Me, SFXTarg._chargingSound, "charging") && Heard(Me, SFXTarg._startChargeSound, "startcharge"));
         Assert.Equal(0.5f, Me.GetComponent<CondEffectManager>()._audioSources[SFXTarg._startChargeSound].playedVolumeScales.Last());
+        AudioSource idle = Me.GetComponent<CondEffectManager>()._audioSources[SFXTarg._idleSound];
+        Assert.False(idle.isPlaying);
         Run(() => anim.Init_ChargeEffect(false));
         Assert.True(Heard(Me, SFXTarg._chargeAttackSound, "chargeattack"));
+        Assert.True(idle.isPlaying);
         List<AudioClip> stows = Me.GetComponent<CondEffectManager>()._audioSources[SFXTarg._stowSound].playedClips;
         int count = stows.Count;
         Run(() => { Me._pEquipment._altWeapon = blade; Me._pCombat.UserCode_Cmd_QuickSwapWeapon(); });

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 
 namespace Homebrewery.Tests;
 
@@ -34,6 +35,9 @@ internal static partial class TestPacks
     }
 
     internal static void Write(string path, string text) => Write(path, System.Text.Encoding.UTF8.GetBytes(text));
+
+    /// <summary>An MP3 of silent frames (MPEG-1 layer III, 128 kbit/s, 44.1 kHz), 1152 samples each.</summary>
+    internal static byte[] Mp3(int frames) => Enumerable.Range(0, frames).SelectMany(_ => new byte[] { 0xFF, 0xFB, 0x90, 0x64 }.Concat(new byte[413])).ToArray();
 
     /// <summary>A PNG of one colour.</summary>
     internal static byte[] Png(int width, int height, byte r = 255, byte g = 255, byte b = 255, byte a = 255)

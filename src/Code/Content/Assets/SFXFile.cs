@@ -218,7 +218,7 @@ namespace Homebrewery.Code.Content.Assets
         
         internal static void PlaySFX(SFXFile file, AudioSource audioSource, float volume) {
             
-            if (file._soundEffect)
+            if (file._loaded && file._soundEffect)
             {
                 
                 file.BumpTimestamp();
@@ -242,7 +242,7 @@ namespace Homebrewery.Code.Content.Assets
 
         internal static void PlaySFXLoop(SFXFile file, AudioSource audioSource, float volume) {
             
-            if (file._soundEffect)
+            if (file._loaded && file._soundEffect)
             {
                 
                 file.BumpTimestamp();

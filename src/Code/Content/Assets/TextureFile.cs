@@ -294,6 +294,7 @@ internal sealed class TextureFile : HBFile
     { 
         if (_dictionary.TryGetValue(spritename, out textureFile))
         {
+            textureFile.CreateTexture(true);
             return MakeSprite(textureFile, string.Empty);
         }
         return Resources.Load<Sprite>(spritename);
