@@ -60,6 +60,9 @@ internal static partial class TestPacks
         Part("Ears/Imp/Ears1", """ "_mesh": "#local#-Mesh-Cube" """, "ears");
         Part("Misc/Imp/Horns1", """ "_mesh": "#local#-Mesh-Cube" """, "horns");
         Part("Tail/Imp/Tail1", """ "_mesh": "#local#-Mesh-Cube" """, "tail");
+        // Ears and tails are set up per race model, so these are skipped as hair is (the start logs no error).
+        Part("Ears/HB_ALLRACES/AllEars", """ "_mesh": "#local#-Mesh-Cube" """, "ears");
+        Part("Tail/HB_ALLRACES/AllTail", """ "_mesh": "#local#-Mesh-Cube" """, "tail");
         Part("Eyes/Chang/ChangEyes", "", "center", "shut", "angry", "oof", "left", "right", "up", "down");
 
         Write(Path.Combine(pack, "Texture", "Stripes.png"), Png(16, 16, 0, 0, 255));

@@ -11,7 +11,7 @@ internal static partial class TestPacks
     {
         string pack = PackFolder(root, "PatchTestPack");
         Write(Path.Combine(pack, "HB_Info.json"), $"{{\"Name\":\"{PatchPack}\"}}");
-        foreach (string sound in new[] { "draw", "stow", "swing", "hit", "idle", "charging", "startcharge", "chargeattack", "eat" }) Write(Path.Combine(pack, "SFX", sound + ".mp3"), Mp3(1));
+        foreach (string sound in new[] { "draw", "stow", "swing", "hit", "idle", "charging", "startcharge", "chargeattack", "eat" }) Write(Path.Combine(pack, "SFX", sound + ".mp3"), Mp3(2));
         Write(Path.Combine(pack, "Helm", "TestCap", "param.txt"), "{\"_itemName\":\"<b>Test</b> Cap\",\"_canDyeArmor\":true,\"_hideHair\":true}");
         Write(Path.Combine(pack, "Weapon", "TestBlade", "param.txt"), "{\"_itemName\":\"Test Blade\",\"weaponType\":\"Blade\",\"dropitemtime\":5,"
             + "\"_drawSound\":\"#local#-SFX-draw\",\"_stowSound\":\"#local#-SFX-stow\",\"_swingSound\":\"#local#-SFX-swing\",\"_hitSound\":\"#local#-SFX-hit\","

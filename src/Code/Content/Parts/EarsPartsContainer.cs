@@ -14,7 +14,7 @@ internal sealed class EarsPartsContainer : PartsContainer
 
     internal override void GetPartFolders()
     {
-        GetRaceDirectoryInfos(RaceTypes);
+        GetRaceDirectoryInfos(RaceTypes[1..]);
         GetPartFolders(_partFolders, RaceDirectoryInfos, ContentPack);
     }
 

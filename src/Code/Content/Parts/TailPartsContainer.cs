@@ -18,7 +18,7 @@ internal sealed class TailPartsContainer : PartsContainer
 	{
 		// Race folders are gathered first because the part folder scan below reads
 		// RaceDirectoryInfos.
-		GetRaceDirectoryInfos(RaceTypes);
+		GetRaceDirectoryInfos(RaceTypes[1..]);
 		GetPartFolders<TailPartFolder>(_partFolders, RaceDirectoryInfos, ContentPack);
 	}
 
