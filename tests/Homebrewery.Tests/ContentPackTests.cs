@@ -333,6 +333,33 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Fact]
+    public void SavedHairIsShownAfterARestartMovedItsIndex()
+    {
+        SaveFile save = SaveFile._saveFiles[ProfileDataManager._current.SelectedFileIndex + 1];
+        string marker = save[Kind.Hair];
+        PlayerAppearance_Profile old = ProfileDataManager._current._characterFile._appearanceProfile;
+        PlayerAppearance_Profile profile = AppearanceConvert.ToProfile(AppearanceConvert.ToStruct(old));
+        Assert.True(PartDictionary.TryGetPartIndex(Kind.Hair, RaceType.Imp, TestPacks.Pack + "-Imp-Hair-Hair1", out profile._setHairStyle));
+        Appear(profile);
+        string worn = save[Kind.Hair];
+        profile._setHairStyle = 0; // the character file holds the hair's index from before the part lists shifted
+        Appear(profile);
+        save[Kind.Hair] = worn;
+        try
+        {
+            GameHost.LeaveGame();
+            GameHost.EnterGame();
+            GameLauncher.Frames(20);
+            Assert.Equal("TestPack-Mesh-Cube", Me._pVisual._playerRaceModel._hairStyleMeshFilter.sharedMesh.name);
+        }
+        finally
+        {
+            Appear(old);
+            save[Kind.Hair] = marker;
+        }
+    }
+
+    [Fact]
     public void AssetLibrariesResolveByNameAndAlias()
     {
         Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Sub-Dots", null, out TextureFile dots));

@@ -1367,7 +1367,7 @@ internal sealed class CharDisplayManager : MonoBehaviour
                 _ = _playerRaceModel.SetEyeIndex = _playerRaceModel.SetEyeIndex != index ? index : _playerRaceModel.SetEyeIndex; // PlayerRaceModel.SetEyeIndex
                 break;
             case Folder.Hair:
-                _ = _playerRaceModel._setHairIndex = _playerRaceModel._setHairIndex != index ? index : _playerRaceModel._setHairIndex; // PlayerRaceModel.SetHairIndex
+                _ = _playerRaceModel.SetHairIndex = _playerRaceModel.SetHairIndex != index ? index : _playerRaceModel.SetHairIndex; // PlayerRaceModel.SetHairIndex
                 break;
             case Folder.Mouth:
                 _ = _playerRaceModel.SetMouthIndex = _playerRaceModel.SetMouthIndex != index ? index : _playerRaceModel.SetMouthIndex; // PlayerRaceModel.SetMouthIndex
