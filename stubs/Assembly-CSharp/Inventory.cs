@@ -114,6 +114,7 @@ public class PlayerEquipment : NetworkBehaviour
     public Player _player;
     public PlayerVisual _pVisual;
     public bool _setToDisplay;
+    internal int _displayRequests; // display requests taken from _setToDisplay, so that every display of this equipment sees each
     public ScriptableHelm _helm;
     public ScriptableCape _cape;
     public ScriptableChestpiece _chestpiece;

@@ -102,7 +102,7 @@ public class ItemMenuCell : MonoBehaviour
         Refresh_ListDataEntries();
     }
 
-    /// <summary>Shows the local player's looks on the inventory preview model.</summary>
+    /// <summary>Shows the local player's looks and worn gear on the inventory preview model.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Apply_RaceModelDisplayParams()
     {
@@ -111,6 +111,8 @@ public class ItemMenuCell : MonoBehaviour
         _setRaceModel = Array.Find(_playerRaceModelDisplays, m => string.Equals(m._scriptablePlayerRace._raceName, looks._raceName, StringComparison.OrdinalIgnoreCase));
         foreach (PlayerRaceModel m in _playerRaceModelDisplays) m.gameObject.SetActive(m == _setRaceModel);
         if (!_setRaceModel) return;
+        _setRaceModel._equipDisplay._pEquip = _mainPlayer._pEquipment;
+        _setRaceModel._equipDisplay._displayBuffer++;
         PlayerAppearance_Profile profile = AppearanceConvert.ToProfile(looks);
         profile = _setRaceModel._scriptablePlayerRace.Init_ParamsCheck(profile);
         _setRaceModel.Apply_Profile(profile);

@@ -367,6 +367,7 @@ public class RaceModelEquipDisplay : MonoBehaviour
     public PlayerEquipment _pEquip;
     public PlayerRaceModel _playerRaceModel;
     public int _displayBuffer;
+    private int _seenDisplayRequests;
     public int _dyeIndex;
     public ScriptableArmorDye _setArmorDye;
     public bool _hasHeadBlendWeights, _usingBoobOverrideChestMesh, _jiggleLockArmor;
@@ -385,7 +386,8 @@ public class RaceModelEquipDisplay : MonoBehaviour
 
     private void Update()
     {
-        if (_pEquip && _pEquip._setToDisplay) { _pEquip._setToDisplay = false; _displayBuffer++; }
+        if (_pEquip && _pEquip._setToDisplay) { _pEquip._setToDisplay = false; _pEquip._displayRequests++; }
+        if (_pEquip && _seenDisplayRequests != _pEquip._displayRequests) { _seenDisplayRequests = _pEquip._displayRequests; _displayBuffer++; }
         if (_displayBuffer <= 0 || !_pEquip) return;
         Apply_EquipDisplays(_pEquip);
         _displayBuffer = 0;

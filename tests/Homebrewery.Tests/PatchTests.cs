@@ -192,6 +192,7 @@ public sealed class PatchTests(GameFixture game)
         Assert.Equal(["All Gear", "Just Helm", "Just Cape", "Just Chest", "Just Legs", "Dye Eyes?", "Dye Mouth?", "Cancel"], Shown());
         Run(Button("HB_dyeChestpieceButton").Press);
         Assert.Equal(blue._dyeParams._hue, chest.GetFloat("_Hue"));
+        Assert.Equal(blue._dyeParams._hue, cell._setRaceModel._equipDisplay._armorBoobMesh.material.GetFloat("_Hue")); // the inventory preview wears it too
         Assert.Equal(dyes[0]._hue, save.GetColourAdjust(Folder.Helm)._hue);
         var packet = (BF)CodeTalker.Networking.CodeTalkerNetwork.SentPackets[^1].Packet;
         Assert.Equal([4f, blue._dyeParams._hue], [packet.V[0], packet.V[4]]);
