@@ -84,12 +84,12 @@ public static class GameHost
         select._mainMenuManager = main;
         select._characterCreationManager = create;
         select._baseCamTransform = GamePrefabs.Path(t, "_characterSelectMenu/_baseCam");
-        select._selectDisplayModels = GamePrefabs.DisplayModels(GamePrefabs.Path(t, "_characterSelectMenu/_displayModels"));
         var customizer = new GameObject("_dolly_customizer");
         UnityEngine.Object.DontDestroyOnLoad(customizer);
         GamePrefabs.Customizer(create, customizer.transform, true);
         create._characterNameInputField = GamePrefabs.Node("_characterNameInput", customizer.transform).gameObject.AddComponent<InputField>();
         create._raceDisplayModels = GamePrefabs.DisplayModels(GamePrefabs.Path(t, "_characterCreationMenu/_raceDisplays"));
+        select._selectDisplayModels = create._raceDisplayModels; // the select screen shows the menu's race models
         menu.SetActive(true);
         return main;
     }

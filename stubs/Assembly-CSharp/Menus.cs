@@ -22,9 +22,9 @@ public class MainMenuManager : MonoBehaviour
     public void Set_MenuCondition(MainMenuCondition _condition)
     {
         _mainMenuCondition = _condition;
+        if (_condition != MainMenuCondition.CharacterSelect) _characterSelectManager.Show_Model(null);
         _characterCreationManager.Show(_condition == MainMenuCondition.CharacterCreation);
         if (_condition == MainMenuCondition.CharacterSelect) _characterSelectManager.Invoke(nameof(CharacterSelectManager.Select_CharacterFile), 0f);
-        else _characterSelectManager.Show_Model(null);
     }
 }
 
@@ -175,7 +175,7 @@ public class CharacterCreationManager : CharacterCustomizer
 
     private void Update()
     {
-        if (_currentRaceModel && _currentRaceModel.gameObject.activeSelf) Handle_CharacterCreationDisplay();
+        if (_currentRaceModel && _currentRaceModel.gameObject.activeSelf && MainMenuManager._current._mainMenuCondition == MainMenuCondition.CharacterCreation) Handle_CharacterCreationDisplay();
     }
 
     public void Show(bool _open)

@@ -360,6 +360,30 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Fact]
+    public void CustomEarsAreShownAtCharacterSelect()
+    {
+        PlayerAppearance_Profile old = ProfileDataManager._current._characterFile._appearanceProfile;
+        PlayerAppearance_Profile profile = AppearanceConvert.ToProfile(AppearanceConvert.ToStruct(old));
+        Assert.True(PartDictionary.TryGetPartIndex(Kind.Ears, RaceType.Imp, TestPacks.Pack + "-Imp-Ears-Ears1", out profile._setEar));
+        Appear(profile);
+        try
+        {
+            int errors = game.Lines(BepInEx.Logging.LogLevel.Error).Length;
+            GameHost.LeaveGame();
+            GameLauncher.Frames(5);
+            PlayerRaceModel model = MainMenuManager._current._characterSelectManager._setRaceModelED._playerRaceModel;
+            Assert.Equal("TestPack-Mesh-Cube", model._cachedEarDisplays[profile._setEar].sharedMesh.name);
+            Assert.True(model._cachedEarDisplays[profile._setEar].gameObject.activeInHierarchy);
+            Assert.Equal(errors, game.Lines(BepInEx.Logging.LogLevel.Error).Length);
+        }
+        finally
+        {
+            GameHost.EnterGame();
+            Appear(old);
+        }
+    }
+
+    [Fact]
     public void AssetLibrariesResolveByNameAndAlias()
     {
         Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Sub-Dots", null, out TextureFile dots));
