@@ -40,12 +40,13 @@ namespace UnityEngine
         /// <summary>Posts work to run on the main thread in the next frame.</summary>
         public static void Post(Action action) => _context.Post(_ => action(), null);
 
-        /// <summary>Runs host code as main-thread code: what it awaits continues inside later frames.</summary>
+        /// <summary>Runs host code as main-thread code: what it awaits continues inside later frames. An exception is logged, as Unity's player loop does, and the host goes on.</summary>
         public static void Invoke(Action action)
         {
             SynchronizationContext? previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(_context);
             try { action(); }
+            catch (Exception e) { Debug.LogException(e); }
             finally { SynchronizationContext.SetSynchronizationContext(previous); }
         }
 
