@@ -38,10 +38,8 @@ namespace UnityEngine.Networking
                     return AudioClip.Create(name, (int)vorbis.TotalSamples, vorbis.Channels, vorbis.SampleRate, streamAudio);
                 }
                 using var mpeg = new NLayer.MpegFile(stream);
-                var buffer = new float[4096];
-                long count = 0;
-                for (int read; (read = mpeg.ReadSamples(buffer, 0, buffer.Length)) > 0;) count += read;
-                return AudioClip.Create(name, (int)(count / mpeg.Channels), mpeg.Channels, mpeg.SampleRate, streamAudio);
+                // Length counts the decoded bytes: four a sample on each channel.
+                return AudioClip.Create(name, (int)(mpeg.Length / (mpeg.Channels * sizeof(float))), mpeg.Channels, mpeg.SampleRate, streamAudio);
             }
             catch (Exception e)
             {
