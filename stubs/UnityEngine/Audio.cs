@@ -42,7 +42,8 @@ namespace UnityEngine
         public readonly List<AudioClip> playedClips = new();
         public readonly List<float> playedVolumeScales = new();
 
-        public bool isPlaying => _playing && (_clipStarted && loop || Time.time < _playingUntil);
+        private bool Looping => _clipStarted && loop;
+        public bool isPlaying => _playing && (Looping || Time.time < _playingUntil);
 
         private void Start(AudioClip c, float speed, float volumeScale = 1f)
         {
@@ -56,7 +57,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null && isActiveAndEnabled) Start(clip, pitch, volumeScale); }
         public void Stop() { _playing = _clipStarted = false; _playingUntil = float.NegativeInfinity; }
         public void Pause() => _playing = false;
-        public void UnPause() { if (_clipStarted && loop || _playingUntil > Time.time) _playing = true; }
+        public void UnPause() { if (Looping || _playingUntil > Time.time) _playing = true; }
 
         private void Awake() { if (playOnAwake) Play(); }
     }
