@@ -157,11 +157,10 @@ namespace Homebrewery.Code
                         List<Matrix4x4> bindPoses = [];
                         foreach (Transform bone in smr.bones)
                         {
-                            Matrix4x4 matrix = Matrix4x4.identity;
-                            matrix.SetTRS(bone.localPosition, bone.localRotation, bone.localScale);
-                            // Each bind pose is the inverse of the bone's local TRS, at the same
-                            // index as smr.bones, which is how the renderer pairs them.
-                            bindPoses.Add(matrix.inverse);
+                            Matrix4x4 matrix = bone.worldToLocalMatrix * smr.transform.localToWorldMatrix;
+                            // Each bind pose maps the renderer's local space into the bone's local
+                            // space, at the same index as smr.bones, which is how the renderer pairs them.
+                            bindPoses.Add(matrix);
                         }
                         // This writes to the shared mesh, so every renderer using it sees the new
                         // bind poses.
