@@ -321,6 +321,10 @@ public sealed class ComponentTests(GameFixture game)
                 Assert.Equal("CameraDXObject", rig._CameraFollowObj.name);
                 Assert.Equal(Model._headBoneTransform.rotation, rig._CameraFollowObj.rotation);
                 Near(0.45f + 0.5f * (Model._armatureTransform.localScale.y - 1f), rig.positionAdjust.y);
+                game.Type("/hb fc");
+                game.Type("/hb fc");
+                Frames();
+                Near(0.45f + 0.5f * (Model._armatureTransform.localScale.y - 1f), rig.positionAdjust.y);
             }
         }
         finally

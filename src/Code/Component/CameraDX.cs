@@ -63,6 +63,8 @@ namespace Homebrewery.Code.Component
 
             ResetCamObject();
 
+            CameraFunction._current._CameraFollowObj = Player._mainPlayer.transform;
+
             // Restores a normal zoom distance after the fixed 1.21 used in freecam; LateUpdate
             // then clamps it to the zoom limits.
             CameraCollision._current._maxDistance = 10;
@@ -197,7 +199,7 @@ namespace Homebrewery.Code.Component
 
         private void LateUpdate()
         {
-            if (!MainConfig._current._cameraDX.Value) return;
+            if (!MainConfig._current._cameraDX.Value || !Player._mainPlayer) return;
 
 
             Handle_DistanceControl();
