@@ -1236,22 +1236,26 @@ internal sealed class CharDisplayManager : MonoBehaviour
     // PlayerNetManager.ClientReference.ApplyCharacterChanges
     internal static void LoadMainPlayer(CharDisplayManager man)
     {
-        // The load runs without being awaited. The lines below, including the copy of _saveFile to
-        // the inventory model, can run before it finishes, and the copy then holds null or the
-        // previous save.
-        _ = man.LocalCharacterLoad().ContinueWith(TaskExceptionHandler);
+        // The load runs without being awaited here. The inventory model is linked only once it
+        // finishes, so it shares the loaded save file.
+        _ = LinkInventoryChar(man, man.LocalCharacterLoad()).ContinueWith(TaskExceptionHandler);
         _local = man;
+        LoadToggleStates();
+        InventoryIconTimeStamps();
+    }
+
+    private static async Task LinkInventoryChar(CharDisplayManager man, Task load)
+    {
+        await load;
         if (TabMenu._current && TabMenu._current._itemCell && TabMenu._current._itemCell._setRaceModel && TabMenu._current._itemCell._setRaceModel.TryGetComponent(out CharDisplayManager inventoryManager))
         {
             _inventoryChar = inventoryManager;
             _inventoryChar._isInventoryChar = true;
-            _inventoryChar._saveFile = _local._saveFile;
+            _inventoryChar._saveFile = man._saveFile;
             _inventoryChar._hasSaveFile = true;
             _inventoryChar.RecolourEyes(_inventoryChar._saveFile.GetColourAdjust(Folder.Eyes));
             _inventoryChar.RecolourMouth(_inventoryChar._saveFile.GetColourAdjust(Folder.Mouth));
         }
-        LoadToggleStates();
-        InventoryIconTimeStamps();
     }
 
     // PlayerVisual.OnStartClient => CharDisplayManager.LoadMainPlayer
