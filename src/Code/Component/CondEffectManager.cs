@@ -347,7 +347,10 @@ namespace Homebrewery.Code.Component
                 bool shouldDisable = Player._mainPlayer._bufferingStatus || _player.Network_playerMapInstance != Player._mainPlayer.Network_playerMapInstance;
                 foreach (SFXTarg target in _sfxTargs)
                 {
-                    _audioSources[target].enabled = !shouldDisable;
+                    if (_audioSources[target])
+                    {
+                        _audioSources[target].enabled = !shouldDisable;
+                    }
                 }
             }
 
