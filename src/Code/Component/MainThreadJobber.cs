@@ -17,16 +17,27 @@ namespace Homebrewery.Code.Component
 
         private void Update()
         {
-            if (_jobs.Count > 0)
+            Action job = null;
+            lock (_jobs)
             {
-                _jobs.Dequeue()();
+                if (_jobs.Count > 0)
+                {
+                    job = _jobs.Dequeue();
+                }
+            }
+            if (job != null)
+            {
+                job();
             }
         }
 
         internal static void AddJob(Action newjob)
         {
-            // The queue has no lock, so adding from several threads at once is not covered.
-            _jobs.Enqueue(newjob);
+            // The queue is locked, so adding from several threads at once is covered.
+            lock (_jobs)
+            {
+                _jobs.Enqueue(newjob);
+            }
         }
     }
 }
