@@ -48,8 +48,8 @@ namespace Homebrewery.Code.Component
         };
 
         /// <summary>
-        /// Set from the number of mods with items. If that is zero, the modulo in Awake divides by
-        /// zero.
+        /// Set from the number of mods with items. If that is zero, Awake stops before the modulo
+        /// and the shop option is not added.
         /// </summary>
         private int _contentPacksCount = 1;
 
@@ -90,6 +90,10 @@ namespace Homebrewery.Code.Component
             MakeDialog();
 
             _contentPacksCount = ContentLoader._current._modsWithItems.Count;
+            if (_contentPacksCount == 0)
+            {
+                return;
+            }
             // Adding the count before the modulo keeps the result non-negative. With 3 packs, prev
             // = (0+3-1)%3 = 2 and next = (0+3+1)%3 = 1.
             _modShopPrevInd = (_modShopNowInd + _contentPacksCount - 1) % _contentPacksCount;
