@@ -17,6 +17,7 @@ namespace Homebrewery.Code.Component
         private float _lrAmp_Interp;
 
         private float _lrAngle;
+        private float _lrPhase;
 
         // -- Unity Methods --
         private void LateUpdate()
@@ -31,7 +32,8 @@ namespace Homebrewery.Code.Component
             _lrAmp = Mathf.Lerp(_lrAmp, _lrAmp_Targ, _lrAmp_Interp);
 
             // Calculate the Sine angle.
-            _lrAngle = _lrAmp * Mathf.Sin(Time.time * _lrFreq);
+            _lrPhase = Mathf.Repeat(_lrPhase + Time.deltaTime * _lrFreq, 2f * Mathf.PI);
+            _lrAngle = _lrAmp * Mathf.Sin(_lrPhase);
 
             // Update the rotation.
             this.transform.localRotation = Quaternion.Euler(0f, _lrAngle, 0f);
