@@ -1105,6 +1105,7 @@ namespace Homebrewery.Code
             man._player._pVisual._playerRaceModel._hairHueIsBodyHue = man._player._pVisual._playerAppearanceStruct._hairIsBodyColor;
 
             man._charMan.RecolourHair();
+            man._charMan.RefreshSkinTexture();
         }
 
         /// <summary>

@@ -448,6 +448,9 @@ public sealed class ComponentTests(GameFixture game)
         }
         Fx("rainbowhair", () => game.Type("/hb fx rainbowhair") != null && model._setHairColorProfile._hue >= 9f);
         Fx("hairwash", () => game.Type("/hb fx hairwash") != null && model._setHairColorProfile._hue == Me._pVisual._playerAppearanceStruct._hairStyleHue);
+        float SkinHue() => model._baseArmMesh.sharedMaterials[model._scriptablePlayerRace._armMaterialIndex].GetFloat(PlayerRaceModel._HUE);
+        Fx("rainbowfur", () => game.Type("/hb fx rainbowfur") != null && SkinHue() >= 9f);
+        Fx("hairwash", () => game.Type("/hb fx hairwash") != null && SkinHue() == Me._pVisual._playerAppearanceStruct._bodyColorHue);
         Fx("invisible", () => game.Type("/hb fx invisible 5") != null && !Me._pVisual._raceModelRenderMod.activeSelf);
         Fx("eyesup", () => game.Type("/hb fx eyesup 5") != null && model._currentEyeCondition == EyeCondition.Up);
         Fx("mouthopen", () => game.Type("/hb fx mouthopen 5") != null && model._currentMouthCondition == MouthCondition.Open);
