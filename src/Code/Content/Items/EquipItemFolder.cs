@@ -131,6 +131,7 @@ internal static class EquipItemFolder
 
         // Any miss resets statTable to NothingStatTable, because the failed lookup above overwrote
         // it with null.
+        statTable = NothingStatTable;
         HB.Log($"{equip._itemName} _statTable didn't find a match: {equip._statTable}", 3);
         return false;
     }
