@@ -168,7 +168,7 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Equal(ItemRarity.Legendary, ring._itemRarity);
         Assert.False(ring._canDyeArmor);
         Assert.True(ItemFolder.TryGetItemCleanName(ring.GetInstanceID(), out string name, true));
-        Assert.Equal("<color=FF0000>TestRing</color>", name);
+        Assert.Equal("<color=#FF0000>TestRing</color>", name);
     }
 
     [Fact]

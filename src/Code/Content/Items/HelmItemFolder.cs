@@ -352,7 +352,7 @@ internal abstract class ItemFolder : ItemPartBaseFolder
         }
         if (folder._nameColor.Length > 0 && ColorUtility.TryParseHtmlString(folder._nameColor, out Color color))
         {
-            folder._nameColor = ColorUtility.ToHtmlStringRGB(color);
+            folder._nameColor = "#" + ColorUtility.ToHtmlStringRGB(color);
         }
         item._itemDescription = folder._itemDescription + "\n<color=yellow>[" + folder._contentPack.Name + "]</color>";
         item._destroyOnDrop = folder._destroyOnDrop;
