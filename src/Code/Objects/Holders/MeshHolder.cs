@@ -87,9 +87,9 @@ internal sealed class MeshHolder : AssetHolder {
 
     private static string GetMeshString ( MeshTarg meshTarg, ItemFolder item ) {
         // Cape folders are accepted here, but no overload below takes a CapeItemFolder, so this
-        // arm goes to the ItemFolder overload again.
+        // arm treats every MeshTarg as invalid for a cape.
         return item switch {
-            CapeItemFolder cape => GetMeshString ( meshTarg, cape ),
+            CapeItemFolder => throw new InvalidOperationException ( "MeshTarg invalid!" ),
             HelmItemFolder helm => GetMeshString ( meshTarg, helm ),
             ChestpieceItemFolder chest => GetMeshString ( meshTarg, chest ),
             LeggingsItemFolder legs => GetMeshString ( meshTarg, legs ),
