@@ -9,11 +9,11 @@ namespace Homebrewery.Patches
     {
 
         [HarmonyPatch(nameof(ItemListDataEntry.Handle_ItemData))]
-        [HarmonyPrefix]
+        [HarmonyPostfix]
         [HarmonyWrapSafe]
-        private static void Handle_ItemDataPrefix(ItemListDataEntry __instance)
+        private static void Handle_ItemDataPostfix(ItemListDataEntry __instance)
         {
-            // This is a prefix, so the icon of a runtime-created item is set before the original
+            // This is a postfix, so the icon of a runtime-created item is set after the original
             // method runs.
             if (__instance._itemIcon && __instance._scriptableItem && __instance._scriptableItem.IsIDNegative())
             {
