@@ -113,6 +113,7 @@ namespace Homebrewery.Patches
             if (_hidePriceFailed ||
                 !__instance._shopkeepNPC || !__instance._scriptableItem ||
                 !ShopkeepManager._current._isOpen ||
+                !Component.Shop._current ||
                 ShopkeepManager._current._scriptShopkeep != Component.Shop._current._shopkeep)
             {
                 return;

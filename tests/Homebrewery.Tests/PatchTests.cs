@@ -587,6 +587,16 @@ public sealed class PatchTests(GameFixture game)
         Assert.All(shop._tabButtons, t => Assert.True(t.activeSelf));
         Assert.Contains(shop._listDataEntries, e => e._scriptableItem == Item("Test Cap"));
         Assert.All(shop._listDataEntries, e => Assert.False(e._priceIcon.transform.parent.gameObject.activeSelf));
+        Shop homebrewery = Shop._current;
+        List<string> thrown = [];
+        void Thrown(string text, string _, LogType type) { if (type == LogType.Exception) thrown.Add(text); }
+        Application.logMessageReceived += Thrown;
+        using (new Undo(() => { Shop._current = homebrewery; Application.logMessageReceived -= Thrown; }))
+        {
+            Shop._current = null;
+            GameLauncher.Frames(2);
+        }
+        Assert.Empty(thrown);
         Run(() => shop.Apply_Tab(ShopTab.Consumables));
         GameLauncher.Frames(3);
         Assert.Contains(shop._listDataEntries, e => e._scriptableItem == Item("Test Snack"));
