@@ -406,7 +406,7 @@ namespace Homebrewery
         {
             float[] dyes = Code.Component.CharDisplayManager._local.GetDyesIfNotDefault();
             // Nothing is sent when every dye is at its default.
-            if (dyes.Length < 1) return;
+            if (dyes.Length < 2) return;
 
             CodeTalkerNetwork.SendNetworkPacket(new BF(5f, _mainPlayerIndex, dyes, recipient), CompressionType.None, CompressionLevel.Fastest);
         }

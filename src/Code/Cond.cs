@@ -206,6 +206,7 @@ namespace Homebrewery.Code
             { CondType.Depth, new ConditionEffect()
             {
                 _onTick = Depth,
+                _onEnd = SaveAndSyncAppearance
             } },
             { CondType.Head, new ConditionEffect()
             {
@@ -727,7 +728,7 @@ namespace Homebrewery.Code
         }
 
         /// <summary>
-        /// Voice changes the pitch on the sound component and not on the appearance struct, and its
+        /// Voice changes the pitch on the sound component and the appearance struct, and its
         /// profile field is written only under the same main-player and saving condition.
         /// </summary>
         private static void Voice(CondEffectManager man, float pow)
@@ -738,6 +739,7 @@ namespace Homebrewery.Code
                 return;
 
             man._player._pSound._voicePitch = newWeight;
+            man._player._pVisual._playerAppearanceStruct._voicePitch = newWeight;
 
             if (man._isMainPlayer && Config.MainConfig._current._resizeEffectsGetSaved.Value)
                 ProfileDataManager._current._characterFile._appearanceProfile._voicePitch = newWeight;
@@ -805,8 +807,7 @@ namespace Homebrewery.Code
 
         /// <summary>
         /// Depth keeps its value through GetDepth, which here is assigned to, and is never written
-        /// to the profile. Its table entry also has no end callback, so nothing is saved or synced
-        /// when it ends.
+        /// to the profile.
         /// </summary>
         private static void Depth(CondEffectManager man, float pow)
         {

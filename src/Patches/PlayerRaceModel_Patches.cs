@@ -56,10 +56,10 @@ internal static class PlayerRaceModel_Patches
         }
 
         // Only blend shape 0 is compared with the configured percent; once the eyes are past it,
-        // they are marked SURPRISED.
+        // they are marked closed.
         if (__instance._faceMesh.GetBlendShapeWeight(0) > MainConfig._current._blinkPercent.Value)
         {
-            __instance._currentEyeCondition = EyeCondition.SURPRISED;
+            __instance._currentEyeCondition = EyeCondition.Blink;
         }
     }
 

@@ -149,7 +149,8 @@ public static class GameAssets
                 d._dyeParams = new ColorAdjustShader_Profile { _hue = hue };
             });
         }
-        const string chest = "_item/01_equipment/01_armor/02_chest", legs = "_item/01_equipment/01_armor/03_legs";
+        const string helm = "_item/01_equipment/01_armor/00_helm", chest = "_item/01_equipment/01_armor/02_chest", legs = "_item/01_equipment/01_armor/03_legs";
+        Item<ScriptableHelm>(helm, "Leather Cap", h => { h._itemType = ItemType.Gear; h._itemSortTag = SortTag.HELM; h._equipType = ItemEquipType.Armor; h._vendorCost = 40; });
         foreach (string top in new[] { "Necro Marrow", "Leather Top", "Sagecloth Top", "Aero Top", "Nutso Top" })
             Item<ScriptableChestpiece>(chest, top, c => { c._itemType = ItemType.Gear; c._itemSortTag = SortTag.ChestA; c._equipType = ItemEquipType.Armor; c._vendorCost = 40; });
         foreach (string bottom in new[] { "Necro Caustics", "Leather Britches", "Sagecloth Shorts", "Aero Pants", "Nutso Pants" })

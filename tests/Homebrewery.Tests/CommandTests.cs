@@ -84,7 +84,7 @@ public sealed class CommandTests : IDisposable
     public void Scale_ReadsSavesResetsAndChangesASliderOverTime()
     {
         ref float depth = ref CharDisplayManager._local.GetDepth();
-        float butt = Model._bottomWeight, oldDepth = depth;
+        float butt = Model._bottomWeight, oldDepth = depth, pitch = P._pSound._voicePitch;
         try
         {
             Expect("/hb scale butt", $"Value for butt is {butt:N2}");
@@ -96,14 +96,22 @@ public sealed class CommandTests : IDisposable
             ProfileDataManager._current._characterFile._appearanceProfile._bottomWeight = butt;
             Expect("/hb scale reset", "Reloaded values from your save file!");
             Assert.Equal(butt, Model._bottomWeight);
-            // Depth is a value of its own, not a copy of the width.
+            // The voice keeps its new pitch once its effect ends and sends the looks.
+            Expect($"/hb scale voice {pitch + 0.5f} 1", "voice scaling from");
+            EngineHost.RunSeconds(1.2f);
+            Assert.Equal(pitch + 0.5f, P._pSound._voicePitch, 1);
+            // Depth is a value of its own, not a copy of the width, and is saved when it ends as the others are.
+            MainConfig._current._resizeEffectsGetSaved.Value = true;
+            int saves = game.Lines().Count(l => l.StartsWith("Game just saved Slot"));
             Expect($"/hb scale depth {oldDepth + 0.5f} 1", $"depth scaling from {oldDepth:N2}");
             EngineHost.RunSeconds(1.2f);
             Assert.Equal(oldDepth + 0.5f, Model._armatureTransform.localScale.z, 1);
+            Assert.True(game.Lines().Count(l => l.StartsWith("Game just saved Slot")) > saves);
         }
         finally
         {
             depth = oldDepth;
+            P._pSound._voicePitch = P._pVisual._playerAppearanceStruct._voicePitch = pitch;
             game.Type("/hb scale save");
         }
     }
@@ -142,7 +150,7 @@ public sealed class CommandTests : IDisposable
             Expect("/hb cam head", "CameraDX CameraOrbitsHead is now " + OnOff(!c._cameraDX_CameraOrbitsHead.Value));
             Expect("/hb cam hide", "CameraDX AlwaysShowPlayer is now " + OnOff(!c._cameraDX_AlwaysShowPlayer.Value));
             Expect("/hb cam collide", "CameraDX IgnoreCollision is now " + OnOff(!c._cameraDX_IgnoreCollision.Value));
-            Expect("/hb cam zoom 1 30", "CameraDX Min: 1, Max: 30");
+            Expect("/hb cam zoom 1 30 x", "CameraDX Min: 1, Max: 30"); // words past the third are ignored
             Expect("/hb cam min 2", "CameraDX MinZoom is now 2");
             Expect("/hb cam max 20", "CameraDX MaxZoom is now 20");
             Expect("/hb cam step 2", "CameraDX ZoomStep is now 2");
@@ -348,9 +356,14 @@ public sealed class CommandTests : IDisposable
         bool enabled = cam.enabled, axis = cam._freecamAxis;
         MainConfig._current._cameraDX.Value = false;
         Expect("/hb fc", "<color=#FF0000>Freecam requires CameraDX to be on! (Use '/hb cam')</color>");
+        Expect("/hb fc lock", "<color=#FF0000>Freecam requires CameraDX to be on! (Use '/hb cam')</color>");
         try
         {
             MainConfig._current._cameraDX.Value = cam.enabled = true;
+            P._pMove._movementLockType = MovementLockType.Action;
+            Expect("/hb fc lock", "<color=#FF0000>Couldn't switch on Freecam!</color>");
+            Assert.False(cam._freecam);
+            P._pMove._movementLockType = MovementLockType.None;
             Expect("/hb fc", "Freecam switched on!");
             Assert.True(cam._freecam && cam._freecamLock);
             Assert.Equal(MovementLockType.Action, P._pMove._movementLockType);

@@ -325,6 +325,10 @@ public sealed class ComponentTests(GameFixture game)
                 game.Type("/hb fc");
                 Frames();
                 Near(0.45f + 0.5f * (Model._armatureTransform.localScale.y - 1f), rig.positionAdjust.y);
+                game.Type("/hb cam head");
+                game.Type("/hb cam head");
+                Frames();
+                Near(0.45f + 0.5f * (Model._armatureTransform.localScale.y - 1f), rig.positionAdjust.y);
             }
         }
         finally
@@ -431,6 +435,7 @@ public sealed class ComponentTests(GameFixture game)
         Fx("roll", () => game.Type("/hb fx roll 5 90") != null && Me.transform.rotation.eulerAngles.z != roll);
         Fx("hunger", () => game.Type("/hb fx hunger 5") != null && Effects._hunger);
         Fx("belly", () => game.Type("/hb fx belly 5 1") != null && model._bellyWeight >= 5f);
+        Fx("torso", () => game.Type("/hb fx torso 5 1") != null && model._torsoWeight > 0f && Me._pVisual._playerRaceModel._equipDisplay._armorBodyMesh.GetBlendShapeWeight(2) == model._torsoWeight);
         Fx("height", () => game.Type("/hb fx height 5 100") != null && model._armatureTransform.localScale.y > 1.2f);
         Fx("depth", () => game.Type("/hb fx depth 5 100") != null && model._armatureTransform.localScale.z > model._armatureTransform.localScale.x);
         Me._pInventory.Add_Item(new ItemData { _itemName = "Leather Top", _quantity = 1 }, false);

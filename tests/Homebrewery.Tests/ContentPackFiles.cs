@@ -25,13 +25,16 @@ internal static partial class TestPacks
         Item("Helm/Helm1", "param.txt", """
             "_itemName": "TestHelm", "_itemDescription": "A helm.", "_itemRarity": "Rare", "_level": 40, "_statTable": "defensive",
             "_bonusStatArray": {"_maxHealth": 20, "_defense": 3}, "_blendHelmValue": 150, "_spin": {"x": 500, "y": 1, "z": 0},
-            "_meshExtra": "#local#-Mesh-Cube", "_helmOverrideMesh": "#local#-Mesh-Cube"
+            "_meshExtra": "#local#-Mesh-Cube", "_helmOverrideMesh": "#local#-Mesh-Cube", "_noFlip": true
             """, "icon", "_Armor", "extra");
         Item("Chestpiece/Chest1", "Chest1 params.txt", """
             "_itemName": "TestChest", "_neckCollarMesh": "warlockArmor_collar", "_chestRenderDisplay": "#local#-ArmorRender-Robe",
-            "_chestRenderTexture": "#LOCAL#-Tex-Stripes", "_robeSkirtTexture": "#local#-Tex-Missing"
-            """, "icon", "armortex", "legoverlaytex", "neckcollar");
-        Item("Leggings/Legs1", "legs.txthb", """ "_itemName": "TestLegs", "_legPieceRender_01": "legCuffs_00" """, "icon", "armour", "legpiece_01");
+            "_chestRenderTexture": "#LOCAL#-Tex-Stripes", "_robeSkirtTexture": "#local#-Tex-Missing",
+            "_armCuffMeshDisplayType": 2, "_armCuffMesh_LEFT": "#local#-Mesh-Cube"
+            """, "icon", "armortex", "legoverlaytex", "neckcollar", "cuffleft");
+        Item("Leggings/Legs1", "legs.txthb", """
+            "_itemName": "TestLegs", "_legPieceRender_01": "legCuffs_00", "_ankleCuffMeshDisplayType": 2, "_ankleCuffMesh_LEFT": "#local#-Mesh-Cube"
+            """, "icon", "armour", "legpiece_01", "cuffleft");
         Item("Cape/Cape1", "param.txt", """ "_itemName": "TestCape", "_keepTailUp": true """, "icon", "armor");
         Item("Ring/Ring1", "param.txt", """ "_itemName": "TestRing", "_itemRarity": "legendary", "_nameColor": "#FF0000" """, "icon");
         Item("Shield/Shield1", "param.txt", """ "_itemName": "TestShield", "_shieldMesh": "#local#-Mesh-Cube", "_shieldStowedMesh": "#local#-Mesh-Cube" """, "shield", "itemicon");

@@ -76,7 +76,7 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.True(SFXFile.TryGetSFXFile("Galrenex-Homebrewery-SFX-Phone-00", out _));
 
         var before = shops.ToList();
-        MainConfig._current._condenseSmallMods.Value = 2;
+        MainConfig._current._condenseSmallMods.Value = 1; // a pack of one item is merged
         try
         {
             ContentLoader._current.SetupItemLists();
@@ -412,18 +412,29 @@ public sealed class ContentPackTests(GameFixture game)
     public void WornCustomGearShowsItsMeshesRendersAndIcon()
     {
         string[] keys = ["TestHelm-TestPack-Helm-Helm1", "TestChest-TestPack-Chestpiece-Chest1", "TestLegs-TestPack-Leggings-Legs1"];
-        EngineHost.Invoke(() =>
+        PlayerAppearance_Profile looks = ProfileDataManager._current._characterFile._appearanceProfile;
+        bool leftHanded = looks._isLeftHanded;
+        looks._isLeftHanded = true;
+        static void Wear(string key) => EngineHost.Invoke(() =>
         {
-            foreach (string key in keys)
-            {
-                Me._pInventory.Add_Item(new ItemData { _itemName = key }, false);
-                Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = key });
-            }
+            Me._pInventory.Add_Item(new ItemData { _itemName = key }, false);
+            Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = key });
         });
+        Wear("Leather Cap");
+        GameLauncher.Frames(3);
+        foreach (string key in keys) Wear(key);
         GameLauncher.Frames(40);
         try
         {
             RaceModelEquipDisplay display = Me._pVisual._playerRaceModel._equipDisplay;
+            // The extra mesh is back after a game helm, and the one-sided cuffs show on their named side.
+            MeshRenderer Part(string name) => display.GetComponentsInChildren<MeshRenderer>(true).Single(r => r.name == name);
+            foreach (string part in new[] { "HB_Helm_meshExtra", "HB_Chestpiece_armCuffMesh_LEFT", "HB_Leggings_ankleCuffMesh_LEFT" })
+                Assert.True(Part(part).enabled && Part(part).gameObject.activeInHierarchy && Part(part).GetComponent<MeshFilter>().sharedMesh.name == "TestPack-Mesh-Cube", part);
+            Assert.False(Part("HB_Chestpiece_armCuffMesh_RIGHT").enabled);
+            // A noFlip helm stays mirrored for a left-handed character when it is dyed.
+            EngineHost.Invoke(() => CharDisplayManager._local.SetSlotDye(Kind.Helm));
+            Assert.True(display._helmFilter.transform.localScale.x < 0f);
             Assert.Equal("TestPack-Mesh-Cube", display._helmFilter.sharedMesh.name);
             Assert.Equal(8, display._helmRender.material.mainTexture.width);
             Assert.Equal("TestPack-ArmorRender-Robe-Imp", display._chestPieceMeshRender.sharedMesh.name);
@@ -433,6 +444,7 @@ public sealed class ContentPackTests(GameFixture game)
         }
         finally
         {
+            looks._isLeftHanded = leftHanded;
             EngineHost.Invoke(() =>
             {
                 foreach (string key in keys)
@@ -566,6 +578,7 @@ public sealed class ContentPackTests(GameFixture game)
             model = UnityEngine.Object.Instantiate(GameManager.Locate_PlayerRace("Chang")._raceModel).GetComponent<PlayerRaceModel>();
             model.gameObject.SetActive(true);
             model._setEyeIndex = index;
+            model._blinkTimer = 1f; // between blinks, so the eyes are open
             model.Apply_CharacterDisplay();
         });
         GameLauncher.Frames(5);

@@ -231,7 +231,7 @@ public sealed class PatchTests(GameFixture game)
             Assert.Equal((false, EyeCondition.OPEN), (model._restBlink, model._currentEyeCondition));
         }
         Run(() => { model._blinkTimer = 0f; model.Handle_CharacterBlinkEffect(); });
-        Assert.Equal(EyeCondition.SURPRISED, model._currentEyeCondition);
+        Assert.Equal(EyeCondition.Blink, model._currentEyeCondition);
         Run(() => model.Set_EyeCondition(EyeCondition.LeftClosed, 1f));
         Assert.Same(model._scriptablePlayerRace._eyeTextures[model._setEyeIndex]._right, model._faceMesh.materials[0].mainTexture);
     }
@@ -595,6 +595,9 @@ public sealed class PatchTests(GameFixture game)
         {
             Shop._current = null;
             GameLauncher.Frames(2);
+            Shop._current = homebrewery;
+            Run(() => shop.Apply_Tab(ShopTab.Money)); // no listing to restock
+            GameLauncher.Frames(3);
         }
         Assert.Empty(thrown);
         Run(() => shop.Apply_Tab(ShopTab.Consumables));

@@ -137,6 +137,12 @@ public sealed class SyncTests : IDisposable
         Assert.Equal([1f, 5f, 7f, 6f], answer.Select(f => f.V[0]));
         Assert.Equal([RemoteId, RemoteId, -1f, -1f], answer.Select(f => f.V[2]));
         Assert.Equal(CharDisplayManager._local.GetAllLimits(), answer[0].V[3..]);
+
+        // With every dye at its default, the answer holds no dyes.
+        foreach (Folder slot in _dyeSlots) _save.SetColourAdjust(slot, CharDisplayManager._defaultColorAdjust);
+        from = CodeTalkerNetwork.SentPackets.Count;
+        CodeTalkerNetwork.ReceivePacket(RemoteSteamId, new BF(RemoteId));
+        Assert.Equal([1f, 7f, 6f], Sent(from).OfType<BF>().Select(f => f.V[0]));
     }
 
     [Fact]

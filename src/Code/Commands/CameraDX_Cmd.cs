@@ -79,7 +79,7 @@ namespace Homebrewery.Code.Commands
             {
                 if (input.Length == 1) sub(string.Empty, string.Empty);
                 else if (input.Length == 2) sub(input[1], string.Empty);
-                else if (input.Length == 3) sub(input[1], input[2]);
+                else sub(input[1], input[2]);
                 return true;
             }
             Error(caller, "Argument not recognised!");
@@ -108,8 +108,9 @@ namespace Homebrewery.Code.Commands
             MainConfig._current._cameraDX_CameraOrbitsHead.Value = !MainConfig._current._cameraDX_CameraOrbitsHead.Value;
             if (!MainConfig._current._cameraDX_CameraOrbitsHead.Value)
             {
-                // When head orbiting is switched off, the camera's position adjustment is moved to
-                // the player's head position.
+                // When head orbiting is switched off, the camera follows the player again with its
+                // position adjustment at the player's head position.
+                CameraFunction._current._CameraFollowObj = Player._mainPlayer.transform;
                 CameraFunction._current.positionAdjust = Player._mainPlayer._pVisual._headPos;
             }
             Message(_caller, $"CameraDX CameraOrbitsHead is now {(MainConfig._current._cameraDX_CameraOrbitsHead.Value ? "on" : "off")}");

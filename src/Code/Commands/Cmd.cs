@@ -708,7 +708,7 @@ internal static class Cmd
             case var effects when effects.Equals("effects", StringComparison.OrdinalIgnoreCase)
                                || effects.Equals("effect", StringComparison.OrdinalIgnoreCase)
                                || effects.Equals("fx", StringComparison.OrdinalIgnoreCase):
-                Message(caller, "Opening Chat Commands page!");
+                Message(caller, "Opening Consumable Effects List page!");
                 url = $"{bh}Consumable-Effects-List";
                 break;
 
@@ -1076,9 +1076,14 @@ internal static class Cmd
         if(input[0].Equals("lock", StringComparison.OrdinalIgnoreCase))
         {
             // "lock" with freecam off turns it on with _freecamLock false, the reverse of the
-            // plain toggle, which sets it true.
+            // plain toggle, which sets it true. It is refused where the plain toggle refuses.
             if (CameraDX._current._freecam == false)
             {
+                if (!MainConfig._current._cameraDX.Value || CondMan._player._pMove._movementLockType != MovementLockType.None)
+                {
+                    Error(caller, MainConfig._current._cameraDX.Value ? "Couldn't switch on Freecam!" : "Freecam requires CameraDX to be on! (Use '/hb cam')");
+                    return true;
+                }
                 CameraDX._current._freecam = true;
                 CameraDX._current._freecamLock = false;
                 Message(caller, "Freecam switched on into Locked Mode!");

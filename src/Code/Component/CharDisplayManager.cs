@@ -451,12 +451,12 @@ internal sealed class CharDisplayManager : MonoBehaviour
         _cachedHelm = scriptableHelm;
         if (scriptableHelm._canDyeArmor && scriptableHelm._helmRender) SetColorAdjust(_equipDisplay._helmRender.material, _saveFile.GetColourAdjust(Folder.Helm));
         // Custom items carry negative IDs. A game item stops any spin left from a custom helm and
-        // disables the whole extra-mesh object.
+        // hides the extra mesh.
         if (!scriptableHelm.IsIDNegative(out int ID))
         {
             _helmSpin = Vector3.zeroVector;
             _helmSpinExtra = Vector3.zeroVector;
-            _meshComps[MeshTarg._meshExtra]._gameObject.SetActive(false);
+            _meshComps[MeshTarg._meshExtra].Cull();
             return;
         }
         if (ItemFolder.TryGetCustomItemFolder(ID, out HelmItemFolder helmFolder))
@@ -474,9 +474,8 @@ internal sealed class CharDisplayManager : MonoBehaviour
                     (MainMenuManager._current._mainMenuCondition != MainMenuCondition.PlayerManagement && ProfileDataManager._current._characterFile._appearanceProfile._isLeftHanded)
                 )
                 {
-                    // Only the x axis is negated, so a repeat call on a filter that was already
-                    // flipped flips it back.
-                    _equipDisplay._helmFilter.transform.localScale = new(-_equipDisplay._helmFilter.transform.localScale.x, _equipDisplay._helmFilter.transform.localScale.y, _equipDisplay._helmFilter.transform.localScale.z);
+                    // Only the x axis is made negative, so a repeat call leaves it flipped.
+                    _equipDisplay._helmFilter.transform.localScale = new(-Mathf.Abs(_equipDisplay._helmFilter.transform.localScale.x), _equipDisplay._helmFilter.transform.localScale.y, _equipDisplay._helmFilter.transform.localScale.z);
                     flippedFilter = true;
                 }
             }
@@ -744,15 +743,13 @@ internal sealed class CharDisplayManager : MonoBehaviour
                     XMesh._render.enabled = true;
                     YMesh._render.enabled = true;
                     break;
-                // The Left and Right cases are opposite to their names: Left hides the left cuff
-                // and shows the right one, and Right does the reverse.
                 case ChestpieceItemFolder.ArmCuffMeshDisplayType.Left:
-                    XMesh.Cull();
-                    YMesh._render.enabled = true;
-                    break;
-                case ChestpieceItemFolder.ArmCuffMeshDisplayType.Right:
                     XMesh._render.enabled = true;
                     YMesh.Cull();
+                    break;
+                case ChestpieceItemFolder.ArmCuffMeshDisplayType.Right:
+                    XMesh.Cull();
+                    YMesh._render.enabled = true;
                     break;
             }
             if (chestFolder._armCuffMeshDisplayEnum != ChestpieceItemFolder.ArmCuffMeshDisplayType.None)
@@ -847,15 +844,13 @@ internal sealed class CharDisplayManager : MonoBehaviour
                     XMesh._render.enabled = true;
                     YMesh._render.enabled = true;
                     break;
-                // As with the arm cuffs, Left shows only the right-hand cuff and Right shows only
-                // the left.
                 case LeggingsItemFolder.AnkleCuffMeshDisplayType.Left:
-                    XMesh.Cull();
-                    YMesh._render.enabled = true;
-                    break;
-                case LeggingsItemFolder.AnkleCuffMeshDisplayType.Right:
                     XMesh._render.enabled = true;
                     YMesh.Cull();
+                    break;
+                case LeggingsItemFolder.AnkleCuffMeshDisplayType.Right:
+                    XMesh.Cull();
+                    YMesh._render.enabled = true;
                     break;
             }
             if (legsFolder._ankleCuffMeshDisplayEnum != LeggingsItemFolder.AnkleCuffMeshDisplayType.None)
@@ -1550,6 +1545,7 @@ internal sealed class CharDisplayManager : MonoBehaviour
     internal void RefreshTorsoWeights()
     {
         _playerRaceModel._baseBodyMesh.SetBlendShapeWeight(2, _playerRaceModel._torsoWeight);
+        _equipDisplay._armorBodyMesh.SetBlendShapeWeight(2, _playerRaceModel._torsoWeight);
         foreach (SkinnedMeshRenderer renderer in _skinOverlays_Body)
         {
             if (renderer == null) continue;

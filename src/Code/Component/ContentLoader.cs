@@ -89,7 +89,7 @@ namespace Homebrewery.Code.Component
             tempPack.ShopName = "Small Mods";
             // ToArray copies the selection first, since packs are removed from the list inside the
             // loop.
-            foreach (ContentPack mod in _modsWithItems.Where(c => c.GetItemCount() < MainConfig._current._condenseSmallMods.Value).ToArray())
+            foreach (ContentPack mod in _modsWithItems.Where(c => c.GetItemCount() <= MainConfig._current._condenseSmallMods.Value).ToArray())
             {
                 foreach (ItemFolder itemFolder in mod.GetItems())
                 {

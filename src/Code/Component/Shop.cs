@@ -320,6 +320,12 @@ namespace Homebrewery.Code.Component
 
         internal void Restock()
         {
+            // The Money tab has no item listing, so nothing is restocked for it.
+            if (_tab is ShopTab.Money)
+            {
+                return;
+            }
+
             _someGear = ModShopNow.AnyGear();
             _someCons = ModShopNow.AnyCons();
             _someTrad = ModShopNow.AnyTrad();
