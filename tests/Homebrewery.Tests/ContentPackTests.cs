@@ -557,6 +557,31 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Fact]
+    public void AnArmourRenderUnloadedAsUnusedIsShownAgainWhenWorn()
+    {
+        const string key = "TestChest-TestPack-Chestpiece-Chest1";
+        var render = Me._pVisual._playerRaceModel._equipDisplay._chestPieceMeshRender;
+        void Wear(bool on) => EngineHost.Invoke(() =>
+        {
+            if (on) { Me._pInventory.Add_Item(new ItemData { _itemName = key }, false); Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = key }); }
+            else { Me._pEquipment.Init_UnEquipItem(new ItemData { _itemName = key }); Me._pInventory.Remove_Item(key, 1); }
+        });
+        bool Shown() => render.sharedMesh && render.sharedMesh.name == "TestPack-ArmorRender-Robe-Imp";
+        Wear(true);
+        try
+        {
+            Assert.True(EngineHost.RunUntil(Shown, 100));
+            Mesh worn = render.sharedMesh;
+            Wear(false);
+            // Half-minute frames: the unused-asset check unloads the render left off.
+            Assert.True(EngineHost.RunUntil(() => !worn, 400, 30f));
+            Wear(true);
+            Assert.True(EngineHost.RunUntil(Shown, 100));
+        }
+        finally { Wear(false); GameLauncher.Frames(5); }
+    }
+
+    [Fact]
     public void EyesAreShownOnAModelOfTheirRaceUnderEveryStateName()
     {
         Assert.True(PartDictionary.TryGetPartIndex(Kind.Eyes, RaceType.Chang, "TestPack-Chang-Eyes-ChangEyes", out int index));

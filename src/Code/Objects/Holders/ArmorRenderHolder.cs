@@ -206,9 +206,9 @@ internal sealed class ArmorRenderHolder : AssetHolder
 			_armorRenderFile?.RemoveUser(_armorRenderTarg, item);
 			_armorRenderFile = null;
 		}
-		else
+		else if (_armorRenderFile is not null)
 		{
-			_armorRenderFile?.BumpTimestamp();
+			_ = ArmorRenderFile.LoadArmorRenderFile(_armorRenderFile);
 		}
 	}
 }
