@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using BepInEx;
 using BepInEx.Logging;
 using Homebrewery.Code;
@@ -556,6 +557,14 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Equal(12, icon.width);
     }
 
+    /// <summary>Sets a folder up again with the file watcher on, as a start with watchers allowed does.</summary>
+    private static void Watch(Action setup)
+    {
+        MainConfig._current._noFileSystemWatcher.Value = false;
+        try { setup(); }
+        finally { MainConfig._current._noFileSystemWatcher.Value = true; }
+    }
+
     [Fact]
     public void AnArmourRenderUnloadedAsUnusedIsShownAgainWhenWorn()
     {
@@ -579,6 +588,25 @@ public sealed class ContentPackTests(GameFixture game)
             Assert.True(EngineHost.RunUntil(Shown, 100));
         }
         finally { Wear(false); GameLauncher.Frames(5); }
+    }
+
+    [Fact]
+    public void AChangedArmourRenderIsReloadedOnTheMainThread()
+    {
+        Show("TestChest", "Chestpiece", "Chest1");
+        Assert.True(ArmorRenderFile.LookupArmorRender("TestPack-ArmorRender-Robe", out ArmorRenderFile file, out ScriptableArmorRender robe));
+        RaceArmorRender imp = robe._raceArmorRenders.Single(r => r._raceNameTag == "Imp");
+        Assert.True(EngineHost.RunUntil(() => imp._raceArmorMesh, 100));
+        Mesh old = imp._raceArmorMesh;
+        var renders = (ArmorRenderFolder)typeof(ArmorRenderFile).GetField("_parentFolder", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(file)!;
+        Watch(() => AssetFolder.Setup(renders, renders._contentPack, renders._directoryInfo));
+        int lines = game.Lines().Length;
+        string glb = Path.Combine(renders._directoryInfo.FullName, "Robe.glb");
+        Overwrite(glb, File.ReadAllBytes(glb));
+        // The watcher's thread only queues the import; it starts in a frame, on the main thread.
+        Assert.True(SpinWait.SpinUntil(() => game.Lines().Skip(lines).Any(l => l == "[FSW] Changed: '" + glb + "'"), 10000));
+        Assert.DoesNotContain(game.Lines().Skip(lines), l => l.StartsWith("[ContentLoader] Loading: 'TestPack : ArmorRender"));
+        Assert.True(EngineHost.RunUntil(() => !old && imp._raceArmorMesh, 600));
     }
 
     [Fact]

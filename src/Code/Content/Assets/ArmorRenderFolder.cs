@@ -56,7 +56,7 @@ internal sealed class ArmorRenderFolder : AssetFolder
             // ReloadArmorRenderFile clears the load state as well, so this call is redundant but
             // harmless.
             ArmorRenderFile.ClearLoadState(armorRenderFile);
-            ArmorRenderFile.ReloadArmorRenderFile(armorRenderFile);
+            Homebrewery.Code.Component.MainThreadJobber.AddJob(() => ArmorRenderFile.ReloadArmorRenderFile(armorRenderFile));
         }
     }
 
