@@ -632,14 +632,20 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Fact]
-    public void BrokenPngsAreRefused()
+    public void BrokenPngsAreRefusedUntilReplaced()
     {
         Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Tiny", null, out TextureFile tiny));
         Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Fake", null, out TextureFile fake));
-        string log = Logged(() => { EngineHost.Invoke(() => { _ = tiny.LoadTexture(); _ = fake.LoadTexture(); }); GameLauncher.Frames(5); });
+        string log = Logged(() => { EngineHost.Invoke(() => { tiny.CreateTexture(false); _ = tiny.LoadTexture(); _ = fake.LoadTexture(); }); GameLauncher.Frames(5); });
         Assert.Contains("[InvalidPNG] File is too small to be a valid PNG! File: ", log);
         Assert.Contains("[NotTruePNG] Image is not actually a PNG", log);
         Assert.True(tiny._notPNG && fake._notPNG && !tiny._loaded && !fake._loaded);
+
+        // A good PNG written over the refused one is read at the next /hb reload of its changed folder.
+        Overwrite(Path.Combine(PackDir, "Texture", "Tiny.png"), TestPacks.Png(16, 16));
+        Directory.SetLastWriteTime(Path.Combine(PackDir, "Texture"), DateTime.Now.AddMinutes(1));
+        game.Type("/hb reload");
+        Assert.True(EngineHost.RunUntil(() => Tex("TestPack-Tex-Tiny").width == 16, 100));
     }
 
     [Fact]

@@ -148,6 +148,8 @@ namespace Homebrewery.Code.Content
                 TextureFiles.TryGetValue(targ, out TextureFile texFile) && texFile != null)
             {
                 texFile._loaded = false;
+                texFile._notPNG = false;
+                texFile._fileInfo.Refresh();
                 texFile.LoadTexture().ContinueWith(ContentLoader.TaskExceptionHandler);
             }
             else if (file.EndsWith(".txthb", StringComparison.OrdinalIgnoreCase))

@@ -61,6 +61,8 @@ namespace Homebrewery.Code.Content.Assets
             if (_files.TryGetValue(file, out TextureFile textureFile))
             {
                 textureFile._loaded = false;
+                textureFile._notPNG = false;
+                textureFile._fileInfo.Refresh();
                 // Fire-and-forget; exceptions are sent to the loader's handler instead of being
                 // lost.
                 textureFile.LoadTexture().ContinueWith(Homebrewery.Code.Component.ContentLoader.TaskExceptionHandler);
