@@ -68,6 +68,7 @@ internal static partial class TestPacks
         Write(Path.Combine(pack, "Texture", "Stripes.png"), Png(16, 16, 0, 0, 255));
         Write(Path.Combine(pack, "Texture", "PotionIcon.png"), Png(16, 16, 255, 0, 255));
         Write(Path.Combine(pack, "Texture", "Sub", "Dots.png"), Png(16, 16, 0, 255, 0));
+        Write(Path.Combine(pack, "Texture", "Sub", "Rings.png"), Png(16, 16, 255, 255, 0));
         Write(Path.Combine(pack, "Texture", "Tiny.png"), Png(16, 16)[..40]);
         Write(Path.Combine(pack, "Texture", "Fake.png"), Enumerable.Repeat((byte)0xFF, 100).ToArray());
         Write(Path.Combine(pack, "Mesh", "Cube.glb"), Glb("Cube"));

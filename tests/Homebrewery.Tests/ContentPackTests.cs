@@ -610,6 +610,20 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Fact]
+    public void AParamEditNamingANewLibraryTextureGivesItThatTexture()
+    {
+        var legs = (ScriptableLeggings)Show("TestLegs", "Leggings", "Legs1");
+        var folder = FolderOf<LeggingsItemFolder>(legs);
+        Watch(() => ItemFolder.Setup(folder, folder._contentPack, folder._directoryInfo));
+        // Rings is a library texture no item names before this edit.
+        Overwrite(Path.Combine(folder._directoryInfo.FullName, "legs.txthb"),
+            """{"_itemName": "TestLegs", "_legPieceRender_01": "legCuffs_00", "_legPieceTexture_02": "#local#-Tex-Sub-Rings"}"""u8.ToArray());
+        Assert.True(EngineHost.RunUntil(() => legs._legPieceTexture_02, 600));
+        Show("TestLegs", "Leggings", "Legs1");
+        Assert.True(EngineHost.RunUntil(() => legs._legPieceTexture_02.width == 16, 100));
+    }
+
+    [Fact]
     public void EyesAreShownOnAModelOfTheirRaceUnderEveryStateName()
     {
         Assert.True(PartDictionary.TryGetPartIndex(Kind.Eyes, RaceType.Chang, "TestPack-Chang-Eyes-ChangEyes", out int index));

@@ -57,6 +57,7 @@ namespace Homebrewery.Code.Content
         {
             await LoadJsonProperties().ContinueWith(ContentLoader.TaskExceptionHandler);
             MakeTextureFiles();
+            CreateTexture2Ds();
             MarkTexture2DsForReload();
             RedoSetup();
             ReloadModelParts();
@@ -165,6 +166,7 @@ namespace Homebrewery.Code.Content
             // Texture and setup work after the file read is switched back to Unity's main thread.
             await Awaitable.MainThreadAsync();
             MakeTextureFiles();
+            CreateTexture2Ds();
             RedoSetup();
         }
 
