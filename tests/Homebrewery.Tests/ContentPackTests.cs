@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using BepInEx;
 using BepInEx.Logging;
 using Homebrewery.Code;
@@ -568,6 +569,72 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Equal(12, icon.width);
     }
 
+    /// <summary>Sets a folder up again with the file watcher on, as a start with watchers allowed does.</summary>
+    private static void Watch(Action setup)
+    {
+        MainConfig._current._noFileSystemWatcher.Value = false;
+        try { setup(); }
+        finally { MainConfig._current._noFileSystemWatcher.Value = true; }
+    }
+
+    [Fact]
+    public void AnArmourRenderUnloadedAsUnusedIsShownAgainWhenWorn()
+    {
+        const string key = "TestChest-TestPack-Chestpiece-Chest1";
+        var render = Me._pVisual._playerRaceModel._equipDisplay._chestPieceMeshRender;
+        void Wear(bool on) => EngineHost.Invoke(() =>
+        {
+            if (on) { Me._pInventory.Add_Item(new ItemData { _itemName = key }, false); Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = key }); }
+            else { Me._pEquipment.Init_UnEquipItem(new ItemData { _itemName = key }); Me._pInventory.Remove_Item(key, 1); }
+        });
+        bool Shown() => render.sharedMesh && render.sharedMesh.name == "TestPack-ArmorRender-Robe-Imp";
+        Wear(true);
+        try
+        {
+            Assert.True(EngineHost.RunUntil(Shown, 100));
+            Mesh worn = render.sharedMesh;
+            Wear(false);
+            // Half-minute frames: the unused-asset check unloads the render left off.
+            Assert.True(EngineHost.RunUntil(() => !worn, 400, 30f));
+            Wear(true);
+            Assert.True(EngineHost.RunUntil(Shown, 100));
+        }
+        finally { Wear(false); GameLauncher.Frames(5); }
+    }
+
+    [Fact]
+    public void AChangedArmourRenderIsReloadedOnTheMainThread()
+    {
+        Show("TestChest", "Chestpiece", "Chest1");
+        Assert.True(ArmorRenderFile.LookupArmorRender("TestPack-ArmorRender-Robe", out ArmorRenderFile file, out ScriptableArmorRender robe));
+        RaceArmorRender imp = robe._raceArmorRenders.Single(r => r._raceNameTag == "Imp");
+        Assert.True(EngineHost.RunUntil(() => imp._raceArmorMesh, 100));
+        Mesh old = imp._raceArmorMesh;
+        var renders = (ArmorRenderFolder)typeof(ArmorRenderFile).GetField("_parentFolder", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(file)!;
+        Watch(() => AssetFolder.Setup(renders, renders._contentPack, renders._directoryInfo));
+        int lines = game.Lines().Length;
+        string glb = Path.Combine(renders._directoryInfo.FullName, "Robe.glb");
+        Overwrite(glb, File.ReadAllBytes(glb));
+        // The watcher's thread only queues the import; it starts in a frame, on the main thread.
+        Assert.True(SpinWait.SpinUntil(() => game.Lines().Skip(lines).Any(l => l == "[FSW] Changed: '" + glb + "'"), 10000));
+        Assert.DoesNotContain(game.Lines().Skip(lines), l => l.StartsWith("[ContentLoader] Loading: 'TestPack : ArmorRender"));
+        Assert.True(EngineHost.RunUntil(() => !old && imp._raceArmorMesh, 600));
+    }
+
+    [Fact]
+    public void AParamEditNamingANewLibraryTextureGivesItThatTexture()
+    {
+        var legs = (ScriptableLeggings)Show("TestLegs", "Leggings", "Legs1");
+        var folder = FolderOf<LeggingsItemFolder>(legs);
+        Watch(() => ItemFolder.Setup(folder, folder._contentPack, folder._directoryInfo));
+        // Rings is a library texture no item names before this edit.
+        Overwrite(Path.Combine(folder._directoryInfo.FullName, "legs.txthb"),
+            """{"_itemName": "TestLegs", "_legPieceRender_01": "legCuffs_00", "_legPieceTexture_02": "#local#-Tex-Sub-Rings"}"""u8.ToArray());
+        Assert.True(EngineHost.RunUntil(() => legs._legPieceTexture_02, 600));
+        Show("TestLegs", "Leggings", "Legs1");
+        Assert.True(EngineHost.RunUntil(() => legs._legPieceTexture_02.width == 16, 100));
+    }
+
     [Fact]
     public void EyesAreShownOnAModelOfTheirRaceUnderEveryStateName()
     {
@@ -592,14 +659,20 @@ public sealed class ContentPackTests(GameFixture game)
     }
 
     [Fact]
-    public void BrokenPngsAreRefused()
+    public void BrokenPngsAreRefusedUntilReplaced()
     {
         Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Tiny", null, out TextureFile tiny));
         Assert.True(TextureFile.TryGetTextureFile("TestPack-Tex-Fake", null, out TextureFile fake));
-        string log = Logged(() => { EngineHost.Invoke(() => { _ = tiny.LoadTexture(); _ = fake.LoadTexture(); }); GameLauncher.Frames(5); });
+        string log = Logged(() => { EngineHost.Invoke(() => { tiny.CreateTexture(false); _ = tiny.LoadTexture(); _ = fake.LoadTexture(); }); GameLauncher.Frames(5); });
         Assert.Contains("[InvalidPNG] File is too small to be a valid PNG! File: ", log);
         Assert.Contains("[NotTruePNG] Image is not actually a PNG", log);
         Assert.True(tiny._notPNG && fake._notPNG && !tiny._loaded && !fake._loaded);
+
+        // A good PNG written over the refused one is read at the next /hb reload of its changed folder.
+        Overwrite(Path.Combine(PackDir, "Texture", "Tiny.png"), TestPacks.Png(16, 16));
+        Directory.SetLastWriteTime(Path.Combine(PackDir, "Texture"), DateTime.Now.AddMinutes(1));
+        game.Type("/hb reload");
+        Assert.True(EngineHost.RunUntil(() => Tex("TestPack-Tex-Tiny").width == 16, 100));
     }
 
     [Fact]

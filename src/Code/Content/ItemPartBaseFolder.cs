@@ -57,6 +57,7 @@ namespace Homebrewery.Code.Content
         {
             await LoadJsonProperties().ContinueWith(ContentLoader.TaskExceptionHandler);
             MakeTextureFiles();
+            CreateTexture2Ds();
             MarkTexture2DsForReload();
             RedoSetup();
             ReloadModelParts();
@@ -148,6 +149,8 @@ namespace Homebrewery.Code.Content
                 TextureFiles.TryGetValue(targ, out TextureFile texFile) && texFile != null)
             {
                 texFile._loaded = false;
+                texFile._notPNG = false;
+                texFile._fileInfo.Refresh();
                 texFile.LoadTexture().ContinueWith(ContentLoader.TaskExceptionHandler);
             }
             else if (file.EndsWith(".txthb", StringComparison.OrdinalIgnoreCase))
@@ -163,6 +166,7 @@ namespace Homebrewery.Code.Content
             // Texture and setup work after the file read is switched back to Unity's main thread.
             await Awaitable.MainThreadAsync();
             MakeTextureFiles();
+            CreateTexture2Ds();
             RedoSetup();
         }
 
