@@ -487,12 +487,6 @@ namespace Homebrewery.Code.Component
             }
 
             _current!._tab = tab;
-            // The Money tab has no item listing, so nothing is restocked for it.
-            if (tab is ShopTab.Money)
-            {
-                return;
-            }
-
             _current.Restock();
         }
 
