@@ -409,6 +409,13 @@ public sealed class ContentPackTests(GameFixture game)
         Assert.Equal("TestPack-ArmorRender-Robe-Imp", robe._raceArmorRenders.Single(r => r._raceNameTag == "Imp")._raceArmorMesh.name);
     }
 
+    /// <summary>Puts an item from the inventory on, or takes it off and out of the inventory.</summary>
+    private static void Wear(string key, bool on = true) => EngineHost.Invoke(() =>
+    {
+        if (on) { Me._pInventory.Add_Item(new ItemData { _itemName = key }, false); Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = key }); }
+        else { Me._pEquipment.Init_UnEquipItem(new ItemData { _itemName = key }); Me._pInventory.Remove_Item(key, 1); }
+    });
+
     [Fact]
     public void WornCustomGearShowsItsMeshesRendersAndIcon()
     {
@@ -416,11 +423,6 @@ public sealed class ContentPackTests(GameFixture game)
         PlayerAppearance_Profile looks = ProfileDataManager._current._characterFile._appearanceProfile;
         bool leftHanded = looks._isLeftHanded;
         looks._isLeftHanded = true;
-        static void Wear(string key) => EngineHost.Invoke(() =>
-        {
-            Me._pInventory.Add_Item(new ItemData { _itemName = key }, false);
-            Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = key });
-        });
         Wear("Leather Cap");
         GameLauncher.Frames(3);
         foreach (string key in keys) Wear(key);
@@ -446,14 +448,7 @@ public sealed class ContentPackTests(GameFixture game)
         finally
         {
             looks._isLeftHanded = leftHanded;
-            EngineHost.Invoke(() =>
-            {
-                foreach (string key in keys)
-                {
-                    Me._pEquipment.Init_UnEquipItem(new ItemData { _itemName = key });
-                    Me._pInventory.Remove_Item(key, 1);
-                }
-            });
+            foreach (string key in keys) Wear(key, false);
             GameLauncher.Frames(5);
         }
     }
@@ -582,24 +577,19 @@ public sealed class ContentPackTests(GameFixture game)
     {
         const string key = "TestChest-TestPack-Chestpiece-Chest1";
         var render = Me._pVisual._playerRaceModel._equipDisplay._chestPieceMeshRender;
-        void Wear(bool on) => EngineHost.Invoke(() =>
-        {
-            if (on) { Me._pInventory.Add_Item(new ItemData { _itemName = key }, false); Me._pEquipment.Cmd_EquipItem(new ItemData { _itemName = key }); }
-            else { Me._pEquipment.Init_UnEquipItem(new ItemData { _itemName = key }); Me._pInventory.Remove_Item(key, 1); }
-        });
         bool Shown() => render.sharedMesh && render.sharedMesh.name == "TestPack-ArmorRender-Robe-Imp";
-        Wear(true);
+        Wear(key);
         try
         {
             Assert.True(EngineHost.RunUntil(Shown, 100));
             Mesh worn = render.sharedMesh;
-            Wear(false);
+            Wear(key, false);
             // Half-minute frames: the unused-asset check unloads the render left off.
             Assert.True(EngineHost.RunUntil(() => !worn, 400, 30f));
-            Wear(true);
+            Wear(key);
             Assert.True(EngineHost.RunUntil(Shown, 100));
         }
-        finally { Wear(false); GameLauncher.Frames(5); }
+        finally { Wear(key, false); GameLauncher.Frames(5); }
     }
 
     [Fact]
