@@ -1042,21 +1042,31 @@ internal static class Cmd
         _ => string.Empty,
     };
 
+    private static bool FreecamRefused(Caller caller)
+    {
+        if (!MainConfig._current._cameraDX.Value)
+        {
+            Error(caller, "Freecam requires CameraDX to be on! (Use '/hb cam')");
+            return true;
+        }
+
+        // Freecam can't start while movement is already locked, but it can always be switched
+        // off.
+        if (CameraDX._current._freecam == false && CondMan._player._pMove._movementLockType != MovementLockType.None)
+        {
+            Error(caller, "Couldn't switch on Freecam!");
+            return true;
+        }
+
+        return false;
+    }
+
     private static bool Freecam(Caller caller, string[] input)
     {
         if (input.Length == 0)
         {
-            if (!MainConfig._current._cameraDX.Value)
+            if (FreecamRefused(caller))
             {
-                Error(caller, "Freecam requires CameraDX to be on! (Use '/hb cam')");
-                return true;
-            }
-
-            // Freecam can't start while movement is already locked, but it can always be switched
-            // off.
-            if (CameraDX._current._freecam == false && CondMan._player._pMove._movementLockType != MovementLockType.None)
-            {
-                Error(caller, "Couldn't switch on Freecam!");
                 return true;
             }
 
@@ -1079,9 +1089,8 @@ internal static class Cmd
             // plain toggle, which sets it true. It is refused where the plain toggle refuses.
             if (CameraDX._current._freecam == false)
             {
-                if (!MainConfig._current._cameraDX.Value || CondMan._player._pMove._movementLockType != MovementLockType.None)
+                if (FreecamRefused(caller))
                 {
-                    Error(caller, MainConfig._current._cameraDX.Value ? "Couldn't switch on Freecam!" : "Freecam requires CameraDX to be on! (Use '/hb cam')");
                     return true;
                 }
                 CameraDX._current._freecam = true;
