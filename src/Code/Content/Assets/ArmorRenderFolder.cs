@@ -53,9 +53,8 @@ internal sealed class ArmorRenderFolder : AssetFolder
     {
         if (_files.TryGetValue(file, out ArmorRenderFile armorRenderFile))
         {
-            // ReloadArmorRenderFile clears the load state as well, so this call is redundant but
-            // harmless.
-            ArmorRenderFile.ClearLoadState(armorRenderFile);
+            // The reload, which clears the load state first, is queued to the main thread, since
+            // the watcher event can fire on another thread.
             Homebrewery.Code.Component.MainThreadJobber.AddJob(() => ArmorRenderFile.ReloadArmorRenderFile(armorRenderFile));
         }
     }
