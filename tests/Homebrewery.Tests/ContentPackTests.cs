@@ -246,9 +246,7 @@ public sealed class ContentPackTests(GameFixture game)
         AudioSource source = CondEffectManager._local._audioSources[SFXTarg.usesound];
         Assert.True(SFXFile.TryGetSFXFile("TestPack-SFX-Long", out SFXFile file));
         var sounds = (SFXFolder)typeof(SFXFile).GetField("_parentFolder", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(file)!;
-        MainConfig._current._noFileSystemWatcher.Value = false;
-        try { AssetFolder.Setup(sounds, sounds._contentPack, sounds._directoryInfo); }
-        finally { MainConfig._current._noFileSystemWatcher.Value = true; }
+        Watch(() => AssetFolder.Setup(sounds, sounds._contentPack, sounds._directoryInfo));
         Use(potion);
         Assert.True(EngineHost.RunUntil(() => source.playedClips.Last().name == "TestPack-SFX-Long", 600));
         int lines = game.Lines().Length;
@@ -533,13 +531,11 @@ public sealed class ContentPackTests(GameFixture game)
         Mesh cube = shield._shieldMesh;
         ItemFolder folder = FolderOf<TradeItemFolder>(item);
         var meshes = (MeshFolder)typeof(MeshFile).GetField("_parentFolder", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(MeshFile._dictionary["TestPack-Mesh-Cube"])!;
-        MainConfig._current._noFileSystemWatcher.Value = false;
-        try
+        Watch(() =>
         {
             ItemFolder.Setup(folder, folder._contentPack, folder._directoryInfo);
             AssetFolder.Setup(meshes, meshes._contentPack, meshes._directoryInfo);
-        }
-        finally { MainConfig._current._noFileSystemWatcher.Value = true; }
+        });
         Texture2D icon = Tex("TestPack-Tex-TradeItem-Reload1-icon");
         string log = Logged(() =>
         {
