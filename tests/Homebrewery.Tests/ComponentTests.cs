@@ -713,6 +713,7 @@ public sealed class ComponentTests(GameFixture game)
         {
             using (Set(Cfg._easterEggChance, 0)) Press(KeyCode.P, KeyCode.LeftControl);
             Assert.Equal("Homebrewery Phone : Intro", dialogs._currentDialog._dialogKey);
+            Assert.True(LoadSceneManager._current._renderLoadSceneCamera.enabled);
             Assert.Equal(["Exit", "Vanity Mirror", "World Portal", "Storage", "Dungeon Portal"], Captions);
             Click("Vanity Mirror");
             Assert.True(VanityMirrorManager._current._isOpen);
@@ -726,6 +727,7 @@ public sealed class ComponentTests(GameFixture game)
             Click("Return");
             Click("Exit");
             Assert.False(dialogs._isDialogEnabled);
+            Assert.False(LoadSceneManager._current._renderLoadSceneCamera.enabled);
 
             using (Set(Cfg._easterEggChance, 1)) Press(KeyCode.P, KeyCode.LeftControl);
             Assert.Equal("Based : Intro", dialogs._currentDialog._dialogKey);

@@ -335,12 +335,14 @@ namespace Homebrewery.Code.Component
             if (based == 1)
             {
                 DTri.BeginDialog(BasedDep.DialogData);
+                CheckCall();
                 return;
             }
 
             if (based == -1)
             {
                 DTri.BeginDialog(HBPhone.DialogData);
+                CheckCall();
             }
         }
 
